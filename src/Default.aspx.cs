@@ -1,0 +1,26 @@
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using Carpa.Web.Common;
+using Carpa.Data;
+using Carpa.Web.Script;
+using Carpa.Web.Controls;
+using Carpa.Web.Controls.Renders;
+using Carpa.Web.Controls.Grid;
+using Carpa.Dependency;
+using Carpa.Common;
+using Carpa;
+
+namespace TelriDor.MiniAppService
+{
+    /// <summary>
+    /// Entry page; adds nothing beyond the base page setup.
+    /// </summary>
+    public class Default : Carpa.Web.Script.Page
+    {
+        public override void Initialize()
+        {
+            base.Initialize();
+        }
+    }
+}

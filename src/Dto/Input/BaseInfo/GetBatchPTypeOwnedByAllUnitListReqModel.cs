@@ -1,0 +1,18 @@
+namespace TelriDor.MiniAppService.Dto.Input.BaseInfo
+{
+    using TelriDor.MiniAppService.Dto.Input.Basic;
+    using System;
+    using System.Collections.Generic;
+    using System.Linq.Expressions;
+
+    /// <summary>
+    /// Requests all units owned by each listed product.
+    /// </summary>
+    public class GetBatchPTypeOwnedByAllUnitListReqModel : PublicParam
+    {
+        /// <summary>
+        /// 产品Id字符串数组
+        /// </summary>
+        public List<String> ptypeids { get; set; }
+    }
+}

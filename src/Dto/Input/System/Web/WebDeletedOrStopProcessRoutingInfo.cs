@@ -1,0 +1,7 @@
+namespace TelriDor.MiniAppService.Dto.Input.System.Web
+{
+    public class WebDeletedOrStopProcessRoutingInfo
+    {
+        public string RoutingID { get; set; }
+    }
+}

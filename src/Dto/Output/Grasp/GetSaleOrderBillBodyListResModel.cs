@@ -1,0 +1,155 @@
+using System.Collections.Generic;
+
+namespace TelriDor.MiniAppService.Dto.Output.Grasp
+{
+    /// <summary>
+    /// Wrapper for sales order body lines.
+    /// </summary>
+    public class GetSaleOrderBillBodyListResModel
+    {
+        /// <summary>
+        /// Null until it is assigned, because the constructor leaves it unset.
+        /// </summary>
+        public List<GetSaleOrderBillBodyList_billdatalist> billdatalist { get; set; }
+        public GetSaleOrderBillBodyListResModel()
+        {
+
+        }
+    }
+
+    /// <summary>
+    /// One sales order line. It matches the sales bill line but adds ReachDate and CreateDate,
+    /// which are named in Pascal case unlike the other fields. Any serializer that matches names by
+    /// case will see them differently from the rest.
+    /// </summary>
+    public class GetSaleOrderBillBodyList_billdatalist
+    {
+        /// <summary>
+        /// 订单ID
+        /// </summary>        
+        public string billid { get; set; }
+
+        /// <summary>
+        /// 销售订单ID
+        /// </summary>        
+        public string detailid { get; set; }
+
+        /// <summary>
+        /// 单号
+        /// </summary>        
+        public string billcode { get; set; }
+
+        /// <summary>
+        /// 业务日期
+        /// </summary>        
+        public string billdate { get; set; }
+
+        /// <summary>
+        /// erpid
+        /// </summary>        
+        public string erppid { get; set; }
+
+        /// <summary>
+        /// 物料ID
+        /// </summary>        
+        public string ptypeid { get; set; }
+
+        /// <summary>
+        /// 物料代码
+        /// </summary>        
+        public string ptypecode { get; set; }
+
+        /// <summary>
+        /// 名称
+        /// </summary>        
+        public string ptypename { get; set; }
+
+        /// <summary>
+        /// 规格
+        /// </summary>        
+        public string standard { get; set; }
+
+        /// <summary>
+        /// 材质
+        /// </summary>        
+        public string type { get; set; }
+
+        /// <summary>
+        /// 区位
+        /// </summary>        
+        public string area { get; set; }
+
+        /// <summary>
+        /// 物料分类ID
+        /// </summary>        
+        public string itemtypeid { get; set; }
+
+        /// <summary>
+        /// 货号
+        /// </summary>        
+        public string goodsnumber { get; set; }
+
+        /// <summary>
+        /// 生产日期
+        /// </summary>        
+        public string producedate { get; set; }
+
+        /// <summary>
+        /// 有效日期
+        /// </summary>        
+        public string validdate { get; set; }
+
+        /// <summary>
+        /// 物料Erpid
+        /// </summary>        
+        public string erpitemid { get; set; }
+
+        /// <summary>
+        /// 物料名称
+        /// </summary>        
+        public string erpitemname { get; set; }
+
+        /// <summary>
+        /// 基本单位ID
+        /// </summary>        
+        public string baseunitid { get; set; }
+
+        /// <summary>
+        /// 基本单位
+        /// </summary>        
+        public string baseunitname { get; set; }
+
+        /// <summary>
+        /// 基本数量
+        /// </summary>        
+        public string baseqty { get; set; }
+
+        /// <summary>
+        /// 产品图片小图链接
+        /// </summary>        
+        public string productimgsmallurl { get; set; }
+
+        /// <summary>
+        /// 要求交货日期
+        /// </summary>        
+        public string ReachDate { get; set; }
+
+        /// <summary>
+        /// 创建日期
+        /// </summary>        
+        public string CreateDate { get; set; }
+
+        /// <summary>
+        /// 往来单位
+        /// </summary>        
+        public string btypename { get; set; }
+
+        /// <summary>
+        /// The constructor sets nothing, so every property starts as null.
+        /// </summary>
+        public GetSaleOrderBillBodyList_billdatalist()
+        {
+
+        }
+    }
+}
