@@ -2,13 +2,8 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using Carpa.Web.Common;
-using Carpa.Data;
 using Carpa.Web.Script;
-using Carpa.Web.Controls;
-using Carpa.Web.Controls.Renders;
-using Carpa.Web.Controls.Grid;
 using Carpa.Dependency;
-using Carpa.Common;
 using Carpa;
 
 namespace TelriDor.MiniAppService

@@ -1,5 +1,4 @@
 using Carpa.Dependency;
-using Carpa.Data;
 using Carpa.TTGraspS.Extensioins.PlugIn;
 using Carpa.Web;
 using System;

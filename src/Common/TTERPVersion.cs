@@ -4,7 +4,6 @@ namespace TelriDor.MiniAppService.Common
     using System.Collections.Generic;
     using System.Data;
 
-    using TelriDor.BaseInfo;
     using TelriDor.DbConnection;
 
     /// <summary>

@@ -1,25 +1,16 @@
 using Carpa.Dependency;
-using Carpa.Extensions.EntLibDbProvider;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.IO;
 using System.Web;
-using TelriDor.Core;
 using Carpa;
 using System.Linq;
-using TelriDor.Fxgrasp;
 using TelriDor.MiniAppService.Dto.Output.BaseInfo;
-using TelriDor.MiniAppService.Dto.Output.Personalized;
-using TTGrasp.Utilities;
 using TelriDor.DbConnection;
-using TTGrasp.ORM;
 using TelriDor.Web.Core;
 using System.Web.UI.WebControls.WebParts;
-using TTGrasp.BasSSOLibary.Entity;
-using TelriDor.MiniAppService.Service;
-using TelriDor.MiniAppService.Dto.Output.Order;
 using System.Text.RegularExpressions;
 
 namespace TelriDor.MiniAppService.Common

@@ -1,6 +1,4 @@
 using TelriDor.MiniAppService.Descriptor;
-using TelriDor.MiniAppService.Enum;
-using TelriDor.MiniAppService.Extension;
 using TelriDor.MiniAppService.Validation;
 using Newtonsoft.Json;
 using System;
@@ -101,7 +99,7 @@ namespace TelriDor.MiniAppService.Dto
             /// <summary>
             /// 参数
             /// </summary>
-            public object content { get; set; }
+            public dynamic content { get; set; }
             /// <summary>
             /// 当前时间戳
             /// </summary>

@@ -1,5 +1,4 @@
 using TelriDor.MiniAppService.Dto.Output;
-using TelriDor.MiniAppService.Enum;
 using Newtonsoft.Json;
 using System;
 using System.Web;

@@ -34,6 +34,14 @@ namespace TelriDor.MiniAppService.Dto
             Code = code.ToString();
         }
         /// <summary>
+        /// 带返回码和信息的构造函数
+        /// </summary>
+        public ExecuteResult(ResCodeEnum code, string msg)
+        {
+            Code = code.ToString();
+            Msg = msg;
+        }
+        /// <summary>
         /// 带类型构造函数
         /// </summary>
         public ExecuteResult(ResCodeEnum code, string msg, string sign, string content)

@@ -1,5 +1,4 @@
 using TelriDor.MiniAppService.Dto;
-using Carpa.Utility;
 using TelriDor.MiniAppService.Validation;
 using System.Collections.Generic;
 

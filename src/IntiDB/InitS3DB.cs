@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using TelriDor.DbConnection;
 using TelriDor.Web.FrameWorks;
-using TTGrasp.ORM.Common;
 
 namespace TelriDor.MiniAppService.IntiDB
 {

@@ -6,7 +6,6 @@ using System.Text.RegularExpressions;
 using Carpa.Dependency;
 using TelriDor.DbConnection;
 using TelriDor.Web.FrameWorks;
-using TTGrasp.ORM;
 namespace TelriDor.MiniAppService.IntiDB
 {
     /// <summary>

@@ -1,4 +1,3 @@
-using Carpa.Utility;
 using TelriDor.MiniAppService.Descriptor;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Management;

@@ -1,7 +1,7 @@
 using Carpa;
 using Carpa.Dependency;
 using TelriDor.DbConnection;
-using TelriDor.MiniAppService.Common.Utils;
+using static TelriDor.MiniAppService.Common.Utils;
 using TelriDor.MiniAppService.Dto;
 using JWT;
 using Newtonsoft.Json;

@@ -44,7 +44,7 @@ namespace TelriDor.MiniAppService.Invoker.Basic
 
         }
 
-        public string GetDescriptionByEnum(System.Enum enumValue)
+        public string GetDescriptionByEnum(global::System.Enum enumValue)
         {
             string str = enumValue.ToString();
             // Falls back to the enum name when no Description is set; a value that matches no
@@ -61,7 +61,7 @@ namespace TelriDor.MiniAppService.Invoker.Basic
         {
             // The first field whose Description matches exactly wins; fields without one are
             // skipped, and no match throws ArgumentException.
-            foreach (System.Reflection.FieldInfo field in typeof(T).GetFields())
+            foreach (global::System.Reflection.FieldInfo field in typeof(T).GetFields())
             {
                 object[] attrs = field.GetCustomAttributes(typeof(DescriptionAttribute), false);
                 if (attrs.Length == 0)
@@ -150,14 +150,14 @@ namespace TelriDor.MiniAppService.Invoker.Basic
         /// 失败时返回null
         /// </summary>
         /// <param name="base64Str">要转化的base64</param>
-        public System.Drawing.Bitmap Base64StrToImage(string base64Str)
+        public global::System.Drawing.Bitmap Base64StrToImage(string base64Str)
         {
-            System.Drawing.Bitmap ret = null;
+            global::System.Drawing.Bitmap ret = null;
             try
             {
                 var bmpdata = Convert.FromBase64String(base64Str);
-                var ms = new System.IO.MemoryStream(bmpdata);
-                System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(ms);
+                var ms = new global::System.IO.MemoryStream(bmpdata);
+                global::System.Drawing.Bitmap bmp = new global::System.Drawing.Bitmap(ms);
                 if (ms != null) ms.Close();
                 ret = bmp;
             }
@@ -192,8 +192,8 @@ namespace TelriDor.MiniAppService.Invoker.Basic
                     savePath = dirPath + "\\" + FileName;
                     // The trailing separator keeps a sibling folder such as "10" from passing the
                     // prefix test for folder "1".
-                    string fullDir = System.IO.Path.GetFullPath(GetPath(dirPath)).TrimEnd('\\') + "\\";
-                    string fullFile = System.IO.Path.GetFullPath(GetPath(savePath));
+                    string fullDir = global::System.IO.Path.GetFullPath(GetPath(dirPath)).TrimEnd('\\') + "\\";
+                    string fullFile = global::System.IO.Path.GetFullPath(GetPath(savePath));
                     // Rejects a file name that resolves outside the numbered folder, for example
                     // one holding "..\\"; the decoded bitmap is disposed before returning false.
                     if (!fullFile.StartsWith(fullDir, StringComparison.OrdinalIgnoreCase))
@@ -204,15 +204,15 @@ namespace TelriDor.MiniAppService.Invoker.Basic
                     // Takes the text after the last dot in lower case; a name with no dot yields
                     // the whole path, which falls through to JPEG.
                     var fileExt = savePath.Substring(savePath.LastIndexOf('.') + 1, savePath.Length - savePath.LastIndexOf('.') - 1).ToLower();
-                    var imgFormat = fileExt == "png" ? System.Drawing.Imaging.ImageFormat.Png
-                        : fileExt == "jpg" || fileExt == "jpeg" ? System.Drawing.Imaging.ImageFormat.Jpeg
-                        : fileExt == "bmp" ? System.Drawing.Imaging.ImageFormat.Bmp
-                        : fileExt == "gif" ? System.Drawing.Imaging.ImageFormat.Gif
-                        : System.Drawing.Imaging.ImageFormat.Jpeg;
+                    var imgFormat = fileExt == "png" ? global::System.Drawing.Imaging.ImageFormat.Png
+                        : fileExt == "jpg" || fileExt == "jpeg" ? global::System.Drawing.Imaging.ImageFormat.Jpeg
+                        : fileExt == "bmp" ? global::System.Drawing.Imaging.ImageFormat.Bmp
+                        : fileExt == "gif" ? global::System.Drawing.Imaging.ImageFormat.Gif
+                        : global::System.Drawing.Imaging.ImageFormat.Jpeg;
 
                     // Saves a copy rather than the decoded bitmap itself, since that bitmap was
                     // read from a stream already closed.
-                    System.Drawing.Bitmap m = new System.Drawing.Bitmap(bmpdata);
+                    global::System.Drawing.Bitmap m = new global::System.Drawing.Bitmap(bmpdata);
                     m.Save(fullFile, imgFormat);
                     m.Dispose();
                     bmpdata.Dispose();
@@ -238,9 +238,9 @@ namespace TelriDor.MiniAppService.Invoker.Basic
         {
             // Outside a web request the path is taken relative to the application base folder,
             // with forward slashes turned into backslashes.
-            if (System.Web.HttpContext.Current == null)
-                return System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, virtualPath.Replace("/", "\\"));
-            return System.Web.HttpContext.Current.Server.MapPath(virtualPath);
+            if (global::System.Web.HttpContext.Current == null)
+                return global::System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, virtualPath.Replace("/", "\\"));
+            return global::System.Web.HttpContext.Current.Server.MapPath(virtualPath);
         }
 
 
@@ -254,9 +254,9 @@ namespace TelriDor.MiniAppService.Invoker.Basic
             // An empty name is skipped so that the site root is not passed to CreateDirectory.
             if (dir.Length == 0) return;
             dir = isPhyPath ? dir : GetPath(dir);
-            if (!System.IO.Directory.Exists(dir))
+            if (!global::System.IO.Directory.Exists(dir))
             {
-                System.IO.Directory.CreateDirectory(dir);
+                global::System.IO.Directory.CreateDirectory(dir);
             }
 
         }
@@ -272,15 +272,15 @@ namespace TelriDor.MiniAppService.Invoker.Basic
         {
             int dbcount = 0;
             dir = isPhyPath ? dir : GetPath(dir);
-            System.IO.DirectoryInfo dirInfo = new System.IO.DirectoryInfo(dir);
-            System.IO.DirectoryInfo[] Dirs = dirInfo.GetDirectories();
+            global::System.IO.DirectoryInfo dirInfo = new global::System.IO.DirectoryInfo(dir);
+            global::System.IO.DirectoryInfo[] Dirs = dirInfo.GetDirectories();
             SortAsFolderName(ref Dirs);
             int count = Dirs.Length;//目录下的文件夹
 
             if (count == 0) //如果目录未创建子目录,就关建最小文件夹
             {
                 // First call on an empty parent creates folder 0 and returns 0.
-                System.IO.Directory.CreateDirectory(dir + "\\" + dbcount);
+                global::System.IO.Directory.CreateDirectory(dir + "\\" + dbcount);
             }
             else
             {
@@ -288,12 +288,12 @@ namespace TelriDor.MiniAppService.Invoker.Basic
                 // Reuses the folder named count-1, which assumes subfolders are named 0..count-1
                 // with no gaps; the sort is by string, so it does not decide which folder is
                 // picked. CreateDirectory returns the existing folder if it is already there.
-                System.IO.DirectoryInfo newdirInfo = System.IO.Directory.CreateDirectory(dir + "\\" + (count - 1));
+                global::System.IO.DirectoryInfo newdirInfo = global::System.IO.Directory.CreateDirectory(dir + "\\" + (count - 1));
                 // Counts files and subfolders together; at 3000 or more entries a new folder named
                 // count is opened, e.g. folders 0..4 with 3000 entries in folder 4 give folder 5.
                 if (newdirInfo.GetFileSystemInfos().Length >= 3000) //如果文件夹超过3000个，创建新的文件夹
                 {
-                    System.IO.Directory.CreateDirectory(dir + "\\" + count);
+                    global::System.IO.Directory.CreateDirectory(dir + "\\" + count);
                     dbcount = count;
                 }
                 else
@@ -310,9 +310,9 @@ namespace TelriDor.MiniAppService.Invoker.Basic
         /// 按目录名称排序
         /// </summary>
         /// <param name="dirs"></param>
-        private void SortAsFolderName(ref System.IO.DirectoryInfo[] dirs)
+        private void SortAsFolderName(ref global::System.IO.DirectoryInfo[] dirs)
         {
-            Array.Sort<System.IO.DirectoryInfo>(dirs, (x, y) => x.Name.CompareTo(y.Name));
+            Array.Sort<global::System.IO.DirectoryInfo>(dirs, (x, y) => x.Name.CompareTo(y.Name));
         }
         #endregion
     }

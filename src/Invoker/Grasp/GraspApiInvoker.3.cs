@@ -1,14 +1,11 @@
+using Carpa.Logger;
 using Carpa.Dependency;
 using TelriDor.DbConnection;
-using TelriDor.DbConnection.SqlExpression;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input.Grasp;
 using TelriDor.MiniAppService.Dto.Output.Grasp;
-using TelriDor.MiniAppService.Extensions;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.MiniAppService.TT.Grasp;
-using TelriDor.Web.Common;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

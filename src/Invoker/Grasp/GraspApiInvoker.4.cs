@@ -1,5 +1,4 @@
 using Carpa;
-using Carpa.Business;
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
@@ -13,7 +12,7 @@ using System.Linq;
 
 namespace TelriDor.MiniAppService.Invoker.Grasp
 {
-    public class GraspApiInvoker : BasicInvoker, IBasicInvoker
+    public partial class GraspApiInvoker : BasicInvoker, IBasicInvoker
     {
         public ExecuteResult GetWorkOrderCallBillAssociationUserDefinedData()
         {
@@ -24,7 +23,7 @@ namespace TelriDor.MiniAppService.Invoker.Grasp
             try
             {
                 GetBillBodyUserDefinedListReqModel reqModel = JsonConvert.DeserializeObject<GetBillBodyUserDefinedListReqModel>(Param.ToString());
-                System.Data.DataTable dtuserdefinedset = new System.Data.DataTable();
+                global::System.Data.DataTable dtuserdefinedset = new global::System.Data.DataTable();
                 // Only association settings for the requested bill type are loaded, and only those
                 // whose target field and location also appear in WorkUserDefinedAssociationView. A
                 // configured field missing from that view is silently left out of the response.
@@ -250,7 +249,7 @@ namespace TelriDor.MiniAppService.Invoker.Grasp
                 {
                     //查询出管家婆表身指定的自定义字段
                     sql = @"select * from " + billdetailname + " WHERE BillNumberID=@billid and ID=@detailid";
-                    System.Data.DataTable dtuserdefinedset = dbContext.QueryDataTable(sql, new { billid = reqModel.billid, detailid = reqModel.detailid });
+                    global::System.Data.DataTable dtuserdefinedset = dbContext.QueryDataTable(sql, new { billid = reqModel.billid, detailid = reqModel.detailid });
                     // When the detail row is not found, the response is a success with
                     // usedefinedlist left unset.
                     if (dtuserdefinedset.Rows.Count > 0)
@@ -262,12 +261,12 @@ namespace TelriDor.MiniAppService.Invoker.Grasp
                                             INNER JOIN Sys_Column_UserDefine_DataType B ON A.DataTypeID=B.DataTypeID
                                             WHERE  A.ConfigModuleID IN (SELECT ConfigModuleID FROM Sys_Column_ConfigMoudle WHERE BillType=@BillType)
                                             AND A.DetailPart=1 AND A.IsDisplay=1";
-                        System.Data.DataTable dtuserdefined = dbContext.QueryDataTable(sql2, new { BillType = btype });
+                        global::System.Data.DataTable dtuserdefined = dbContext.QueryDataTable(sql2, new { BillType = btype });
                         // When the detail row exists but no body fields are configured, the
                         // response is a success with a message saying so.
                         if (dtuserdefined.Rows.Count > 0)
                         {
-                            foreach (System.Data.DataRow dr in dtuserdefined.Rows)
+                            foreach (global::System.Data.DataRow dr in dtuserdefined.Rows)
                             {
                                 GetBillBodyUserDefinedList_usedefined itemdata = new GetBillBodyUserDefinedList_usedefined();
                                 // A ShowOrder of 3 reads column ud3 and is reported as

@@ -1,12 +1,10 @@
 using Carpa.Dependency;
-using TelriDor.Constant;
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Common;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input.Grasp;
 using TelriDor.MiniAppService.Dto.Output.Grasp;
-using TelriDor.MiniAppService.Dto.Util;
 using TelriDor.MiniAppService.Invoker.Basic;
 using Newtonsoft.Json;
 using System;

@@ -61,7 +61,7 @@ namespace TelriDor.MiniAppService.Invoker.Grasp
                         if (dt.Rows.Count > 0)
                         {
                             List<Dto.Output.Grasp.GetBOMBody_basedata> data = new List<Dto.Output.Grasp.GetBOMBody_basedata>();
-                            foreach (System.Data.DataRow r in dt.Rows)
+                            foreach (global::System.Data.DataRow r in dt.Rows)
                             {
                                 Dto.Output.Grasp.GetBOMBody_basedata detail = new Dto.Output.Grasp.GetBOMBody_basedata();
                                 detail.bomid = r["bomid"].ToString();

@@ -1,16 +1,9 @@
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Common;
 using TelriDor.MiniAppService.Dto;
-using TelriDor.MiniAppService.Dto.Enum.EnterpriseWechat;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input.Grasp;
-using TelriDor.MiniAppService.Dto.Input.Grasp.HR;
 using TelriDor.MiniAppService.Dto.Output.Grasp;
-using TelriDor.MiniAppService.Dto.Output.Grasp.HR;
-using TelriDor.MiniAppService.FilterAttr;
-using Grasp.Utilities;
-using ElraTo.Pages.MobileMes.BLL;
-using ElraTo.Scheduler;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using Carpa.Logger;
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
@@ -5,7 +6,6 @@ using TelriDor.MiniAppService.Dto.Input.Grasp;
 using TelriDor.MiniAppService.Dto.Input.Grasp.Web;
 using TelriDor.MiniAppService.Dto.Output.Grasp;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.MiniAppService.Invoker.PtClass;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -1,12 +1,9 @@
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Dto;
-using TelriDor.MiniAppService.Dto.Attribute;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input.Report;
 using TelriDor.MiniAppService.Dto.Output.Report;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.MiniAppService.Service.Report;
-using TelriDor.Web.Core.SystemManager;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Carpa.Utility.Extensions;
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
@@ -7,7 +6,6 @@ using TelriDor.MiniAppService.Dto.Input.System;
 using TelriDor.MiniAppService.Dto.Output.Bill;
 using TelriDor.MiniAppService.Invoker.Basic;
 using TelriDor.MiniAppService.Invoker.System;
-using TelriDor.Web.Config;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

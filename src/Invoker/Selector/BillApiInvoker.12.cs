@@ -7,15 +7,9 @@ using TelriDor.MiniAppService.Dto;
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Invoker.Basic;
 using TelriDor.MiniAppService.Dto.Input.System;
-using TelriDor.MiniAppService.Dr.Aps.Bill;
-using TelriDor.MiniAppService.Invoker.Bill;
-using TelriDor.MiniAppService.Dr.Aps.Basic;
 using TelriDor.MiniAppService.Dto.Input.Bill;
-using TelriDor.MiniAppService.Dto.Input.ProductionCollectSheet;
 using TelriDor.MiniAppService.Dto.Output.Bill;
-using TelriDor.MiniAppService.Dr.Portal;
 using TelriDor.MiniAppService.Invoker.System;
-using TelriDor.MiniAppService.Dr.Aps.Basic.Model;
 
 namespace TelriDor.MiniAppService.Invoker.Selector
 {

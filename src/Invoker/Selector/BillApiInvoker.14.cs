@@ -1,4 +1,3 @@
-using Carpa.Extensions.Log4Net;
 using TelriDor.MiniAppService.Invoker.Basic;
 
 namespace TelriDor.MiniAppService.Invoker.Selector
@@ -10,17 +9,16 @@ namespace TelriDor.MiniAppService.Invoker.Selector
     using TelriDor.MiniAppService.Dto.Enum.WeChat;
     using TelriDor.MiniAppService.Dto.Input.Bill;
     using TelriDor.MiniAppService.Dto.Output.Bill;
-    using TelriDor.MiniAppService.Invoker.API;
     using Newtonsoft.Json;
-    using System;
-    using System.Collections.Generic;
-    using System.Linq;
+    using global::System;
+    using global::System.Collections.Generic;
+    using global::System.Linq;
 
     /// <summary>
     /// Serves work order data to the factory-floor mini-app; each public method reads its request
     /// from Param and wraps the outcome in an ExecuteResult.
     /// </summary>
-    public class BillApiInvoker : BasicInvoker, IBasicInvoker
+    public partial class BillApiInvoker : BasicInvoker, IBasicInvoker
     {
         /// <summary>
         /// 获取工单自定义数据

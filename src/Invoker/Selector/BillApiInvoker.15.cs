@@ -1,13 +1,10 @@
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Common;
-using TelriDor.MiniAppService.Dal;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input.Bill;
-using TelriDor.MiniAppService.Dto.Input.Common;
 using TelriDor.MiniAppService.Invoker.Basic;
 using Newtonsoft.Json;
-using GxPerformance.SwaggerInput;
 using System;
 using System.Collections.Generic;
 using System.Drawing.Printing;
@@ -17,7 +14,7 @@ using System.Text;
 
 namespace TelriDor.MiniAppService.Invoker.Selector
 {
-    public class BillApiInvoker : BasicInvoker, IBasicInvoker
+    public partial class BillApiInvoker : BasicInvoker, IBasicInvoker
     {
         /// <summary>
         /// 提交报工单
@@ -138,16 +135,16 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                             strSql2.Append("'" + SqlText(inputData.reportworkdatalist[i].ptypeunitid) + "',");
 
                             strSql1.Append("GoodUnitQty,");
-                            strSql2.Append(SqlNumber(!string.IsNullOrEmpty(inputData.reportworkdatalist[i].goodunitqty) ? inputData.reportworkdatalist[i].goodunitqty : "0") + ",");
+                            strSql2.Append(SqlNumberOrText(!string.IsNullOrEmpty(inputData.reportworkdatalist[i].goodunitqty) ? inputData.reportworkdatalist[i].goodunitqty : "0") + ",");
 
                             strSql1.Append("GoodBaseQty,");
-                            strSql2.Append(SqlNumber(!string.IsNullOrEmpty(inputData.reportworkdatalist[i].goodbaseqty) ? inputData.reportworkdatalist[i].goodbaseqty : "0") + ",");
+                            strSql2.Append(SqlNumberOrText(!string.IsNullOrEmpty(inputData.reportworkdatalist[i].goodbaseqty) ? inputData.reportworkdatalist[i].goodbaseqty : "0") + ",");
 
                             strSql1.Append("DefectsUnitQty,");
-                            strSql2.Append(SqlNumber(!string.IsNullOrEmpty(inputData.reportworkdatalist[i].defectsunitqty) ? inputData.reportworkdatalist[i].defectsunitqty : "0") + ",");
+                            strSql2.Append(SqlNumberOrText(!string.IsNullOrEmpty(inputData.reportworkdatalist[i].defectsunitqty) ? inputData.reportworkdatalist[i].defectsunitqty : "0") + ",");
 
                             strSql1.Append("DefectsBaseQty,");
-                            strSql2.Append(SqlNumber(!string.IsNullOrEmpty(inputData.reportworkdatalist[i].defectsbaseqty) ? inputData.reportworkdatalist[i].defectsbaseqty : "0") + ",");
+                            strSql2.Append(SqlNumberOrText(!string.IsNullOrEmpty(inputData.reportworkdatalist[i].defectsbaseqty) ? inputData.reportworkdatalist[i].defectsbaseqty : "0") + ",");
 
                             strSql1.Append("ReportWorkBeginTime,");
                             strSql2.Append("'" + SqlText(inputData.reportworkdatalist[i].reportworkbegintime) + "',");
@@ -156,16 +153,16 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                             strSql2.Append("'" + SqlText(inputData.reportworkdatalist[i].reportworkendtime) + "',");
 
                             strSql1.Append("WorkHour,");
-                            strSql2.Append(SqlNumber(!string.IsNullOrEmpty(inputData.reportworkdatalist[i].workhour) ? inputData.reportworkdatalist[i].workhour : "0") + ",");
+                            strSql2.Append(SqlNumberOrText(!string.IsNullOrEmpty(inputData.reportworkdatalist[i].workhour) ? inputData.reportworkdatalist[i].workhour : "0") + ",");
 
                             strSql1.Append("WorkMinute,");
-                            strSql2.Append(SqlNumber(!string.IsNullOrEmpty(inputData.reportworkdatalist[i].workminute) ? inputData.reportworkdatalist[i].workminute : "0") + ",");
+                            strSql2.Append(SqlNumberOrText(!string.IsNullOrEmpty(inputData.reportworkdatalist[i].workminute) ? inputData.reportworkdatalist[i].workminute : "0") + ",");
 
                             strSql1.Append("WagePricingWay,");
                             strSql2.Append("'" + SqlText(inputData.reportworkdatalist[i].wagepricingway) + "',");
 
                             strSql1.Append("WagesPrice,");
-                            strSql2.Append(SqlNumber(inputData.reportworkdatalist[i].wagesprice) + ",");
+                            strSql2.Append(SqlNumberOrText(inputData.reportworkdatalist[i].wagesprice) + ",");
 
                             strSql1.Append("WagesTotal,");
                             strSql2.Append("'" + SqlText(inputData.reportworkdatalist[i].wagestotal) + "',");
@@ -240,7 +237,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                                 strSql4.Append("'" + SqlText(inputData.reportworkdatalist[i].reportworkdefectslist[j].defectsid) + "',");
 
                                 strSql3.Append("DefectsUnitQty,");
-                                strSql4.Append(SqlNumber(!string.IsNullOrEmpty(inputData.reportworkdatalist[i].reportworkdefectslist[j].defectsunitqty) ? inputData.reportworkdatalist[i].reportworkdefectslist[j].defectsunitqty : "0") + ",");
+                                strSql4.Append(SqlNumberOrText(!string.IsNullOrEmpty(inputData.reportworkdatalist[i].reportworkdefectslist[j].defectsunitqty) ? inputData.reportworkdatalist[i].reportworkdefectslist[j].defectsunitqty : "0") + ",");
 
                                 strSql3.Append("DefectsBaseQty,");
                                 strSql4.Append("'" + SqlText(!string.IsNullOrEmpty(inputData.reportworkdatalist[i].reportworkdefectslist[j].defectsbaseqty) ? inputData.reportworkdatalist[i].reportworkdefectslist[j].defectsbaseqty : "0") + "',");
@@ -358,12 +355,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
 
         }
 
-        private static string SqlText(object value)
-        {
-            return value == null ? null : value.ToString().Replace("'", "''");
-        }
-
-        private static string SqlNumber(object value)
+        private static string SqlNumberOrText(object value)
         {
             string text = value == null ? null : value.ToString();
             decimal number;

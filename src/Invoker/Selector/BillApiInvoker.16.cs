@@ -1,6 +1,5 @@
 using Carpa;
 using Carpa.Dependency;
-using Carpa.HTTP;
 using Newtonsoft.Json;
 using TelriDor.DbConnection;
 using System;
@@ -12,14 +11,6 @@ using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using System.Collections.Generic;
 using TelriDor.MiniAppService.Common;
 using TelriDor.MiniAppService.Dto;
-using TTGrasp.ORM;
-using TelriDor.MiniAppService.Dto.Input.Task;
-using TelriDor.MiniAppService.Dto.Output.Task;
-using static TelriDor.MiniAppService.Dto.Output.Task.GetProductionProcessList;
-using static TelriDor.MiniAppService.Dto.Output.Task.UserDeploymentTaskData;
-using TelriDor.MiniAppService.Dto.Output.Task.ProductionList;
-using TelriDor.MiniAppService.Dto.Input.WeChat;
-using TelriDor.MiniAppService.Dto.Output.WeChat;
 using TelriDor.MiniAppService.Dto.Input.Bill;
 using TelriDor.MiniAppService.Dto.Output.Bill;
 

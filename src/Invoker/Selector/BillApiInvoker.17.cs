@@ -5,7 +5,6 @@ using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input.Bill;
 using TelriDor.MiniAppService.Dto.Output.Bill;
-using TelriDor.MiniAppService.Dto.Output.Workshop;
 using TelriDor.MiniAppService.Invoker.Basic;
 using Newtonsoft.Json;
 using System;
@@ -16,7 +15,7 @@ using System.Web;
 
 namespace TelriDor.MiniAppService.Invoker.Selector
 {
-    public class BillApiInvoker : BasicInvoker, IBasicInvoker
+    public partial class BillApiInvoker : BasicInvoker, IBasicInvoker
     {
         public ExecuteResult GetWorkOrderSelector()
         {

@@ -4,24 +4,14 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Data;
-using TTGrasp.ORM;
-using TTGrasp.ORM.Kernel.DB;
-using TTGrasp.ORM.Mapping;
-using TTGrasp.ORM.Kernel.Data;
-using TTGrasp.ORM.Lambda;
 using Carpa.Dependency;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.MiniAppService.Invoker.BasicData;
 using TelriDor.MiniAppService.Invoker.System;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
-using TelriDor.MiniAppService.Dto.Input.Production;
 using TelriDor.MiniAppService.Dto.Input.System;
-using TelriDor.MiniAppService.Dto.Output.Production;
 using TelriDor.MiniAppService.Dto.Output.System;
-using TelriDor.MiniAppService.Dto.WeChat;
 using TelriDor.DbConnection;
-using TelriDor.Basic;
 using Newtonsoft.Json;
 using TelriDor.MiniAppService.Dto.Input.Bill;
 using TelriDor.MiniAppService.Dto.Output.Bill;
@@ -31,7 +21,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
     /// <summary>
     /// 工单生单接口调用处理类
     /// </summary>
-    public class BillApiInvoker : BasicInvoker, IBasicInvoker
+    public partial class BillApiInvoker : BasicInvoker, IBasicInvoker
     {
         /// <summary>
         /// 生成完工入库

@@ -1,10 +1,8 @@
-using TelriDor.MiniAppService.Api.DbHelper;
+using Carpa.Logger;
 using TelriDor.MiniAppService.Common;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input.Bill;
-using TelriDor.MiniAppService.Dto.Input.DropDown;
-using TelriDor.MiniAppService.Dto.Output.BaseData;
 using TelriDor.MiniAppService.Dto.Output.Bill;
 using TelriDor.MiniAppService.Invoker.Basic;
 using Newtonsoft.Json;

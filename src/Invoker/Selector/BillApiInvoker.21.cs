@@ -5,29 +5,16 @@ using Carpa.Dependency;
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Common;
 using TelriDor.MiniAppService.Dto;
-using TelriDor.MiniAppService.Dto.Component;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input.Basic;
 using TelriDor.MiniAppService.Dto.Input.Bill;
-using TelriDor.MiniAppService.Dto.Input.Project;
 using TelriDor.MiniAppService.Dto.Input.Selector;
-using TelriDor.MiniAppService.Dto.Input.Store;
 using TelriDor.MiniAppService.Dto.Input.System;
-using TelriDor.MiniAppService.Dto.Input.Task;
-using TelriDor.MiniAppService.Dto.Input.Version;
 using TelriDor.MiniAppService.Dto.Output.Bill;
-using TelriDor.MiniAppService.Dto.Output.ClassCenter;
-using TelriDor.MiniAppService.Dto.Output.Machine;
-using TelriDor.MiniAppService.Dto.Output.Project;
 using TelriDor.MiniAppService.Dto.Output.Selector;
-using TelriDor.MiniAppService.Dto.Output.Store;
-using TelriDor.MiniAppService.Dto.Output.Task;
-using TelriDor.MiniAppService.Dto.Output.Version;
 using TelriDor.MiniAppService.Invoker.Basic;
 using TelriDor.MiniAppService.Invoker.System;
-using TelriDor.Versions;
 using Newtonsoft.Json;
-using TTGrasp.ORM;
 
 namespace TelriDor.MiniAppService.Invoker.Selector
 {
@@ -133,18 +120,18 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                                 dbContext.Execute(bodysqlstr, new
                                 {
                                     BillID = billid,
-                                    CallDetailID = SqlText(b.calldetailid),
-                                    MaterialSource = SqlText(b.materialsource),
-                                    MaterialDetailID = SqlText(b.materialdetailid),
-                                    SortNum = SqlText(b.sortnum),
-                                    PTypeID = SqlText(b.ptypeid),
-                                    FeedProcessID = SqlText(b.feedprocessid),
-                                    GoodsNumber = SqlText(b.goodsnumber),
-                                    ProduceDate = SqlText(b.producedate),
-                                    ValidDate = SqlText(b.validdate),
-                                    ErpItemID = SqlText(b.erpitemid),
-                                    BaseQty = SqlText(b.baseqty),
-                                    Comment = SqlText(b.comment)
+                                    CallDetailID = SqlParameterText(b.calldetailid),
+                                    MaterialSource = SqlParameterText(b.materialsource),
+                                    MaterialDetailID = SqlParameterText(b.materialdetailid),
+                                    SortNum = SqlParameterText(b.sortnum),
+                                    PTypeID = SqlParameterText(b.ptypeid),
+                                    FeedProcessID = SqlParameterText(b.feedprocessid),
+                                    GoodsNumber = SqlParameterText(b.goodsnumber),
+                                    ProduceDate = SqlParameterText(b.producedate),
+                                    ValidDate = SqlParameterText(b.validdate),
+                                    ErpItemID = SqlParameterText(b.erpitemid),
+                                    BaseQty = SqlParameterText(b.baseqty),
+                                    Comment = SqlParameterText(b.comment)
                                 }, trans);
                             }
                         }
@@ -310,7 +297,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
         /// <summary>
         /// Null body fields become empty strings, so no SQL parameter is ever passed as null.
         /// </summary>
-        private static string SqlText(object value)
+        private static string SqlParameterText(object value)
         {
             return value == null ? string.Empty : value.ToString();
         }

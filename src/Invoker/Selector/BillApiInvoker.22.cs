@@ -1,16 +1,10 @@
 using Carpa.Dependency;
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Dto;
-using TelriDor.MiniAppService.Dto.Const;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input;
-using TelriDor.MiniAppService.Dto.Input.ABC;
 using TelriDor.MiniAppService.Dto.Input.Bill;
-using TelriDor.MiniAppService.Dto.Input.Earning;
-using TelriDor.MiniAppService.Dto.Input.Progress;
 using TelriDor.MiniAppService.Dto.Output.Bill;
-using TelriDor.MiniAppService.Dto.Output.Earning;
-using TelriDor.MiniAppService.Dto.Output.Progress;
 using TelriDor.MiniAppService.Invoker.Basic;
 using Newtonsoft.Json;
 using System;
@@ -20,7 +14,7 @@ using System.Linq;
 
 namespace TelriDor.MiniAppService.Invoker.Selector
 {
-    public class BillApiInvoker : BasicInvoker, IBasicInvoker
+    public partial class BillApiInvoker : BasicInvoker, IBasicInvoker
     {
         /// <summary>
         /// 查询报表单据

@@ -7,7 +7,6 @@ using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input.Bill;
 using TelriDor.MiniAppService.Dto.Output.Bill;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.MiniAppService.Utils;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

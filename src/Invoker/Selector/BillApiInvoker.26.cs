@@ -1,17 +1,9 @@
 using FendeLin.SDK.Configs;
-using FendeLin.SDK.Helpers.UploadFileHelper;
 using FendeLin.SDK.Helpers.WxHelper;
 using FendeLin.SDK.Models.CarpaApi;
-using FendeLin.SDK.Models.CarpaApi.Bill;
-using TelriDor.ConfigHelper;
 using TelriDor.MiniAppService.Dto.Input.Bill;
-using TelriDor.MiniAppService.Dto.OutPut;
-using TelriDor.MiniAppService.Dto.OutPut.Bill;
 using TelriDor.MiniAppService.Invoker.Basic;
 using TelriDor.MiniAppService.Invoker.Selector;
-using TelriDor.MiniAppService.Models;
-using TelriDor.MiniAppService.Models.AppServerModels;
-using TelriDor.MiniAppService.Util;
 using Newtonsoft.Json;
 using System;
 namespace TelriDor.MiniAppService.Invoker.Selector
@@ -19,7 +11,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
     /// <summary>
     /// 工单/任务单接口调用类
     /// </summary>
-    public class BillApiInvoker : BasicInvoker, IBasicInvoker
+    public partial class BillApiInvoker : BasicInvoker, IBasicInvoker
     {
         #region 工单/任务单接口相关函数
 
@@ -250,6 +242,15 @@ namespace TelriDor.MiniAppService.Invoker.Selector
             string actionId = AppSetting.Options["ActionId_SubmitWorkOrderBomMaterials"];
             modelResult = GetModelResultByActionId(actionId, req);
             return modelResult;
+        }
+
+        /// <summary>
+        /// 提交工单用料：请求取自 Param，经轻量化接口提交，结果转为 ExecuteResult
+        /// </summary>
+        public Dto.ExecuteResult SubmitWorkOrderBomMaterials()
+        {
+            CarpaMiniAppApiModel r = SubmitWorkOrderBomMaterials(JsonConvert.DeserializeObject<SubmitWorkOrderBomMaterialsReqModel>(Param.ToString()));
+            return new Dto.ExecuteResult(r.IsSuccess ? Dto.Enum.WeChat.ResCodeEnum.SUCCESS : Dto.Enum.WeChat.ResCodeEnum.ERROR, r.Msg, "", r);
         }
         #endregion
 

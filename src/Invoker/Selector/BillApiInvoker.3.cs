@@ -15,7 +15,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using TTGrasp.ORM;
 
 namespace TelriDor.MiniAppService.Invoker.Selector
 {
@@ -254,9 +253,9 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                             {
                                 string tempbillid = dataTable.Rows[i]["billid"].ToString();
                                 //获取单据编码
-                                string billcode = Utils.GetBillCodeByPR(conn, "Taskbill", "2");
+                                string taskBillCode = Utils.GetBillCodeByPR(conn, "Taskbill", "2");
 
-                                conn.Execute("update Aps_Bill_TaskIndex set BillCode=@BillCode where BillID=@BillID;", new { BillCode = billcode, BillID = tempbillid });
+                                conn.Execute("update Aps_Bill_TaskIndex set BillCode=@BillCode where BillID=@BillID;", new { BillCode = taskBillCode, BillID = tempbillid });
                             }
                         }
 

@@ -9,7 +9,6 @@ using Newtonsoft.Json;
 using System.Data;
 using System;
 using System.Linq;
-using JalviTec.ORM;
 
 namespace TelriDor.MiniAppService.Invoker.Selector
 {

@@ -18,7 +18,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
     /// Invoker for the factory mini-app's production task order queries. The request arrives as
     /// JSON in Param, and every method returns an ExecuteResult instead of throwing.
     /// </summary>
-    public class BillApiInvoker : BasicInvoker, IBasicInvoker
+    public partial class BillApiInvoker : BasicInvoker, IBasicInvoker
     {
         /// <summary>
         /// Lists task orders for one page. It builds a shared filter, runs the page query and then

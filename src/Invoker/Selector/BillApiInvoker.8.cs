@@ -1,29 +1,9 @@
-using Galbenia.JalviTecS.QualtiesManagement;
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input.Bill;
-using TelriDor.MiniAppService.Dto.Input.Material;
-using TelriDor.MiniAppService.Dto.Input.ProductionManage;
 using TelriDor.MiniAppService.Dto.Output.Bill;
-using TelriDor.MiniAppService.Dto.Output.Material;
-using TelriDor.MiniAppService.Dto.Output.ProductionManage;
-using TelriDor.MiniAppService.Dto.Qaulity.Selector;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.MiniAppService.Invoker.Utils;
-using TelriDor.MiniAppService.Mappers.Custom;
-using TelriDor.MiniAppService.Mappers.Extend;
-using TelriDor.MiniAppService.Mappers.Generate;
-using TelriDor.MiniAppService.TestService;
-using TelriDor.MiniAppService.Utils;
-using TelriDor.MiniAppService.Utils.TokenAuth;
-using TelriDor.SDK.Base;
-using TelriDor.SDK.Domain.ByUtil;
-using TelriDor.SDK.WorkHour.Domain;
-using TelriDor.Versions.Domain;
-using TelriDor.Versions.Domain.ByIServices;
-using TelriDor.Versions.Domain.ByModels;
-using TelriDor.Web.Razors.Helpers.BindModels;
 using NPOI.SS.Formula.Functions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
@@ -34,8 +14,6 @@ using System.Dynamic;
 using System.Linq;
 using System.Security.Policy;
 using System.Web;
-using Galbenia.JalviTecS.Extensioins.ApsBas;
-using Galbenia.JalviTecS.Extensioins.WorkHour;
 
 namespace TelriDor.MiniAppService.Invoker.Selector
 {

@@ -1,3 +1,4 @@
+using Carpa.Logger;
 using System;
 using System.Data;
 using System.Linq;
@@ -1160,21 +1161,6 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                 return new ExecuteResult(ResCodeEnum.ERROR, ex.Message, "", retModel);
             }
 
-        }
-
-        /// <summary>
-        /// 逻辑运算符只允许 and / or
-        /// </summary>
-        private static string GetSafeLogicalOperator(string logicaloperator)
-        {
-            // Only "or", ignoring case and surrounding spaces, is kept. Anything else, including
-            // null or empty input, becomes "and". The return value is always one of these two
-            // fixed strings.
-            if (logicaloperator != null && string.Equals(logicaloperator.Trim(), "or", StringComparison.OrdinalIgnoreCase))
-            {
-                return "or";
-            }
-            return "and";
         }
 
         /// <summary>

@@ -1,14 +1,12 @@
+using Carpa.Logger;
 using Carpa;
-using Carpa.Utilities;
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Common;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Input.Basic;
 using TelriDor.MiniAppService.Dto.Input.Bill;
-using TelriDor.MiniAppService.Dto.Output.Bas;
 using TelriDor.MiniAppService.Dto.Output.Bill;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

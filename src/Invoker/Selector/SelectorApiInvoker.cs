@@ -9,7 +9,6 @@ using TelriDor.MiniAppService.Dto.Input.Selector;
 using TelriDor.MiniAppService.Dto.Output.Selector;
 using TelriDor.MiniAppService.Invoker.Basic;
 using Newtonsoft.Json;
-using TTGrasp.ORM;
 
 namespace TelriDor.MiniAppService.Invoker.Selector
 {

@@ -1,15 +1,13 @@
+using Carpa.Logger;
 using Carpa;
 using Carpa.Dependency;
-using Carpa.Plugins.Contrib.ExceptionHandling;
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input.Bill;
 using TelriDor.MiniAppService.Dto.Input.Bill.Web;
 using TelriDor.MiniAppService.Dto.Input.Selector;
-using TelriDor.MiniAppService.Dto.Invoker;
 using TelriDor.MiniAppService.Dto.Output.Selector;
-using TelriDor.MiniAppService.Dto.Sys;
 using TelriDor.MiniAppService.Invoker.Basic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,3 +1,4 @@
+using Carpa.Logger;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -11,15 +12,11 @@ using TelriDor.MiniAppService.Dto.Output;
 using TelriDor.MiniAppService.Dto.Input.Selector;
 using TelriDor.MiniAppService.Dto.Output.Selector;
 using TelriDor.MiniAppService.Dto.Input;
-using TelriDor.MiniAppService.Dto.Output.WeChat;
 using System.Web;
 using Newtonsoft.Json.Serialization;
-using TelriDor.Common.HttpHelp;
 using TelriDor.MiniAppService.Dto.Input.Selector.Web;
 using TelriDor.MiniAppService.Dto.Output.Selector.Web;
-using TelriDor.MiniAppService.Dto.Input.eJos;
 using TelriDor.DbConnection;
-using TelriDor.MiniAppService.Utils;
 using System.Text.RegularExpressions;
 
 namespace TelriDor.MiniAppService.Invoker.Selector

@@ -1,7 +1,6 @@
 using Carpa;
 using Carpa.Dependency;
 using TelriDor.DbConnection;
-using TelriDor.ImpPart;
 using TelriDor.MiniAppService.Common;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
@@ -10,15 +9,12 @@ using TelriDor.MiniAppService.Dto.Input.Basic;
 using TelriDor.MiniAppService.Dto.Output.BaseInfo;
 using TelriDor.MiniAppService.Dto.Output.Selector;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.MiniAppService.Service.BaseInfo;
-using TelriDor.Web.Config;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Web;
-using TTGrasp.ORM;
 
 namespace TelriDor.MiniAppService.Invoker.System
 {

@@ -1,3 +1,4 @@
+using Carpa.Logger;
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Common;
 using TelriDor.MiniAppService.Dto;

@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 using System.Collections.Generic;
 using System;
 using System.Linq;
-using TelriDor.Logger;
 using System.Data.SqlClient;
 namespace TelriDor.MiniAppService.Invoker.System
 {

@@ -5,7 +5,6 @@ using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Invoker.Basic;
 using System.Data;
-using TelriDor.Web.Core.Data;
 using System.Web;
 using Newtonsoft.Json;
 using TelriDor.MiniAppService.Dto.Input.System.Web;

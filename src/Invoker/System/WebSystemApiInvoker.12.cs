@@ -6,16 +6,7 @@ using TelriDor.MiniAppService.Dto.Input;
 using TelriDor.MiniAppService.Dto.Output;
 using Newtonsoft.Json;
 
-using TelriDor.MiniAppService.Extensions.FendeLinExtensions;
-using JalviTec.Extensions;
 using NPOI.HSSF.Util;
-using JalviTec.Web.FendeLinWebAPI.Manager.FileOpManager;
-using TelriDor.MiniAppService.Extensions.SystemHelpers.Config.MESConfig;
-using TelriDor.MiniAppService.Extensions.System.Factory;
-using TelriDor.MiniAppService.Extensions.MySql.Dapper;
-using TelriDor.MiniAppService.Dto.Dynamic;
-using TelriDor.MiniAppService.Proxy;
-using TelriDor.Dependency;
 using Carpa.Dependency;
 using TelriDor.MiniAppService.Common;
 namespace TelriDor.MiniAppService.Invoker.System

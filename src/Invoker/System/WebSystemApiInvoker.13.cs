@@ -12,7 +12,7 @@ namespace TelriDor.MiniAppService.Invoker.System
     /// <summary>
     /// 系统API调用器
     /// </summary>
-    public class WebSystemApiInvoker : TelriDor.MiniAppService.Invoker.Basic.BasicInvoker, TelriDor.MiniAppService.Invoker.Basic.IBasicInvoker
+    public partial class WebSystemApiInvoker : TelriDor.MiniAppService.Invoker.Basic.BasicInvoker, TelriDor.MiniAppService.Invoker.Basic.IBasicInvoker
     {
         public ExecuteResult GetDueTime()
         {

@@ -1,13 +1,11 @@
 using Carpa.Dependency;
 using TelriDor.DbConnection;
-using TelriDor.MiniAppService.BLL.FMD;
 using TelriDor.MiniAppService.Common;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input.Proxy;
 using TelriDor.MiniAppService.Dto.Input.System.Web;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.Utils;
 using Newtonsoft.Json;
 using System;
 using System.Dynamic;
@@ -100,7 +98,6 @@ namespace TelriDor.MiniAppService.Invoker.System
                                 {
                                     obj.FactoryState = "Inconformity";
                                     return new ExecuteResult(
-                                        typeof(ExecuteResult),
                                         ResCodeEnum.SUCCESS,
                                         "",
                                         "",
@@ -111,7 +108,6 @@ namespace TelriDor.MiniAppService.Invoker.System
                                 {
                                     obj.FactoryState = "ExistStop";
                                     return new ExecuteResult(
-                                        typeof(ExecuteResult),
                                         ResCodeEnum.SUCCESS,
                                         "",
                                         "",
@@ -287,7 +283,6 @@ namespace TelriDor.MiniAppService.Invoker.System
                 // For Add and Edit this carries FactoryState "ExistNormal"; for Del the object is
                 // empty.
                 return new ExecuteResult(
-                            typeof(ExecuteResult),
                             ResCodeEnum.SUCCESS,
                             "",
                             "",

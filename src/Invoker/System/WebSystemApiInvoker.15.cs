@@ -1,19 +1,9 @@
 using Carpa.Dependency;
 using Dapper;
 using TelriDor.DbConnection;
-using TelriDor.DbConnection.SqlServer;
-using TelriDor.MiniAppApi.Utils;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Input.System;
 using TelriDor.MiniAppService.Dto.Input.System.Web;
-using TelriDor.MiniAppService.Dto.Input.User;
-using TelriDor.MyEBookService.Dto.Input;
-using TelriDor.MyEBookService.Dto.Output;
-using TelriDor.MyEBookService.Utils.Authentication;
-using TelriDor.MyEbook.Dto.Models.Authentication;
-using TelriDor.WeChat.Message;
-using TelriDor.WeChat.Public.Dto.Internal.Authenticate;
-using log4net;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -26,7 +16,7 @@ using NPOI.Util;
 
 namespace TelriDor.MiniAppService.Invoker.System
 {
-    public class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
+    public partial class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
     {
         #region 新增配置appID
         public ExecuteResult WebNewServerConfigAppID()

@@ -11,7 +11,7 @@ using TelriDor.MiniAppService.Invoker.Basic;
 
 namespace TelriDor.MiniAppService.Invoker.System
 {
-    public class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
+    public partial class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
     {
         /// <summary>
         /// 获取工序列表

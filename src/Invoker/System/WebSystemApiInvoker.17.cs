@@ -3,8 +3,6 @@ using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input.System.Web;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.MiniAppService.Manager;
-using TelriDor.Utilities;
 using Newtonsoft.Json;
 using System;
 using System.Data;

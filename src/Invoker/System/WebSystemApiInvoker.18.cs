@@ -1,11 +1,9 @@
 using Carpa.Dependency;
-using Carpa.Extension;
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input.System.Web;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.Net.WebCore;
 using Newtonsoft.Json;
 using System;
 using System.Data;

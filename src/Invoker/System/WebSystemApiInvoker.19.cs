@@ -2,17 +2,10 @@ using Carpa.Dependency;
 using Dapper;
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Dto;
-using TelriDor.MiniAppService.Dto.Common;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
-using TelriDor.MiniAppService.Dto.Input.Base;
 using TelriDor.MiniAppService.Dto.Input.System.Web;
-using TelriDor.MiniAppService.Dto.Output.Base;
-using TelriDor.MiniAppService.Dto.Output.Productions;
 using TelriDor.MiniAppService.Dto.Output.System.Web;
-using TelriDor.MiniAppService.HttpService.Enums;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.MiniAppService.Invoker.Wechat;
-using TelriDor.Web.ConfigJsonModel;
 using Microsoft.SqlServer.Server;
 using Newtonsoft.Json;
 using NPOI.HSSF.Record;
@@ -25,7 +18,7 @@ using System.Linq;
 
 namespace TelriDor.MiniAppService.Invoker.System
 {
-    public class WebSystemApiInvoker:BasicInvoker, IBasicInvoker
+    public partial class WebSystemApiInvoker:BasicInvoker, IBasicInvoker
     {
 
         public ExecuteResult WebAddOrEditProcessRouting()

@@ -1,4 +1,3 @@
-using Carpa.Exceptionless;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input.System;
@@ -13,8 +12,6 @@ using NPOI.SS.UserModel;
 using System;
 using System.Data;
 using System.Management;
-using Carpa.Basement;
-using TelriDor.MiniAppService.ErpApiService;
 using NPOI.SS.Formula.Functions;
 using System.Web;
 using Newtonsoft.Json.Linq;
@@ -25,7 +22,7 @@ namespace TelriDor.MiniAppService.Invoker.System
     /// Each method reads its JSON input from Param and opens the database named by its ZTDBName, so
     /// every call works on one account set only.
     /// </summary>
-    public class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
+    public partial class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
     {
         /// <summary>
         /// 将管家婆登录账户与用户表同步

@@ -3,7 +3,6 @@ using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.MiniAppService.Verify;
 using Newtonsoft.Json;
 using System;
 using System.Data;

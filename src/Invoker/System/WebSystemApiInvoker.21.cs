@@ -10,7 +10,7 @@ using System.Data;
 
 namespace TelriDor.MiniAppService.Invoker.System
 {
-    public class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
+    public partial class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
     {
         /// <summary>
         /// PC工资管理查询

@@ -4,7 +4,6 @@ namespace TelriDor.MiniAppService.Invoker.System
     using TelriDor.MiniAppService.Dto.Enum.WeChat;
     using TelriDor.MiniAppService.Invoker.Basic;    
     using Newtonsoft.Json;
-    using Carpa.Utility;
     using TelriDor.DbConnection;
     using global::System.Data;
     using TelriDor.MiniAppService.Dto.Input.System.Web;
@@ -12,7 +11,7 @@ namespace TelriDor.MiniAppService.Invoker.System
     /// <summary>
     /// web System 模块调用
     /// </summary>
-    public class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
+    public partial class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
     {
         /// <summary>
         /// 停用或删除工资配置

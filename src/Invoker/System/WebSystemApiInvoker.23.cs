@@ -1,5 +1,3 @@
-using Carpa.Log;
-using Carpa.Utility.Extensions;
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Input.System.Web;

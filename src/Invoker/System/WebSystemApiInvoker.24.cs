@@ -1,42 +1,17 @@
 using Carpa;
 using Carpa.Dependency;
-using Carpa.Exception;
-using Carpa.WebApiClient.Webcli;
 using TelriDor.DbConnection;
-using TelriDor.MiniAppService.BusinessObject;
-using TelriDor.MiniAppService.BusinessObject.EmployeeManage;
-using TelriDor.MiniAppService.BusinessObject.Message;
-using TelriDor.MiniAppService.BusinessObject.ProductionManage;
-using TelriDor.MiniAppService.BusinessObject.ProductionManage.ApsUn;
-using TelriDor.MiniAppService.BusinessObject.Quality;
-using TelriDor.MiniAppService.BusinessObject.Specify;
-using TelriDor.MiniAppService.BusinessObject.Specify.Sales;
-using TelriDor.MiniAppService.BusinessObject.System;
-using TelriDor.MiniAppService.BusinessObject.UserNew;
-using TelriDor.MiniAppService.BusinessObject.WorkingProcedure;
 using TelriDor.MiniAppService.Dto;
-using TelriDor.MiniAppService.Dto.Common.Login;
-using TelriDor.MiniAppService.Dto.Enum.System;
-using TelriDor.MiniAppService.Dto.Enum.System.Machine;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input;
 using TelriDor.MiniAppService.Dto.Input.System.Web;
-using TelriDor.MiniAppService.Dto.Output.WorkingProcedure;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.MiniAppService.Module;
-using TelriDor.MiniAppService.Module.Web;
-using TelriDor.MiniAppService.Module.Web.System;
-using TelriDor.MiniAppService.Util;
-using TelriDor.Support.HttpResponse;
-using TelriDor.TTSDKAdapter;
-using TelriDor.Web.Dto.Input.Basic.BasicArchive;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Linq;
-using InputPickingBill = TelriDor.MiniAppService.Dto.Input.InputPickingBill;
 
 namespace TelriDor.MiniAppService.Invoker.System
 {

@@ -1,7 +1,6 @@
 using Carpa.Dependency;
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Common;
-using TelriDor.MiniAppService.Config;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input.Bill;
@@ -9,7 +8,6 @@ using TelriDor.MiniAppService.Dto.Input.Bill.Web;
 using TelriDor.MiniAppService.Dto.Input.System;
 using TelriDor.MiniAppService.Invoker.Basic;
 using Newtonsoft.Json;
-using JalviTec.ORM;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -19,7 +17,7 @@ using System.Text;
 
 namespace TelriDor.MiniAppService.Invoker.System
 {
-    public class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
+    public partial class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
     {
         #region 工单数据保存
         public ExecuteResult WebSubmitWorkOrderBillData()

@@ -1,18 +1,12 @@
 using Carpa.Dependency;
-using Carpa.DependencyInjection;
-using Carpa.Extensions;
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input;
-using TelriDor.MiniAppService.Dto.Input.BasicVersionPlatform;
 using TelriDor.MiniAppService.Dto.Input.System.Web;
 using TelriDor.MiniAppService.Dto.Output;
 using TelriDor.MiniAppService.Dto.Output.System.Web;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.MiniAppService.Service;
-using TelriDor.Web.Config;
-using TelriDor.Web.Core.FrameWorks;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -24,7 +18,7 @@ namespace TelriDor.MiniAppService.Invoker.System
     /// <summary>
     /// Web系统设置API调用器
     /// </summary>
-    public class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
+    public partial class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
     {
         /// <summary>
         /// 作业单单据获取关联

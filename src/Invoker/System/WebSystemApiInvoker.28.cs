@@ -3,40 +3,22 @@ using System.CodeDom;
 using System.Data;
 using System.Net.Mail;
 using Carpa;
-using Carpa.DBConfig.Help;
-using Carpa.DBConfig.Help.Enum;
-using Carpa.JalviTecS.Extensioins;
-using Carpa.Utility;
-using TelriDor.Config.Enums;
 using TelriDor.DbConnection;
-using TelriDor.DomainModels;
-using TelriDor.DomainModels.Inputs.Bill.BillQuery;
-using TelriDor.DomainModels.Inputs.Bill.BillQuery.Work;
-using TelriDor.DomainModels.Inputs.CustomOrderCenter.BillCustomOrder;
-using TelriDor.DomainModels.Inputs.HandMaking;
-using TelriDor.DomainModels.Inputs.System;
-using TelriDor.DomainModels.Inputs.Warehouse;
-using TelriDor.DomainModels.Objects.Common;
-using TelriDor.Extensions;
 using TelriDor.MiniAppService.Dto;
-using TelriDor.MiniAppService.Dto.Enum.OpenPlatform;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input.System;
 using TelriDor.MiniAppService.Dto.Input.System.Web;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.Web.Core.Application;
 using Newtonsoft.Json;
 using NPOI.HSSF.Record.AutoFilter;
 using NPOI.SS.Formula.Functions;
-using FxStringExtensions = Carpa.JalviTecS.Extensioins.FxStringExtensions;
-using StringCompareType = Carpa.JalviTecS.Extensioins.StringCompareType;
 
 namespace TelriDor.MiniAppService.Invoker.System
 {
     /// <summary>
     /// 系统相关API调用类
     /// </summary>
-    public class WebSystemApiInvoker:BasicInvoker, IBasicInvoker
+    public partial class WebSystemApiInvoker:BasicInvoker, IBasicInvoker
     {
         /// <summary>
         /// Returns name, spec, default unit and stock on hand for one product in the ZTDBName

@@ -6,7 +6,6 @@ using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;   
 using TelriDor.MiniAppService.Dto.Input.System.Web;   
 using TelriDor.MiniAppService.Invoker.Basic;   
-using TelriDor.Web.Core.Logger;   
 using Carpa.Dependency;   
 
 namespace TelriDor.MiniAppService.Invoker.System

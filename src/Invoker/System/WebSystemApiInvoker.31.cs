@@ -1,4 +1,3 @@
-using CarpaFx.Common.Extensions;
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
@@ -7,7 +6,6 @@ using TelriDor.MiniAppService.Dto.Input.System;
 using TelriDor.MiniAppService.Dto.Input.System.Web;
 using TelriDor.MiniAppService.Invoker.Basic;
 using TelriDor.Web.Core;
-using TelriDor.Web.Core.Helper;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -18,7 +16,7 @@ namespace TelriDor.MiniAppService.Invoker.System
     /// <summary>
     /// web系统接口
     /// </summary>
-    public class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
+    public partial class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
     {
         public ExecuteResult WebInsertFunctionUIColumnUserConfig()
         {

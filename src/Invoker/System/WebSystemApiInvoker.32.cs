@@ -1,20 +1,14 @@
 using Carpa;
-using Carpa.Grasp.Pdm.Dto;
-using TelriDor.Database.Pdm;
 using TelriDor.DbConnection;
-using TelriDor.DbConnection.BussinessBase;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input;
-using TelriDor.MiniAppService.Dto.Input.ProcessServer;
 using TelriDor.MiniAppService.Dto.Input.System.Web;
 using TelriDor.MiniAppService.Invoker.Basic;
 using Newtonsoft.Json;
 using System;
 using System.Data;
-using static TelriDor.Database.Pdm.ProceSrvSqlParser_H;
-using static TelriDor.MiniAppService.Invoker.Options;
 
 
 
@@ -24,7 +18,7 @@ namespace TelriDor.MiniAppService.Invoker.System
     /// This invoker holds web system calls. It reads its request from Param and its services from
     /// Manger.
     /// </summary>
-    public class WebSystemApiInvoker : BasicInvoker
+    public partial class WebSystemApiInvoker : BasicInvoker
     {
         /// <summary>
         /// This method lists task orders for one page. It applies product, process, people, time,
@@ -471,10 +465,10 @@ DROP TABLE #WebDispenList,#WebTaskList,#WebScopeList";
                         total = dtBillQty[0].Rows[0]["total"].ToString();
                         dt = dtBillQty[1];
                     }
+                    // The payload shape is { total, dt }, with total as a string. The error path
+                    // returns the same shape so callers can read it either way.
+                    return new ExecuteResult(ResCodeEnum.SUCCESS, "", "", new { total, dt });
                 }
-                // The payload shape is { total, dt }, with total as a string. The error path
-                // returns the same shape so callers can read it either way.
-                return new ExecuteResult(ResCodeEnum.SUCCESS, "", "", new { total, dt });
             }
             catch (Exception e)
             {

@@ -1,21 +1,10 @@
 using Carpa.Dependency;
-using DataProvider.Entity;
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.Web;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input.System.Web;
-using TelriDor.MiniAppService.Dto.Input.System.Wechat;
-using TelriDor.MiniAppService.Dto.Input.WorkOrder.wechat;
-using TelriDor.MiniAppService.Dto.ViewModel.System.Web;
-using TelriDor.MiniAppService.Entity.Bill;
-using TelriDor.MiniAppService.Entity.Sys;
-using TelriDor.MiniAppService.Factory.AsyncQueue;
-using TelriDor.MiniAppService.Factory.AsyncQueue.QueueData;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.MiniAppService.Manger;
-using TelriDor.MiniAppService.Manger.Products;
-using TelriDor.MiniAppService.Tools;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -24,7 +13,7 @@ using System.Linq;
 
 namespace TelriDor.MiniAppService.Invoker.System
 {
-    public class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
+    public partial class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
     {
         /// <summary>
         /// WEB - 任务状态

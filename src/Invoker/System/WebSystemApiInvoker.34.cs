@@ -5,17 +5,14 @@ using TelriDor.MiniAppService.Dto.Input.System.Web;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input;
 using TelriDor.MiniAppService.Dto.Input.System;
-using TelriDor.MiniAppService.Dto.Input.System.Wy;
 using TelriDor.MiniAppService.Dto.Output.Bill;
 using TelriDor.MiniAppService.Dto.Output.System;
-using TelriDor.MiniAppService.Dto.Output.System.Wy;
 using TelriDor.MiniAppService.Invoker.Basic;
 using NPOI.XSSF.Streaming;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using TTGrasp.ORM;
 
 namespace TelriDor.MiniAppService.Invoker.System
 {

@@ -6,17 +6,15 @@ using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.MiniAppService.Dto.Utility;
 using TelriDor.MiniAppService.Dto.Input;
 using TelriDor.DbConnection;
 using System.Data;
 using TelriDor.MiniAppService.Dto.Input.System.Web;
 using System.Data.SqlClient;
-using TelriDor.Guidance;
 
 namespace TelriDor.MiniAppService.Invoker.System
 {
-    public class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
+    public partial class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
     {
 
         

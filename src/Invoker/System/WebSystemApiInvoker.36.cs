@@ -1,15 +1,8 @@
 using Carpa.Dependency;
-using Carpa.Utils;
-using Carpa.Utils.Mapper;
-using Carpa.Validations;
-using CustomSession;
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.MiniAppService.Models.Public;
-using TelriDor.MiniAppService.Models.System;
-using TelriDor.Web.Config;
 using TelriDor.Web.Core;
 using Newtonsoft.Json;
 using NPOI.SS.Formula.Functions;

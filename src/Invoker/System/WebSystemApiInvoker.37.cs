@@ -3,8 +3,6 @@ using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Common;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
-using TelriDor.MiniAppService.Dto.Input.System.BassDate;
-using TelriDor.MiniAppService.Dto.Input.System.WeChat;
 using TelriDor.MiniAppService.Dto.Input.System.Web;
 using TelriDor.MiniAppService.Invoker.Basic;
 using Newtonsoft.Json;
@@ -227,11 +225,6 @@ namespace TelriDor.MiniAppService.Invoker.System
                 Logger.Error(e.ToString());
                 return new ExecuteResult(ResCodeEnum.ERROR, "", "", "error");
             }
-        }
-
-        private static string EscapeSqlText(object value)
-        {
-            return value == null ? string.Empty : value.ToString().Replace("'", "''");
         }
     }
 }

@@ -16,7 +16,7 @@ using TelriDor.MiniAppService.Invoker.Basic;
 
 namespace TelriDor.MiniAppService.Invoker.System
 {
-    public class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
+    public partial class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
     {
         public ExecuteResult WebCompletionList()
         {

@@ -6,15 +6,11 @@ using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input.System;
-using TelriDor.MiniAppService.Dto.Input.System.Android;
 using TelriDor.MiniAppService.Dto.Input.System.Web;
-using TelriDor.MiniAppService.Dto.Input.TimeManagement;
 using TelriDor.MiniAppService.Invoker.Basic;
-using JalviTec.Model;
 using TelriDor.MiniAppService.Dto.Output;
 using TelriDor.MiniAppService.Dto.Output.System.Web;
 using Newtonsoft.Json.Converters;
-using TelriDor.MiniAppService.Dto.Output.WeChat;
 using NPOI.SS.Formula.Functions;
 
 namespace TelriDor.MiniAppService.Invoker.System

@@ -1,16 +1,11 @@
 using System;
 using System.Data;
 using System.Linq;
-using TelriDor.DBHelper.Helper;
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
-using TelriDor.MiniAppService.Dto.Input.EWidget.Item.Bill;
 using TelriDor.MiniAppService.Dto.Input.System.Web;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.MiniAppService.Invoker.Common;
-using TelriDor.MiniAppService.Invoker.Common.SocketCommunication;
-using TelriDor.MiniAppService.Invoker.EWidget.WorkReport;
 using Newtonsoft.Json;
 using NPOI.Util;
 

@@ -6,9 +6,7 @@ using TelriDor.MiniAppService.Invoker.Basic;
 using System;
 using System.Data;
 using TelriDor.DbConnection;
-using TelriDor.MiniAppService.Tools;
 using Newtonsoft.Json;
-using Carpa.Data;
 
 namespace TelriDor.MiniAppService.Invoker.System
 {
@@ -16,7 +14,7 @@ namespace TelriDor.MiniAppService.Invoker.System
     /// Web back-office report endpoints. Each one reads its input from this.Param as JSON and
     /// returns a total count plus one page of rows.
     /// </summary>
-    public class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
+    public partial class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
     {
         /// <summary>
         /// Audited production quantities, grouped by the dimension chosen in DimSumVal. Only rows

@@ -10,16 +10,9 @@ using Carpa.Web;
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
-using TelriDor.MiniAppService.Dto.Input.System.Body.Request;
-using TelriDor.MiniAppService.Dto.Input.System.Body.Response;
 using TelriDor.MiniAppService.Dto.Input.System.Web;
 using TelriDor.MiniAppService.Dto.Output.System;
-using TelriDor.MiniAppService.Invoker.App;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.MiniAppService.Invoker.System.wsdl;
-using TelriDor.MiniAppService.Invoker.System.Response;
-using TelriDor.MiniAppService.Utils;
-using TelriDor.Utils;
 using Microsoft.SqlServer.Server;
 using Newtonsoft.Json;
 using NPOI.HSSF.UserModel;
@@ -27,13 +20,9 @@ using NPOI.HPSF;
 using NPOI.POIFS.FileSystem;
 using NPOI.XSSF.UserModel;
 using NPOI.HSSF.Util;
-using TelriDor.MiniAppService.Invoker.System.Rewrite;
-using TelriDor.MiniAppService.Invoker.System.Request;
-using TelriDor.MiniAppService.Utils.HttpRequestUtil;
 using TelriDor.Web.Core;
 using System.IO.Compression;
 using TelriDor.MiniAppService.Dto.Output;
-using TelriDor.MiniAppService.Dto.Output.WeDeliveryControl;
 
 namespace TelriDor.MiniAppService.Invoker.System
 {

@@ -3,25 +3,15 @@ using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input.Basic;
 using TelriDor.MiniAppService.Dto.Input.System;
-using TelriDor.MiniAppService.Dto.Input.System.MiniApp;
 using TelriDor.MiniAppService.Dto.Input.System.Web;
-using TelriDor.MiniAppService.Dto.MiniAppInfo;
 using TelriDor.MiniAppService.Dto.Output.System;
-using TelriDor.MiniAppService.Dto.Output.System.MiniApp;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.MiniAppService.LogToolSet;
-using TelriDor.MiniAppService.SaveDataToolSet;
-using TelriDor.MiniAppService.Tools;
-using TelriDor.MiniAppService.Tools.API.QiNiu;
-using TelriDor.MiniAppService.Untils;
 using TelriDor.DbConnection;
 using System;
 using System.Data;
 using System.Web;
 using System.Web.UI.HtmlControls;
 using Carpa;
-using TelriDor.MiniAppService.Dto.Input.Web;
-using TelriDor.MiniAppService.Dto.Output.Web;
 using Newtonsoft.Json;
 
 namespace TelriDor.MiniAppService.Invoker.System

@@ -1,11 +1,8 @@
-using Carpa.Text;
-using Carpa.Utility;
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input.System.Web;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.MiniAppService.Invoker.System.Model;
 using TelriDor.Web.Core;
 using Newtonsoft.Json;
 using System;
@@ -16,7 +13,7 @@ using System.Threading.Tasks;
 
 namespace TelriDor.MiniAppService.Invoker.System
 {
-    public class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
+    public partial class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
     {
 
         /// <summary>

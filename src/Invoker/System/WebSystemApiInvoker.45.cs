@@ -3,17 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Carpa.Dependency;
-using TelriDor.Core.Extensions;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Invoker.Basic;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
-using Carpa.JalviTecS.Extensions.DependencyInjection.Factory;
 using Newtonsoft.Json;
 using TelriDor.MiniAppService.Dto.Input.System.Web;
-using Carpa.Data.Abstract;
-using Carpa.Template.Core;
 using TelriDor.Web.Core;
-using TelriDor.Web.Core.ControllerHelper;
 using System.Data;
 using TelriDor.DbConnection;
 

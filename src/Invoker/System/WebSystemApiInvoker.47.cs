@@ -11,7 +11,7 @@ using Newtonsoft.Json;
 
 namespace TelriDor.MiniAppService.Invoker.System
 {
-    public class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
+    public partial class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
     {
         public ExecuteResult WebBillTypeList()
         {

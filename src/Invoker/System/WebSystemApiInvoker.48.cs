@@ -1,22 +1,10 @@
 using Carpa;
-using Carpa.Net.DynamicApiModule;
-using Carpa.Web.Mvc.Controller;
-using Carpa.Web.WebApi.Controllers;
-using Carpa.WebSockets.RequestDto.Enum;
 using System;
-using Carpa.Ascx.model.Enums;
-using Carpa.JalviTecS.Ascx.DevExpress.Mgr;
-using TelriDor.Dto.AppService.Application.Product.WorkPlanSchedule;
-using TelriDor.Dto.WorkPlanSchedule.Product;
-using TelriDor.WorkPlanSchedule.GSchedule.View.Product;
-using TelriDor.WcfServer;
-using TelriDor.WorkPlanSchedule.GSchedule.View.Product.ProductCenter;
 using TelriDor.MiniAppService.Invoker.Basic;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using Newtonsoft.Json;
 using TelriDor.MiniAppService.Dto.Input.System.Web;
-using Carpa.Runtime.Basic;
 using System.Data;
 using TelriDor.DbConnection;
 

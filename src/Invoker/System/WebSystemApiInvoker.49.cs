@@ -1,7 +1,5 @@
-using Aps.Common;
 using Carpa.Dependency;
 using Carpa.Web;
-using Telvovik.BPM2.Common;
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
@@ -9,7 +7,6 @@ using TelriDor.MiniAppService.Dto.Input.System;
 using TelriDor.MiniAppService.Dto.Input.System.Web;
 using TelriDor.MiniAppService.Dto.Output.System;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.Utility;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -1,21 +1,14 @@
 using Carpa.Dependency;
-using Carpa.Json.Extensions.Extend;
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Common;
-using TelriDor.MiniAppService.DataSync.Service;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Input;
 using TelriDor.MiniAppService.Dto.Input.System.Web;
-using TelriDor.MiniAppService.Dto.Output.OD.BOM;
 using TelriDor.MiniAppService.Dto.Output.System.Web;
-using TelriDor.MiniAppService.Exceptions;
 using TelriDor.MiniAppService.Invoker.Basic;
 using TelriDor.MiniAppService.IntiDB;
-using TelriDor.MiniAppService.Service.APS.Adapters.MidLayer.BrainPlusAPS;
 using TelriDor.MiniAppService.Validation;
-using TelriDor.Val.APS.JD.YL.SimpleApi;
 using TelriDor.Web.Core;
-using TelriDorModels;
 using JWT;
 using Newtonsoft.Json;
 using System;
@@ -23,7 +16,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Security.Cryptography;
-using JalviTec.B2B.MiniApp.Common;
 
 namespace TelriDor.MiniAppService.Invoker.System
 {
@@ -173,6 +165,53 @@ namespace TelriDor.MiniAppService.Invoker.System
                 return new ExecuteResult(Dto.Enum.WeChat.ResCodeEnum.ERROR, $"登录失败！异常原因:{id}", "", "");
             }
         
+        }
+
+        /// <summary>
+        /// 单点登录：用账套的 SSO 密钥解密 token 得到登录信息，再按该用户走 UserLogin
+        /// </summary>
+        /// <returns></returns>
+        public ExecuteResult SSOLogin()
+        {
+            try
+            {
+                WebSSOLoginReqModel dto = JsonConvert.DeserializeObject<WebSSOLoginReqModel>(Param.ToString());
+                WebSSOLoginResModel oRes = new WebSSOLoginResModel();
+                EchLoginModel echLogin;
+                using (var conn = Manger.Resolve<IDbContextFactory>().CreateDbContext(ConnectionUtils.GetConnectionString(dto.DBName)))
+                {
+                    string secretKey = conn.ExecuteScalar<string>("SELECT ConfigValue FROM dbo.Aps_Sys_ConfigData WHERE ConfigKey='SSOAPISecretKey'");
+                    echLogin = JsonConvert.DeserializeObject<EchLoginModel>(AES.TTSSODescrypt(dto.token, secretKey, dto.key));
+                }
+                using (var conn = Manger.Resolve<IDbContextFactory>().CreateFxMaster())
+                {
+                    oRes.ZTInfo = conn.QueryFirstOrDefault<Dto.Output.Selector.Web.WebGetZTListResModel>(
+                        "SELECT AGUID,DBName,ACode,AName FROM FMD_AccountList WHERE Display=1 AND Actived=1 AND ISDeleted=0 AND DBName=@DBName", new { echLogin.DBName });
+                    if (oRes.ZTInfo == null)//账套有误，请检查
+                    {
+                        return new ExecuteResult("账套有误，请检查");
+                    }
+                }
+                string passWord;
+                using (var conn = Manger.Resolve<IDbContextFactory>().CreateDbContext(ConnectionUtils.GetConnectionString(oRes.ZTInfo.DBName)))
+                {
+                    passWord = conn.QueryFirstOrDefault<string>("SELECT PassWord FROM dbo.Aps_Sys_User WHERE IsStop=0 AND Deleted=0 AND UserName=@UserName", new { echLogin.UserName });
+                }
+                Param = JsonConvert.SerializeObject(new WebUserLoginReqModel { AGUID = oRes.ZTInfo.AGUID, DBName = oRes.ZTInfo.DBName, FactoryAppID = dto.FactoryAppID, UserName = echLogin.UserName, PassWord = passWord });
+                ExecuteResult login = UserLogin();
+                if (login.Code != Dto.Enum.WeChat.ResCodeEnum.SUCCESS.ToString())
+                {
+                    return login;
+                }
+                oRes.UserInfo = ((WebUserLoginResModel)login.Content).UserInfo;
+                oRes.UserLimits = ((WebUserLoginResModel)login.Content).UserLimits;
+                return new ExecuteResult(Dto.Enum.WeChat.ResCodeEnum.SUCCESS, "", "", oRes);
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex.ToString());
+                return new ExecuteResult(Dto.Enum.WeChat.ResCodeEnum.ERROR, "单点登录失败！", "", "");
+            }
         }
         #endregion
 

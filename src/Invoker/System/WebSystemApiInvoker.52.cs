@@ -1,22 +1,15 @@
 using Carpa.Dependency;
-using TelriDor.Config;
 using TelriDor.DbConnection;
-using TelriDor.DbConnection.Stream;
 using TelriDor.MiniAppService.Common;
-using TelriDor.MiniAppService.Configuration;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input.Proxy;
 using TelriDor.MiniAppService.Dto.Input.System.Web;
-using TelriDor.MiniAppService.Dto.Output.Proxy;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.MiniAppService.Service;
-using TelriDor.NetCoreRequestProvider;
 using Newtonsoft.Json;
 using System;
 using System.Dynamic;
 using System.Web;
-using System.Web.Http;
 
 namespace TelriDor.MiniAppService.Invoker.System
 {

@@ -1,16 +1,11 @@
 using Carpa;
 using Carpa.Web;
-using TelriDor.Common;
 using TelriDor.DbConnection;
-using TelriDor.FileSys;
 using TelriDor.MiniAppService.Common;
-using TelriDor.MiniAppService.Common.Promise;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input.System.Web;
-using TelriDor.MiniAppService.Dto.Input.WeChat.Salary;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.MiniAppService.Invoker.Web;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -1,32 +1,13 @@
-using TelriDor.SDK.Authorities.Zenlalin;
-using TelriDor.SDK.Authorities.Zenlalin.AuthorityModels;
 using System;
 using System.Collections.Generic;
-using TelriDor.MiniAppService.Invoker.Base;
-using TelriDor.Web.FrameWorks.Utils;
 
-using TelriDor.Root;
-using TelriDor.SDK.Common;
-using TelriDor.Web.FrameWorks.Cach;
-using TelriDor.Pub.Helper;
 
-using TelriDor.Pub.Model;
 
 using FendeLin.SDK;
-using TelriDor.Web.Frameworks.Proxy.Rest.Sap;
-using Carpa.JalviTecS.Extensions.SAP;
-using TelriDor.Web.Core.Extensions;
-using TelriDor.Net;
 using NPOI.HSSF.UserModel;
 using NPOI.XSSF.UserModel;
 using NPOI.HSSF.Util;
-using TelriDor.Web.Core.Services;
 
-using TelriDor.ORMs;
-using ORM=JalviTec.ORM;
-using TelriDor.Tencent;
-using Carpa.JalviTecS.Extensions.System;
-using Carpa.JalviTecS.Extensions.Zenlalin;
 using TelriDor.MiniAppService.Dto.Input.Proxy;
 using TelriDor.MiniAppService.Dto;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;

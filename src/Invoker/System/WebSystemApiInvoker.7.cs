@@ -1,18 +1,12 @@
 using System;
 using System.Data;
-using Carpa.Common;
 using Carpa.Dependency;
-using Carpa.Web.Apm;
-using Carpa.Web.Http;
-using TelriDor.Common;
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Common;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input.Proxy;
 using TelriDor.MiniAppService.Dto.Input.System.Web;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.Web.Core.ControllerBase;
-using TelriDor.Web.Core.DbTransaction;
 using Newtonsoft.Json;
 
 namespace TelriDor.MiniAppService.Invoker.System

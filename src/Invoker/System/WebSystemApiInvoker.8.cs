@@ -3,7 +3,6 @@ using System.Linq;
 using Carpa;
 using TelriDor.MiniAppService.Common;
 using TelriDor.MiniAppService.Dto;
-using TelriDor.MiniAppService.Dto.Enum.System;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input;
 using TelriDor.MiniAppService.Dto.Input.Proxy;
@@ -12,8 +11,6 @@ using TelriDor.MiniAppService.Dto.Input.System.Web;
 using TelriDor.MiniAppService.Dto.Output;
 using TelriDor.MiniAppService.Dto.Output.System;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.MiniAppService.Model.System;
-using TelriDor.MiniAppService.Model.Web;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -25,7 +22,7 @@ namespace TelriDor.MiniAppService.Invoker.System
     /// <summary>
     /// 系统相关接口调用处理器
     /// </summary>
-    public class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
+    public partial class WebSystemApiInvoker : BasicInvoker, IBasicInvoker
     {
         #region 终止或删除用户
         /// <summary>

@@ -6,7 +6,6 @@ using TelriDor.MiniAppService.Invoker.Basic;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
-using JalviTec.ORM;
 using TelriDor.DbConnection;
 using System.Data;
 

@@ -2,7 +2,7 @@ using Carpa.Dependency;
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Common;
 using TelriDor.MiniAppService.Dto;
-using TelriDor.MiniAppService.Dto.ApiParameter;
+using static TelriDor.MiniAppService.Dto.ApiParameter;
 using TelriDor.MiniAppService.Dto.Enum.WeChat;
 using TelriDor.MiniAppService.Dto.Input.Proxy;
 using TelriDor.MiniAppService.Dto.Input.System.Web;

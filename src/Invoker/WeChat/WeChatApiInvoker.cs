@@ -11,8 +11,6 @@ using System.Web;
 using System.Data;
 using Newtonsoft.Json;
 using TelriDor.MiniAppService.Invoker.Basic;
-using TelriDor.MiniAppService.Common.Extensions;
-using TelriDor.MiniAppService.Common.WeChat;
 
 namespace TelriDor.MiniAppService.Invoker.WeChat
 {

@@ -1,5 +1,3 @@
-using FxGrasp.SDK;
-using FxGrasp.SDK.Entitys;
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Common;
 using TelriDor.Web.FrameWorks;

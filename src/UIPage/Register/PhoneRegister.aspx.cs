@@ -14,7 +14,6 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Web;
 using System.Xml;
-using TTGrasp.ORM;
 
 namespace TelriDor.MiniAppService.UIPage.Register
 {
@@ -234,7 +233,7 @@ namespace TelriDor.MiniAppService.UIPage.Register
                     parameter2.Add("@CodeNumber", codeNumber);
 
                     string sql = string.Format(" SELECT COUNT(*) FROM dbo.Wlt_Sys_RegMain WHERE CodeNumber=@CodeNumber ");
-                    DataTable dt = context.QueryDataTable(sql, parameter2, null, null, null, System.Data.CommandType.Text, true);
+                    DataTable dt = context.QueryDataTable(sql, parameter2, null, null, System.Data.CommandType.Text, true);
                     // CodeNumber identifies the registration. An existing row is updated and a
                     // missing one is inserted, so repeated submits reuse one row.
                     if (Convert.ToInt32(dt.Rows[0][0]) > 0)
@@ -342,7 +341,7 @@ namespace TelriDor.MiniAppService.UIPage.Register
                     string sql = string.Format(@"SELECT TOP 1 SysID, DesCode, Company, ProName, CityName, Person, Mobile, RegUserNum, PayType
                                                         FROM    dbo.Wlt_Sys_RegMain
                                                         WHERE   CodeNumber = @CodeNumber; ");
-                    return context.QueryDataTable(sql, parameter2, null, null, null, System.Data.CommandType.Text, true);
+                    return context.QueryDataTable(sql, parameter2, null, null, System.Data.CommandType.Text, true);
 
                 }
             }

@@ -151,7 +151,7 @@ namespace TelriDor.MiniAppService.UIPage.Register
             string guid = GenerateId();
             // requestId is both the CodeNumber sent to the service and the local key, so each
             // registration is keyed by product code plus GetDog().
-            string requestId = Common.DES.AesEncryptor_Base64("WLTS3X3_" + GetDog(), "YOUR_AES_KEY");
+            string requestId = Common.AES.AesEncryptor_Base64("WLTS3X3_" + GetDog(), "YOUR_AES_KEY");
             RegisterReturnModel m = new RegisterReturnModel();
             //提交注册
             try
@@ -189,12 +189,12 @@ namespace TelriDor.MiniAppService.UIPage.Register
             }
             // Update-or-insert on CodeNumber keeps at most one local row per code.
             bool hasRecord = false;
-            using (var tran = IocInstance.Resolve<Fx.DbConnection.IDbContextFactory>("").CreateFxMaster())
+            using (var tran = IocInstance.Resolve<TelriDor.DbConnection.IDbContextFactory>("").CreateFxMaster())
             {
 
                 try
                 {
-                    Fx.DbConnection.SqlDbParameters dbParameters = new Fx.DbConnection.SqlDbParameters();
+                    TelriDor.DbConnection.SqlDbParameters dbParameters = new TelriDor.DbConnection.SqlDbParameters();
                     dbParameters.Add("@CodeNumber", requestId);
 
                     string strSql = string.Format(@" SELECT COUNT(*) FROM dbo.Wlt_Sys_RegMain WHERE CodeNumber=@CodeNumber ");
@@ -204,7 +204,7 @@ namespace TelriDor.MiniAppService.UIPage.Register
                         hasRecord = true;
                     }
 
-                    Fx.DbConnection.SqlDbParameters dbParameters2 = new Fx.DbConnection.SqlDbParameters();
+                    TelriDor.DbConnection.SqlDbParameters dbParameters2 = new TelriDor.DbConnection.SqlDbParameters();
                     dbParameters2.Add("@CodeNumber", requestId);
                     dbParameters2.Add("@DesCode", data.Descode.Trim());
                     dbParameters2.Add("@Company", data.Company.Trim());
@@ -257,14 +257,14 @@ namespace TelriDor.MiniAppService.UIPage.Register
         {
             try
             {
-                using (var tran = IocInstance.Resolve<Fx.DbConnection.IDbContextFactory>("").CreateFxMaster())
+                using (var tran = IocInstance.Resolve<TelriDor.DbConnection.IDbContextFactory>("").CreateFxMaster())
                 {
 
                     Other.UtilityClass tempClass = new Other.UtilityClass();
                     // The query below looks up the detail table by the company's code, not the
                     // main table written by SaveRegistInfo.
                     string CodeNumber = tempClass.GetCodeNumberForRegister(companyID);//可以取出 注册码
-                    Fx.DbConnection.SqlDbParameters dbParameters = new Fx.DbConnection.SqlDbParameters();
+                    TelriDor.DbConnection.SqlDbParameters dbParameters = new TelriDor.DbConnection.SqlDbParameters();
                     dbParameters.Add("@CodeNumber", CodeNumber);
                     string strSql =
                         string.Format(@"SELECT TOP 1 SysID,DesCode, Company, ProName, CityName,

@@ -31,7 +31,7 @@ namespace TelriDor.MiniAppService.UIPage.Register
         {
             try
             {
-                using (var tran = IocInstance.Resolve<Fx.DbConnection.IDbContextFactory>("").CreateFxMaster())
+                using (var tran = IocInstance.Resolve<TelriDor.DbConnection.IDbContextFactory>("").CreateFxMaster())
                 {
                     string strLike = "";
                     string[] selectUsers = new string[0];
@@ -59,7 +59,7 @@ namespace TelriDor.MiniAppService.UIPage.Register
                     }
                     string dbname = Web.SessionManager.DataBase;
 
-                    Fx.DbConnection.SqlDbParameters dbParameters = new Fx.DbConnection.SqlDbParameters();
+                    TelriDor.DbConnection.SqlDbParameters dbParameters = new TelriDor.DbConnection.SqlDbParameters();
                     for (int k = 0; k < selectUsers.Length; k++)
                     {
                         dbParameters.Add("@LoginID" + k, selectUsers[k]);
@@ -98,12 +98,12 @@ namespace TelriDor.MiniAppService.UIPage.Register
         {
             try
             {
-                using (var tran = IocInstance.Resolve<Fx.DbConnection.IDbContextFactory>("").CreateFxMaster())
+                using (var tran = IocInstance.Resolve<TelriDor.DbConnection.IDbContextFactory>("").CreateFxMaster())
                 {
                     // An empty id deletes nothing and returns false without querying.
                     if (!string.IsNullOrEmpty(SysID))
                     {
-                        Fx.DbConnection.SqlDbParameters dbParameters = new Fx.DbConnection.SqlDbParameters();
+                        TelriDor.DbConnection.SqlDbParameters dbParameters = new TelriDor.DbConnection.SqlDbParameters();
                         dbParameters.Add("@SysID", SysID);
                         dbParameters.Add("@ZTCode", GetAccountInfo());
 
@@ -140,10 +140,10 @@ namespace TelriDor.MiniAppService.UIPage.Register
             // No session database means no account code, which makes the callers' ZTCode filter
             // match nothing.
             if (dbname.IsNullOrWhiteSpace()) { return result; }
-            using (var tran = IocInstance.Resolve<Fx.DbConnection.IDbContextFactory>("").CreateFxMaster())
+            using (var tran = IocInstance.Resolve<TelriDor.DbConnection.IDbContextFactory>("").CreateFxMaster())
             {
 
-                Fx.DbConnection.SqlDbParameters dbParameters = new Fx.DbConnection.SqlDbParameters();
+                TelriDor.DbConnection.SqlDbParameters dbParameters = new TelriDor.DbConnection.SqlDbParameters();
                 dbParameters.Add("@DBName", dbname);
 
                 DataTable dt = tran.QueryDataTable(string.Format(
@@ -186,13 +186,13 @@ namespace TelriDor.MiniAppService.UIPage.Register
     public class PhoneUserLoginBindDataProvider : MemoryDataProviderBase<PhoneUserLoginBindPageParam>
     {
         public PhoneUserLoginBindDataProvider(PhoneUserLoginBindPageParam pageParams)
-            : base(Fx.DbConnection.ConnectionUtils.GetSessionConnectionString, pageParams, false) { }
+            : base(TelriDor.DbConnection.ConnectionUtils.GetSessionConnectionString, pageParams, false) { }
 
         protected override DataTable Query()
         {
             try
             {
-                using (var tran = IocInstance.Resolve<Fx.DbConnection.IDbContextFactory>("").CreateFxMaster())
+                using (var tran = IocInstance.Resolve<TelriDor.DbConnection.IDbContextFactory>("").CreateFxMaster())
                 {
                     string strLike = "";
                     string[] selectUsers = new string[0];
@@ -216,7 +216,7 @@ namespace TelriDor.MiniAppService.UIPage.Register
                     }
                     string dbname = Web.SessionManager.DataBase;
 
-                    Fx.DbConnection.SqlDbParameters dbParameters = new Fx.DbConnection.SqlDbParameters();
+                    TelriDor.DbConnection.SqlDbParameters dbParameters = new TelriDor.DbConnection.SqlDbParameters();
                     for (int k = 0; k < selectUsers.Length; k++)
                     {
                         dbParameters.Add("@LoginID" + k, selectUsers[k]);
@@ -257,10 +257,10 @@ namespace TelriDor.MiniAppService.UIPage.Register
             string result = "";
             string dbname = TelriDor.Web.SessionManager.DataBase;
             if (dbname.IsNullOrWhiteSpace()) { return result; }
-            using (var tran = IocInstance.Resolve<Fx.DbConnection.IDbContextFactory>("").CreateFxMaster())
+            using (var tran = IocInstance.Resolve<TelriDor.DbConnection.IDbContextFactory>("").CreateFxMaster())
             {
 
-                Fx.DbConnection.SqlDbParameters dbParameters = new Fx.DbConnection.SqlDbParameters();
+                TelriDor.DbConnection.SqlDbParameters dbParameters = new TelriDor.DbConnection.SqlDbParameters();
                 dbParameters.Add("@DBName", dbname);
 
                 DataTable dt = tran.QueryDataTable(string.Format(

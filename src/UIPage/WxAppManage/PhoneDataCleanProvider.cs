@@ -2,12 +2,10 @@ using System.Data;
 using Carpa.Web;
 using Carpa.Web.Script;
 using TelriDor.DbConnection;
-using TelriDor.Extensions;
 using TelriDor.Web;
 using TelriDor.Web.Core.DataProviderQuery;
 using TelriDor.Web.Core.Pages;
 using TelriDor.Web.FrameWorks;
-using TTGrasp.ORM;
 
 namespace TelriDor.MiniAppService.UIPage.WxAppManage
 {

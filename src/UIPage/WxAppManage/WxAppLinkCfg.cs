@@ -8,7 +8,6 @@ using System.Data.Common;
 using TelriDor.DbConnection;
 using DbContext = TelriDor.DbConnection;
 using System.Data;
-using TTGrasp.ORM;
 using System.Net;
 using System.Text;
 using System.IO;

@@ -5,8 +5,6 @@ using System.Text;
 using TelriDor.DbConnection;
 using TelriDor.Web.Core;
 using Newtonsoft.Json;
-using TTGrasp.ORM;
-using Setting = TelriDor.Web.Config.Setting;
 using System.Data;
 using System;
 using Carpa.Web.Script;
@@ -16,7 +14,6 @@ using TelriDor.Web.Core.DataProviderQuery;
 using TelriDor.Web.Core.Pages;
 using Carpa.Web;
 using Carpa.Web.Ajax;
-using TelriDor.Extensions;
 using System.Data.Common;
 
 namespace TelriDor.MiniAppService.UIPage.WxAppManage

@@ -1,8 +1,8 @@
 namespace TelriDor.MiniAppService.Dto.Input.BaseInfo
 {
     using TelriDor.MiniAppService.Dto.Input.Basic;
-    using System.Collections.Generic;
-    using System.Linq.Expressions;
+    using global::System.Collections.Generic;
+    using global::System.Linq.Expressions;
 
     /// <summary>
     /// Requests defect lists for several processes at once.

@@ -1,9 +1,9 @@
 namespace TelriDor.MiniAppService.Dto.Input.BaseInfo
 {
     using TelriDor.MiniAppService.Dto.Input.Basic;
-    using System;
-    using System.Collections.Generic;
-    using System.Linq.Expressions;
+    using global::System;
+    using global::System.Collections.Generic;
+    using global::System.Linq.Expressions;
 
     /// <summary>
     /// Requests the unit list of each listed product.

@@ -1,7 +1,7 @@
 namespace TelriDor.MiniAppService.Dto.Input.BaseInfo
 {
     using TelriDor.MiniAppService.Dto.Input.Basic;
-    using System.Linq.Expressions;
+    using global::System.Linq.Expressions;
 
     /// <summary>
     /// Reads the wage config for a product and process pair.

@@ -1,7 +1,7 @@
 namespace TelriDor.MiniAppService.Dto.Input.Basic
 {
-	using System;
-	using System.Linq.Expressions;
+	using global::System;
+	using global::System.Linq.Expressions;
 
 	/// <summary>
 	/// Envelope sent to the ERP side: Content is the AES-encrypted, Base64 body and Sign covers all

@@ -1,6 +1,6 @@
 namespace TelriDor.MiniAppService.Dto.Input.Basic
 {
-    using System.Linq.Expressions;
+    using global::System.Linq.Expressions;
 
     /// <summary>
     /// 公共参数类

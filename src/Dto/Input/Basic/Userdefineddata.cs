@@ -1,6 +1,6 @@
 namespace TelriDor.MiniAppService.Dto.Input.Basic
 {
-    using System.Linq.Expressions;
+    using global::System.Linq.Expressions;
 
     /// <summary>
     /// One custom field value, by ID and type.

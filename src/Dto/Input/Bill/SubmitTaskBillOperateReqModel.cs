@@ -1,7 +1,7 @@
 namespace TelriDor.MiniAppService.Dto.Input.Bill
 {
     using TelriDor.MiniAppService.Dto.Input.Basic;
-    using System.Linq.Expressions;
+    using global::System.Linq.Expressions;
 
     /// <summary>
     /// Changes a task bill's priority and state in one request; either operation may be NoAction to

@@ -1,7 +1,7 @@
 namespace TelriDor.MiniAppService.Dto.Input.Bill
 {
     using TelriDor.MiniAppService.Dto.Input.Basic;
-    using System.Linq.Expressions;
+    using global::System.Linq.Expressions;
 
     /// <summary>
     /// Adds one material line to a work order; dates go as yyyy-MM-dd text and quantities as

@@ -1,9 +1,9 @@
 namespace TelriDor.MiniAppService.Dto.Input.Bill
 {
     using TelriDor.MiniAppService.Dto.Input.Basic;
-    using System;
-    using System.Collections.Generic;
-    using System.Linq.Expressions;
+    using global::System;
+    using global::System.Collections.Generic;
+    using global::System.Linq.Expressions;
 
     /// <summary>
     /// Adds process rows to a production work order; each row also carries the bill ID.

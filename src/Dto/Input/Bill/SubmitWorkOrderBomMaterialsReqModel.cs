@@ -1,8 +1,8 @@
 namespace TelriDor.MiniAppService.Dto.Input.Bill
 {
     using TelriDor.MiniAppService.Dto.Input.Basic;
-    using System.Collections.Generic;
-    using System.Linq.Expressions;
+    using global::System.Collections.Generic;
+    using global::System.Linq.Expressions;
 
     /// <summary>
     /// Replaces or edits the BOM lines of one bill in a single request.

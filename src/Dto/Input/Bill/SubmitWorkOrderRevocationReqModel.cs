@@ -1,7 +1,7 @@
 namespace TelriDor.MiniAppService.Dto.Input.Bill
 {
     using TelriDor.MiniAppService.Dto.Input.Basic;
-    using System.Linq.Expressions;
+    using global::System.Linq.Expressions;
 
     /// <summary>
     /// Reverses an audit; the server needs the state the bill had before the audit to restore it.

@@ -1,8 +1,6 @@
 using TelriDor;
-using TelriDor.Api;
 using TelriDor.DbConnection;
 using TelriDor.MiniAppService.Dto.Input;
-using TelriDor.Versions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

@@ -1,4 +1,3 @@
-using TelriDor.MiniAppService.Dto.Input.Base;
 using TelriDor.MiniAppService.Dto.Input.Basic;
 using System.Collections.Generic;
 

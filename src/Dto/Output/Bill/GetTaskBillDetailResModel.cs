@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Web;
 using TelriDor.MiniAppService.Dto.Input.Basic;
-using static TelriDor.MiniAppService.Dto.Input.Basic.Common;
 
 namespace TelriDor.MiniAppService.Dto.Output.Bill
 {

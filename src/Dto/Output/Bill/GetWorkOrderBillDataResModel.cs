@@ -77,10 +77,10 @@ namespace TelriDor.MiniAppService.Dto.Output.Bill
         /// these two go through Newtonsoft.Json date formatting. A DateTime that is never set is
         /// written as DateTime.MinValue, not null.
         /// </summary>
-        public System.DateTime createtime { get; set; }
+        public global::System.DateTime createtime { get; set; }
         public string updateloginid { get; set; }
         public string updateloginname { get; set; }
-        public System.DateTime updatetime { get; set; }
+        public global::System.DateTime updatetime { get; set; }
         public string comment { get; set; }
     }
 }

@@ -1,5 +1,4 @@
 using System.Web;
-using static TelriDor.MiniAppService.Dto.Input.Basic.Common;
 
 namespace TelriDor.MiniAppService.Dto.Output.Bill
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using TelriDor.MiniAppService.Dto.Input.Base;
 using TelriDor.MiniAppService.Dto.Input.Basic;
 
 namespace TelriDor.MiniAppService.Dto.Output.Grasp

@@ -1,7 +1,7 @@
 namespace TelriDor.MiniAppService.Dto.Input.BaseInfo.Web
 {
     using TelriDor.MiniAppService.Dto.Input.Basic;
-    using System.Linq.Expressions;
+    using global::System.Linq.Expressions;
 
     /// <summary>
     /// Web form of the product process wage config request.

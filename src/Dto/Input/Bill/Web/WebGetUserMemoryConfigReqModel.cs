@@ -1,6 +1,6 @@
 namespace TelriDor.MiniAppService.Dto.Input.Bill.Web
 {
-    using System.Linq.Expressions;
+    using global::System.Linq.Expressions;
 
     /// <summary>
     /// Reads a user's saved selector config; MemoryType must match what was used on save.

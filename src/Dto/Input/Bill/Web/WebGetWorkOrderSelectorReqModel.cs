@@ -1,9 +1,9 @@
 namespace TelriDor.MiniAppService.Dto.Input.Bill.Web
 {
     using TelriDor.MiniAppService.Dto.Input.Basic;
-    using System;
-    using System.Collections.Generic;
-    using System.Linq.Expressions;
+    using global::System;
+    using global::System.Collections.Generic;
+    using global::System.Linq.Expressions;
 
     /// <summary>
     /// Paged work order search; note pagesize is labelled page number and pagenum page size.

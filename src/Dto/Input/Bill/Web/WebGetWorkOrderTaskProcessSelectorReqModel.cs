@@ -1,7 +1,7 @@
 namespace TelriDor.MiniAppService.Dto.Input.Bill.Web
 {
     using TelriDor.MiniAppService.Dto.Input.Basic;
-    using System.Linq.Expressions;
+    using global::System.Linq.Expressions;
 
     /// <summary>
     /// Paged search of processes inside one work order.

@@ -1,7 +1,7 @@
 namespace TelriDor.MiniAppService.Dto.Input.Bill.Web
 {
-    using System.Collections.Generic;
-    using System.Linq.Expressions;
+    using global::System.Collections.Generic;
+    using global::System.Linq.Expressions;
 
     /// <summary>
     /// Web form of the work order submission, same parts as the mini-app version.

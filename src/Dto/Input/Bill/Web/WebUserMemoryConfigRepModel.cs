@@ -1,7 +1,7 @@
 namespace TelriDor.MiniAppService.Dto.Input.Bill.Web
 {
     using TelriDor.MiniAppService.Dto.Input.Basic;
-    using System.Linq.Expressions;
+    using global::System.Linq.Expressions;
 
     /// <summary>
     /// Saves a user's selector config under MemoryType so a later read with the same type finds it.

@@ -1,0 +1,12 @@
+namespace TelriDor.MiniAppService.Dto
+{
+    /// <summary>
+    /// 接口返回码
+    /// </summary>
+    public enum ApiCode
+    {
+        Success,
+        Error,
+        NoToken
+    }
+}

@@ -1,0 +1,351 @@
+// Stand-in for the ERP host's TelriDor.DbConnection (SQL Server data access), which can't be had here.
+// The SQL runs as given on SQLite (Mono.Data.Sqlite) through Dapper: one SQLite file per database in
+// the folder of the "DataFolder" setting, attached to each connection as schema "dbo". No statement is
+// rewritten; SQL that SQLite can't run raises the engine's error.
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Data;
+using System.IO;
+using System.Linq;
+using Dapper;
+using Mono.Data.Sqlite;
+
+namespace TelriDor.DbConnection
+{
+    public interface IConnectionStringProvider
+    {
+        string GetConnectionString(string dbname);
+    }
+
+    public class ConnectionStringProvider : IConnectionStringProvider
+    {
+        public string GetConnectionString(string dbname)
+        {
+            return ConnectionUtils.GetConnectionString(dbname);
+        }
+    }
+
+    public static class ConnectionUtils
+    {
+        /// <summary>Name of the master database's file.</summary>
+        public const string FxMasterName = "FxMaster";
+
+        public static string DataFolder
+        {
+            get
+            {
+                string folder = ConfigurationManager.AppSettings["DataFolder"] ?? "App_Data";
+                return Path.IsPathRooted(folder) ? folder : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, folder);
+            }
+        }
+
+        public static string GetConnectionString(string dbname)
+        {
+            return "Data Source=" + Path.Combine(DataFolder, dbname + ".db");
+        }
+
+        /// <summary>The signed-in ERP session's database (SessionManager.DataBase).</summary>
+        public static string GetSessionConnectionString()
+        {
+            return GetConnectionString(ConfigurationManager.AppSettings["SessionDataBase"]);
+        }
+    }
+
+    public interface IDbContextFactory
+    {
+        IDbContext CreateDbContext(string connectionString);
+
+        IDbContext CreateFxMaster();
+
+        IDbContext Create();
+    }
+
+    public class SqlDbContextFactory : IDbContextFactory
+    {
+        public IDbContext CreateDbContext(string connectionString)
+        {
+            return new SqliteDbContext(connectionString);
+        }
+
+        public IDbContext CreateFxMaster()
+        {
+            return CreateDbContext(ConnectionUtils.GetConnectionString(ConnectionUtils.FxMasterName));
+        }
+
+        public IDbContext Create()
+        {
+            return CreateDbContext(ConnectionUtils.GetSessionConnectionString());
+        }
+    }
+
+    /// <summary>Parameters of a call; Dapper's DynamicParameters does the work.</summary>
+    public class SqlDbParameters : DynamicParameters
+    {
+    }
+
+    /// <summary>First row of a result, read by column name regardless of case.</summary>
+    public class DbRow
+    {
+        private readonly DataRow _row;
+
+        public DbRow(DataRow row)
+        {
+            _row = row;
+        }
+
+        public T GetValue<T>(string column)
+        {
+            object value = _row[column];
+            if (value == null || value == DBNull.Value)
+            {
+                return default(T);
+            }
+            Type type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+            return (T)Convert.ChangeType(value, type);
+        }
+    }
+
+    public interface IDbContext : IDisposable
+    {
+        DataTable QueryDataTable(string sql, object param = null, IDbTransaction transaction = null, int? commandTimeout = null, CommandType? commandType = null, bool wirteRecord = false);
+
+        DataTable[] ExecuteProcedureEx(string sql, object param = null, IDbTransaction transaction = null, int? commandTimeout = null, CommandType? commandType = null, bool wirteRecord = false);
+
+        int Execute(string sql, object param = null, IDbTransaction transaction = null, int? commandTimeout = null, CommandType? commandType = null);
+
+        int ExecuteNonQueryProcedure(string procedure, SqlDbParameters param = null, IDbTransaction transaction = null);
+
+        T QuerySingle<T>(string sql, object param = null, IDbTransaction transaction = null);
+
+        T QueryFirstOrDefault<T>(string sql, object param = null, IDbTransaction transaction = null, int? commandTimeout = null);
+
+        dynamic QueryFirstOrDefault(string sql, object param = null, IDbTransaction transaction = null);
+
+        T ExecuteScalar<T>(string sql, object param = null, IDbTransaction transaction = null);
+
+        T ExecuteSingle<T>(T defaultValue, string sql, object param = null);
+
+        T ExecuteSingle<T>(string sql, object param = null);
+
+        IEnumerable<T> Query<T>(string sql, object param = null, IDbTransaction transaction = null, bool buffered = true);
+
+        DbRow SelectFirstRow(string sql, object param = null);
+
+        IDbTransaction BeginTransaction();
+
+        void Commit();
+
+        void Rollback();
+
+        bool HasBeginTransaction();
+    }
+
+    public class SqliteDbContext : IDbContext
+    {
+        private readonly SqliteConnection _connection;
+        private IDbTransaction _transaction;
+
+        public SqliteDbContext(string connectionString)
+        {
+            string file = new SqliteConnectionStringBuilder(connectionString).DataSource;
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            _connection = new SqliteConnection("Data Source=:memory:");
+            _connection.Open();
+            TSqlFunctions.Register();
+            _connection.Execute("ATTACH DATABASE @file AS dbo", new { file });
+        }
+
+        private IDbTransaction Current(IDbTransaction transaction)
+        {
+            return transaction ?? _transaction;
+        }
+
+        public DataTable QueryDataTable(string sql, object param = null, IDbTransaction transaction = null, int? commandTimeout = null, CommandType? commandType = null, bool wirteRecord = false)
+        {
+            return ExecuteProcedureEx(sql, param, transaction, commandTimeout, commandType).FirstOrDefault() ?? new DataTable();
+        }
+
+        public DataTable[] ExecuteProcedureEx(string sql, object param = null, IDbTransaction transaction = null, int? commandTimeout = null, CommandType? commandType = null, bool wirteRecord = false)
+        {
+            var tables = new List<DataTable>();
+            using (IDataReader reader = _connection.ExecuteReader(sql, param, Current(transaction), commandTimeout, commandType))
+            {
+                while (!reader.IsClosed)
+                {
+                    var table = new DataTable();
+                    table.Load(reader);
+                    tables.Add(table);
+                }
+            }
+            return tables.ToArray();
+        }
+
+        public int Execute(string sql, object param = null, IDbTransaction transaction = null, int? commandTimeout = null, CommandType? commandType = null)
+        {
+            return _connection.Execute(sql, param, Current(transaction), commandTimeout, commandType);
+        }
+
+        public int ExecuteNonQueryProcedure(string procedure, SqlDbParameters param = null, IDbTransaction transaction = null)
+        {
+            return _connection.Execute(procedure, param, Current(transaction), null, CommandType.StoredProcedure);
+        }
+
+        public T QuerySingle<T>(string sql, object param = null, IDbTransaction transaction = null)
+        {
+            return _connection.QuerySingle<T>(sql, param, Current(transaction));
+        }
+
+        public T QueryFirstOrDefault<T>(string sql, object param = null, IDbTransaction transaction = null, int? commandTimeout = null)
+        {
+            return _connection.QueryFirstOrDefault<T>(sql, param, Current(transaction), commandTimeout);
+        }
+
+        public dynamic QueryFirstOrDefault(string sql, object param = null, IDbTransaction transaction = null)
+        {
+            return _connection.QueryFirstOrDefault(sql, param, Current(transaction));
+        }
+
+        public T ExecuteScalar<T>(string sql, object param = null, IDbTransaction transaction = null)
+        {
+            return _connection.ExecuteScalar<T>(sql, param, Current(transaction));
+        }
+
+        public T ExecuteSingle<T>(T defaultValue, string sql, object param = null)
+        {
+            object value = _connection.ExecuteScalar(sql, param, _transaction);
+            if (value == null || value == DBNull.Value)
+            {
+                return defaultValue;
+            }
+            Type type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+            return (T)Convert.ChangeType(value, type);
+        }
+
+        public T ExecuteSingle<T>(string sql, object param = null)
+        {
+            return ExecuteSingle(default(T), sql, param);
+        }
+
+        public IEnumerable<T> Query<T>(string sql, object param = null, IDbTransaction transaction = null, bool buffered = true)
+        {
+            return _connection.Query<T>(sql, param, Current(transaction), buffered);
+        }
+
+        public DbRow SelectFirstRow(string sql, object param = null)
+        {
+            DataTable table = QueryDataTable(sql, param);
+            return table.Rows.Count == 0 ? null : new DbRow(table.Rows[0]);
+        }
+
+        public IDbTransaction BeginTransaction()
+        {
+            _transaction = _connection.BeginTransaction();
+            return _transaction;
+        }
+
+        public void Commit()
+        {
+            _transaction?.Commit();
+            _transaction = null;
+        }
+
+        public void Rollback()
+        {
+            _transaction?.Rollback();
+            _transaction = null;
+        }
+
+        public bool HasBeginTransaction()
+        {
+            return _transaction != null;
+        }
+
+        public void Dispose()
+        {
+            _transaction?.Dispose();
+            _connection.Dispose();
+        }
+    }
+
+    /// <summary>T-SQL scalar functions that the given SQL calls by plain name, as SQLite functions.</summary>
+    internal static class TSqlFunctions
+    {
+        private static bool _registered;
+
+        public static void Register()
+        {
+            if (_registered)
+            {
+                return;
+            }
+            SqliteFunction.RegisterFunction(typeof(IsNull));
+            SqliteFunction.RegisterFunction(typeof(GetDate));
+            SqliteFunction.RegisterFunction(typeof(NewId));
+            _registered = true;
+        }
+
+        [SqliteFunction(Name = "ISNULL", Arguments = 2, FuncType = FunctionType.Scalar)]
+        private class IsNull : SqliteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                return args[0] == null || args[0] == DBNull.Value ? args[1] : args[0];
+            }
+        }
+
+        [SqliteFunction(Name = "GETDATE", Arguments = 0, FuncType = FunctionType.Scalar)]
+        private class GetDate : SqliteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff");
+            }
+        }
+
+        [SqliteFunction(Name = "NEWID", Arguments = 0, FuncType = FunctionType.Scalar)]
+        private class NewId : SqliteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                return Guid.NewGuid().ToString().ToUpper();
+            }
+        }
+    }
+}
+
+namespace TelriDor.DbConnection
+{
+    /// <summary>Extension helpers that the host's data layer brings along.</summary>
+    public static class DbConnectionExtensions
+    {
+        public static List<T> AsList<T>(this IEnumerable<T> source)
+        {
+            return source as List<T> ?? source.ToList();
+        }
+
+        public static int ParseToInt(this object value, int defaultValue = 0)
+        {
+            int result;
+            return value != null && int.TryParse(value.ToString(), out result) ? result : defaultValue;
+        }
+
+        public static string AsEmptyIfNull(this string value)
+        {
+            return value ?? string.Empty;
+        }
+
+        public static bool IsNullOrWhiteSpace(this string value)
+        {
+            return string.IsNullOrWhiteSpace(value);
+        }
+    }
+
+    public static class CustomDapperExtensions
+    {
+        public static IEnumerable<T> Query<T>(IDbContext context, string sql, SqlDbParameters param)
+        {
+            return context.Query<T>(sql, param);
+        }
+    }
+}
