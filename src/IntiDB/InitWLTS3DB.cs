@@ -53,7 +53,7 @@ namespace TelriDor.MiniAppService.IntiDB
             }
             catch (Exception ex)
             {
-                Logger.Error(ex.ToString());
+                GetLog().Error(ex.ToString());
             }
 
             //更新系统版本号

@@ -102,6 +102,14 @@ namespace Carpa.TTGraspS.Extensioins.PlugIn
         {
             return null;
         }
+
+        /// <summary>What the host does with a module it loads: initialise it and create its menu provider.</summary>
+        internal Menus.IPlugInMenus Start(IPlugInModuleConfiguration configuration)
+        {
+            Initialize(configuration);
+            Type menu = Menu();
+            return menu == null ? null : (Menus.IPlugInMenus)Activator.CreateInstance(menu);
+        }
     }
 }
 

@@ -1,0 +1,1 @@
+<%@ Application Inherits="TelriDor.MiniAppService.Global" Language="C#" %>
