@@ -668,9 +668,9 @@ namespace TelriDor.MiniAppService.Invoker.Grasp
                             // see images stored by this call.
                             var List_PTypeID = billdatalist.Select(t => t.ptypeid).ToList();
                             //保存ptype图片到数据库
-                            Common.Utils.SaveImageByDB(requestParam.ZTDBName, List_PTypeID);
+                            Common.Utils.SaveImageByDB(requestParam.DBName, List_PTypeID);
                             //查询缩略图是否有数据，无数据则进行转换
-                            Dictionary<string, string> ptypeimg = Common.Utils.GetPTypeImage(requestParam.ZTDBName, List_PTypeID);
+                            Dictionary<string, string> ptypeimg = Common.Utils.GetPTypeImage(requestParam.DBName, List_PTypeID);
 
                             foreach (var item in billdatalist)
                             {
@@ -901,9 +901,9 @@ namespace TelriDor.MiniAppService.Invoker.Grasp
                         {
                             var List_PTypeID = billdatalist.Select(t => t.ptypeid).ToList();
                             //保存ptype图片到数据库
-                            Common.Utils.SaveImageByDB(requestParam.ZTDBName, List_PTypeID);
+                            Common.Utils.SaveImageByDB(requestParam.DBName, List_PTypeID);
                             //查询缩略图是否有数据，无数据则进行转换
-                            Dictionary<string, string> ptypeimg = Common.Utils.GetPTypeImage(requestParam.ZTDBName, List_PTypeID);
+                            Dictionary<string, string> ptypeimg = Common.Utils.GetPTypeImage(requestParam.DBName, List_PTypeID);
 
                             foreach (var item in billdatalist)
                             {
@@ -1119,9 +1119,9 @@ namespace TelriDor.MiniAppService.Invoker.Grasp
                         {
                             var List_PTypeID = billdatalist.Select(t => t.ptypeid).ToList();
                             //保存ptype图片到数据库
-                            Common.Utils.SaveImageByDB(requestParam.ZTDBName, List_PTypeID);
+                            Common.Utils.SaveImageByDB(requestParam.DBName, List_PTypeID);
                             //查询缩略图是否有数据，无数据则进行转换
-                            Dictionary<string, string> ptypeimg = Common.Utils.GetPTypeImage(requestParam.ZTDBName, List_PTypeID);
+                            Dictionary<string, string> ptypeimg = Common.Utils.GetPTypeImage(requestParam.DBName, List_PTypeID);
 
                             foreach (var item in billdatalist)
                             {

@@ -534,7 +534,7 @@ namespace TelriDor.MiniAppService.Invoker.System
 
 
             }
-            return new ExecuteResult(ResCodeEnum.ERROR);
+            return new ExecuteResult(ResCodeEnum.SUCCESS, "", "", result);
         }
     }
 

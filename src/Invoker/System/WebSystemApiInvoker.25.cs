@@ -33,7 +33,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                 }
                 else
                 {
-                    billCode = Utils.GetFormalBillCode(req.ZTDBName, "WorkOrder");
+                    billCode = Utils.GetFormalBillCode(req.DBName, "WorkOrder");
                 }
 
                 var editID = string.Empty;
