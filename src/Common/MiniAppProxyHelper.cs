@@ -2,6 +2,7 @@ namespace TelriDor.MiniAppService.Common
 {
     using TelriDor.MiniAppService.Dto.Input.Proxy;
     using Newtonsoft.Json;
+    using System.Configuration;
     using System.IO;
     using System.Net;
     using System.Text;
@@ -11,7 +12,7 @@ namespace TelriDor.MiniAppService.Common
         /// <summary>
         /// Proxy base address; the request's Method is added as the last path segment.
         /// </summary>
-        static string url = "http://miniapp-proxy.example/api/MiniAppsProxy/";
+        static string url = ConfigurationManager.AppSettings["MiniAppProxyUrl"] ?? "http://miniapp-proxy.example/api/MiniAppsProxy/";
 
         /// <summary>
         /// 小程序应用代理接口

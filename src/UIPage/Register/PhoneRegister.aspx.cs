@@ -8,6 +8,7 @@ using TelriDor.MiniAppService.UIPage.Other;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data;
 using System.IO;
 using System.Reflection;
@@ -306,7 +307,7 @@ namespace TelriDor.MiniAppService.UIPage.Register
                 reqData.Method = "SubmitProductReg";
                 reqData.Token = "";
                 reqData.ReqData = obj;
-                rm = JsonConvert.DeserializeObject<RegisterReturnModel>(uc.HttpPost("http://register.example/MD5Decrypt.asmx/SubmitProductReg", reqData));
+                rm = JsonConvert.DeserializeObject<RegisterReturnModel>(uc.HttpPost((ConfigurationManager.AppSettings["ProductRegUrl"] ?? "http://register.example/MD5Decrypt.asmx/") + "SubmitProductReg", reqData));
                 // Only the message is taken from the service reply. Its ReCode is a string and is
                 // not carried over.
                 model.ReMessage = rm.ReMessage;

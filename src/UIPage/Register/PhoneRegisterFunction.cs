@@ -173,7 +173,7 @@ namespace TelriDor.MiniAppService.UIPage.Register
                 ht.Add("Mobile", data.Mobile.Trim());
                 // Field names here are those expected by the service method, including "Compary";
                 // renaming them changes what the service receives.
-                string messageobj = Other.SOAPPostHelper.QuerySoapWebService("http://registration.example/MD5Decrypt.asmx", "SubmitProductReg", ht);
+                string messageobj = Other.SOAPPostHelper.QuerySoapWebService(System.Configuration.ConfigurationManager.AppSettings["ProductRegSoapUrl"] ?? "http://registration.example/MD5Decrypt.asmx", "SubmitProductReg", ht);
                 m = JsonConvert.DeserializeObject<RegisterReturnModel>(messageobj);
             }
             catch (Exception e)

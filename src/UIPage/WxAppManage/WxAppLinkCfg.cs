@@ -5,6 +5,7 @@ using Carpa.Web.Script;
 using Carpa.Web;
 using Carpa.Web.Ajax;
 using System.Data.Common;
+using System.Configuration;
 using TelriDor.DbConnection;
 using DbContext = TelriDor.DbConnection;
 using System.Data;
@@ -221,7 +222,7 @@ namespace TelriDor.MiniAppService.UIPage.WxAppManage
 							ReqData = paramModel
 						};
 						string param = JsonConvert.SerializeObject(postData);
-						string result = HttpPost("https://wxapp.example/api/Backstage/SubmitServerMigration", param);
+						string result = HttpPost((ConfigurationManager.AppSettings["WxAppBackstageUrl"] ?? "https://wxapp.example/api/Backstage/") + "SubmitServerMigration", param);
 						ReturnModel resultModel = JsonConvert.DeserializeObject<ReturnModel>(result);
 						// Local rows are re-keyed only after the central service accepts the
 						// migration; otherwise they keep the old values.
@@ -358,7 +359,7 @@ namespace TelriDor.MiniAppService.UIPage.WxAppManage
 					ReqData = model
 				};
 				string param = JsonConvert.SerializeObject(postData);
-				string result = HttpPost("https://wxapp.example/api/Backstage/SubmitServerInfo", param);
+				string result = HttpPost((ConfigurationManager.AppSettings["WxAppBackstageUrl"] ?? "https://wxapp.example/api/Backstage/") + "SubmitServerInfo", param);
 				ReturnModel resultModel = JsonConvert.DeserializeObject<ReturnModel>(result);
 				// The account set list is pushed after the server info, whatever the server info
 				// response was.
@@ -411,7 +412,7 @@ namespace TelriDor.MiniAppService.UIPage.WxAppManage
 				reqData.Add("ZTData", ztData);
 				postData.ReqData = reqData;
 				string param = JsonConvert.SerializeObject(postData);
-				string result = HttpPost("https://wxapp.example/api/Backstage/SubmitServerZT", param);
+				string result = HttpPost((ConfigurationManager.AppSettings["WxAppBackstageUrl"] ?? "https://wxapp.example/api/Backstage/") + "SubmitServerZT", param);
 			}
 			catch (Exception)
 			{

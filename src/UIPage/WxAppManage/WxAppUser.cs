@@ -15,6 +15,7 @@ using TelriDor.Web.Core.Pages;
 using Carpa.Web;
 using Carpa.Web.Ajax;
 using System.Data.Common;
+using System.Configuration;
 
 namespace TelriDor.MiniAppService.UIPage.WxAppManage
 {
@@ -85,7 +86,7 @@ namespace TelriDor.MiniAppService.UIPage.WxAppManage
 				reqData.Add("UserData", ztData);
 				postData.ReqData = reqData;
 				string param = JsonConvert.SerializeObject(postData);
-				ReturnModel resultModel = JsonConvert.DeserializeObject<ReturnModel>(HttpPost("https://wxapp.example/api/Backstage/SubmitServerZTUser", param));
+				ReturnModel resultModel = JsonConvert.DeserializeObject<ReturnModel>(HttpPost((ConfigurationManager.AppSettings["WxAppBackstageUrl"] ?? "https://wxapp.example/api/Backstage/") + "SubmitServerZTUser", param));
 				// Any ResCode other than "0" counts as success; an exception from the call or from
 				// parsing is caught below, and its message is returned with ResCode "0".
 				if (resultModel.ResCode == "0")
