@@ -13,6 +13,16 @@ for pid in "$RUN_DIR"/*.pid; do
     if [ -f "$pid" ]; then kill "$(cat "$pid")" 2>/dev/null || true; rm -f "$pid"; fi
 done
 sleep 1
+# Points the vendor's cloud services at the stand-in served with the application (stubs/CloudServices).
+STANDIN=http://127.0.0.1:$PORT/FxMiniAppService/CloudStandIn
+cat > "$ROOT/src/standin.config" <<CONF
+<appSettings>
+  <add key="MiniAppProxyUrl" value="$STANDIN/MiniAppsProxy/" />
+  <add key="WxAppBackstageUrl" value="$STANDIN/Backstage/" />
+  <add key="ProductRegUrl" value="$STANDIN/Register/" />
+  <add key="ProductRegSoapUrl" value="$STANDIN/Registration" />
+</appSettings>
+CONF
 cat > "$RUN_DIR/nginx.conf" <<CONF
 pid $RUN_DIR/nginx.pid;
 error_log $RUN_DIR/nginx-error.log;
