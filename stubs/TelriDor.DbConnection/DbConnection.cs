@@ -175,10 +175,32 @@ namespace TelriDor.DbConnection
                 {
                     var table = new DataTable();
                     table.Load(reader);
-                    tables.Add(table);
+                    tables.Add(WithInt32(table));
                 }
             }
             return tables.ToArray();
+        }
+
+        /// <summary>
+        /// SQLite gives every integer as Int64, where SQL Server gives int (COUNT, INT columns) as Int32:
+        /// an Int64 column whose values all fit is turned into Int32.
+        /// </summary>
+        private static DataTable WithInt32(DataTable table)
+        {
+            var columns = table.Columns.Cast<DataColumn>()
+                .Where(column => column.DataType == typeof(long) && table.Rows.Cast<DataRow>().All(row => row.IsNull(column) || Math.Abs((long)row[column]) <= int.MaxValue))
+                .Select(column => column.Ordinal).ToList();
+            if (columns.Count == 0)
+            {
+                return table;
+            }
+            DataTable converted = table.Clone();
+            columns.ForEach(ordinal => converted.Columns[ordinal].DataType = typeof(int));
+            foreach (DataRow row in table.Rows)
+            {
+                converted.ImportRow(row);
+            }
+            return converted;
         }
 
         public int Execute(string sql, object param = null, IDbTransaction transaction = null, int? commandTimeout = null, CommandType? commandType = null)
