@@ -51,6 +51,6 @@ echo $! > "$RUN_DIR/fastcgi.pid"
 nginx -c "$RUN_DIR/nginx.conf"
 # The first request starts the application: wait until the gateway answers.
 for i in $(seq 1 60); do
-    curl -s -m 60 -o /dev/null -d '{}' "http://127.0.0.1:$PORT/FxMiniAppService/MiniAppAPIGateway.gspx" && break
+    curl -sf -m 60 -o /dev/null -d '{}' "http://127.0.0.1:$PORT/FxMiniAppService/MiniAppAPIGateway.gspx" && break
     sleep 1
 done

@@ -26,7 +26,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
             try
             {
 
-                var pararesObj = JsonConvert.DeserializeObject<SubmitTaskBillBatchOperateReqModel>(JsonConvert.ToString(this.Param));
+                var pararesObj = JsonConvert.DeserializeObject<SubmitTaskBillBatchOperateReqModel>(this.Param.ToString());
 
 
                 //SQL 语句
@@ -228,7 +228,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
             try
             {
 
-                var pararesObj = JsonConvert.DeserializeObject<SubmitTaskBillDistributedOperateReqModel>(JsonConvert.ToString(this.Param));
+                var pararesObj = JsonConvert.DeserializeObject<SubmitTaskBillDistributedOperateReqModel>(this.Param.ToString());
 
 
 
