@@ -37,6 +37,7 @@ namespace TelriDor.MiniAppService.Tests
         {
             // What Application_Start does, so that this process reaches the databases as the server does.
             typeof(Global).GetMethod("Application_Start", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(new Global(), new object[] { null, EventArgs.Empty });
+            Directory.CreateDirectory(ConnectionUtils.DataFolder);
             File.Delete(Path.Combine(ConnectionUtils.DataFolder, ConnectionUtils.FxMasterName + ".db"));
             Master(@"CREATE TABLE FMD_AccountList (AGUID NVARCHAR(50), DBName NVARCHAR(50), ACode NVARCHAR(50), AName NVARCHAR(100), Display INT, Actived INT, ISDeleted INT, CompanyID INT, Used INT);
                      CREATE TABLE FMD_SysConfig (ConfigKey NVARCHAR(50), ConfigValue NVARCHAR(50));
