@@ -47,5 +47,17 @@ namespace TelriDor.MiniAppService.Tests
             Assert.Equal("NoToken", (string)otherToken["Code"]);
             Assert.Equal("登录已失效，请重新登录", (string)otherToken["Msg"]);
         }
+
+        [Fact]
+        public void WebCallWithAnExpiredTokenOrAnUnknownAccountSetIsRefused()
+        {
+            string expired = Validation.JwtHelper.SetJwtEncode(new System.Collections.Generic.Dictionary<string, object> { { "LoginID", "U0099" }, { "exp", System.DateTimeOffset.UtcNow.AddDays(-1).ToUnixTimeSeconds() } }, Validation.JwtHelper.JWT_SECRET);
+            _server.Account("INSERT INTO Aps_Sys_User (LoginID, UserName, LoginAppKey, IsStop, Deleted) VALUES ('U0099', 'late', @expired, 0, 0)", new { expired });
+            JObject reply = _server.Call("WebSystem.WebGetSysConfigData", new { LoginID = "U0099" }, true, expired);
+            Assert.Equal("NoToken", (string)reply["Code"]);
+            Assert.Contains("Token has expired", (string)reply["Msg"]);
+            JObject unknownSet = _server.Call("WebSystem.WebGetSysConfigData", new { AGUID = "no-such-set" }, true);
+            Assert.Equal("账套错误", (string)unknownSet["Msg"]);
+        }
     }
 }
