@@ -290,7 +290,10 @@ namespace TelriDor.DbConnection
         }
     }
 
-    /// <summary>T-SQL scalar functions that the given SQL calls by plain name, as SQLite functions.</summary>
+    /// <summary>
+    /// T-SQL scalar functions that the given SQL calls by plain name, as SQLite functions (ISNULL can't be one:
+    /// it is a keyword in SQLite).
+    /// </summary>
     internal static class TSqlFunctions
     {
         private static bool _registered;
@@ -301,19 +304,9 @@ namespace TelriDor.DbConnection
             {
                 return;
             }
-            SqliteFunction.RegisterFunction(typeof(IsNull));
             SqliteFunction.RegisterFunction(typeof(GetDate));
             SqliteFunction.RegisterFunction(typeof(NewId));
             _registered = true;
-        }
-
-        [SqliteFunction(Name = "ISNULL", Arguments = 2, FuncType = FunctionType.Scalar)]
-        private class IsNull : SqliteFunction
-        {
-            public override object Invoke(object[] args)
-            {
-                return args[0] == null || args[0] == DBNull.Value ? args[1] : args[0];
-            }
         }
 
         [SqliteFunction(Name = "GETDATE", Arguments = 0, FuncType = FunctionType.Scalar)]
