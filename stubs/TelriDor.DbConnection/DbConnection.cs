@@ -96,10 +96,15 @@ namespace TelriDor.DbConnection
 
         public T GetValue<T>(string column)
         {
-            object value = _row[column];
+            return As(_row[column], default(T));
+        }
+
+        /// <summary>A database value as T, or the default for NULL.</summary>
+        internal static T As<T>(object value, T defaultValue)
+        {
             if (value == null || value == DBNull.Value)
             {
-                return default(T);
+                return defaultValue;
             }
             Type type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
             return (T)Convert.ChangeType(value, type);
@@ -235,13 +240,7 @@ namespace TelriDor.DbConnection
 
         public T ExecuteSingle<T>(T defaultValue, string sql, object param = null)
         {
-            object value = _connection.ExecuteScalar(sql, param, _transaction);
-            if (value == null || value == DBNull.Value)
-            {
-                return defaultValue;
-            }
-            Type type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
-            return (T)Convert.ChangeType(value, type);
+            return DbRow.As(_connection.ExecuteScalar(sql, param, _transaction), defaultValue);
         }
 
         public T ExecuteSingle<T>(string sql, object param = null)

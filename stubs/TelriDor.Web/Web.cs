@@ -75,11 +75,9 @@ namespace TelriDor.Web.Core.DataProviderQuery
     {
         protected TParams queryParams;
 
-        private readonly Func<string> _connectionString;
-
+        /// <summary>The connection-string getter is the host's; Query opens its own connection here.</summary>
         protected MemoryDataProviderBase(Func<string> connectionString, TParams queryParams, bool autoLoad)
         {
-            _connectionString = connectionString;
             this.queryParams = queryParams;
         }
 
