@@ -157,7 +157,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                     resModel.billheaddata = ctx.QueryFirstOrDefault<WorkOrderBillHeadData>(sSql, new { BillID = model.billid });
                     // Only report records with Deleted='0' are counted. The count is sent as a
                     // string, for example 3 becomes "3".
-                    resModel.billheaddata.reportworkbillcount = ctx.QuerySingle<int>("select count(1) from Aps_Bill_ReportWorkBillData where BillID=@BillID AND Deleted='0'", new { BillID = model.billid }).ToString();
+                    resModel.billheaddata.reportworkbillcount = ctx.QuerySingle<int>("select count(1) from Aps_Bill_ReportWorkBillData where WorkOrderBillID=@BillID AND Deleted='0'", new { BillID = model.billid }).ToString();
                     // The ERP item name is resolved through Utils on the same context; the bpl
                     // join in the SQL above selects no name.
                     resModel.billheaddata.erpitemname = Utils.GetErpItemName(ctx, resModel.billheaddata.erpitemid);

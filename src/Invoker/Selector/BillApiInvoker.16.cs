@@ -191,7 +191,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                                         dbo.FN_Aps_NumberClearZero(CAST(bill.WagesPrice AS VARCHAR(100)))  AS wagesprice,
                                         dbo.FN_Aps_NumberClearZero(CAST(bill.WagesTotal AS VARCHAR(100)))  AS wagestotal,
                                         cast(bill.BillAudit as varchar(10)) AS billaudit,bill.CreateLoginID AS createloginid,
-                                        asusercreate.UserName AS createloginname,CONVERT(VARCHAR(20),bill.CreateTime,120) AS createtime,bill.UpdateLoginID AS updateloginid,ISNULL(asuserupdate.UserName,'') AS updateloginname,bill.UpdateLoginID AS updatetime,bill.Comment
+                                        asusercreate.UserName AS createloginname,CONVERT(VARCHAR(20),bill.CreateTime,120) AS createtime,bill.UpdateLoginID AS updateloginid,ISNULL(asuserupdate.UserName,'') AS updateloginname,CONVERT(VARCHAR(20),bill.UpdateTime,120) AS updatetime,bill.Comment
                                         FROM Aps_Bill_ReportWorkBillData bill
                                         inner JOIN dbo.Aps_Bill_WorkOrderIndex abWorkOrder ON abWorkOrder.BillID = bill.WorkOrderBillID
                                         INNER JOIN dbo.Aps_Bill_TaskIndex abTask ON abTask.BillID=bill.TaskBillID

@@ -73,6 +73,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                                                         @EditBill,@EditBillID,@KTypeID,@ErpKID,@WorkShopID,@ErpWID,@ApplyUserID,
                                                         @ApplyDateTime,@BillStatus,@PTypeItems,@BillBaseQty,@CreateLoginID,GETDATE(),@Comment)";
 
+                        string billcode = string.IsNullOrEmpty(objData.billheaddata.billcode) ? Utils.GetFormalBillCode(objData.dbname,objData.billheaddata.billtype) : objData.billheaddata.billcode;
                         dbContext.Execute(sqlstr, new
                         {
                             oldbillid = objData.billheaddata.billid,
@@ -80,7 +81,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                             BillType = objData.billheaddata.billtype,
                             WorkOrderBillID = objData.billheaddata.bybill == "1" ? objData.billheaddata.workorderbillid : "",
                             CallBillID = objData.billheaddata.callbillid,
-                            BillCode = string.IsNullOrEmpty(objData.billheaddata.billcode) ? Utils.GetFormalBillCode(objData.dbname,objData.billheaddata.billtype) : objData.billheaddata.billcode,
+                            BillCode = billcode,
                             BillDate = string.IsNullOrEmpty(objData.billheaddata.billdate) ? DateTime.Now.ToString("yyyy-MM-dd") : objData.billheaddata.billdate,
                             EditBill = objData.billheaddata.editbill,
                             EditBillID = objData.billheaddata.editbillid,
@@ -92,13 +93,13 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                             ApplyDateTime = objData.billheaddata.applydatetime,
                             BillStatus = 2,
                             PTypeItems = 0,
-                            BillBaseQty = objData.billbodydata.Sum((Func<SubmitMaterialBackBill_BodyData, int>)delegate(SubmitMaterialBackBill_BodyData o)
+                            BillBaseQty = objData.billbodydata.Sum((Func<SubmitMaterialBackBill_BodyData, decimal>)delegate(SubmitMaterialBackBill_BodyData o)
                             {
-                                int result;
-                                // A base quantity that is not an integer counts as 0 toward
-                                // BillBaseQty. For example, bodies "3", "2.5" and "x" give 3,
+                                decimal result;
+                                // A base quantity that is not a number counts as 0 toward
+                                // BillBaseQty. For example, bodies "3", "2.5" and "x" give 5.5,
                                 // while the body rows still store the raw text.
-                                return (!int.TryParse(o.baseqty, out result)) ? 0 : result;
+                                return (!decimal.TryParse(o.baseqty, out result)) ? 0 : result;
                             }),
                             CreateLoginID = objData.loginid,
                             Comment = objData.billheaddata.comment
@@ -106,7 +107,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
 
                         // The response message carries the bill code that the client sent, or a
                         // code from GetFormalBillCode when none was given.
-                        resData.resultdata.resultmsg = string.IsNullOrEmpty(objData.billheaddata.billcode) ? Utils.GetFormalBillCode(objData.dbname, objData.billheaddata.billtype) : objData.billheaddata.billcode;
+                        resData.resultdata.resultmsg = billcode;
 
                         //提交body表
                         if (objData.billbodydata != null && objData.billbodydata.Count > 0)

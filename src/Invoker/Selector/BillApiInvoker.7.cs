@@ -503,11 +503,11 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                 }
                 if (reqModel.reportworkloginidlist != null && reqModel.reportworkloginidlist.Count > 0)
                 {
-                    filtersql += @"and task.billid in (select BillID from Aps_Bill_TaskReportWorkScope where LoginID IN (@reportworkloginid))";
+                    filtersql += @"and task.billid in (select BillID from Aps_Bill_TaskReportWorkScope where LoginID IN (@reportworkloginidlist))";
                 }
                 if (reqModel.allocatedloginidlist != null && reqModel.allocatedloginidlist.Count > 0)
                 {
-                    filtersql += " and task.billid in (select BillID from Aps_Bill_TaskProducer where LoginID IN (@allocatedloginid))";
+                    filtersql += " and task.billid in (select BillID from Aps_Bill_TaskProducer where LoginID IN (@allocatedloginidlist))";
                 }
 
                 if (!string.IsNullOrEmpty(reqModel.processid))
@@ -762,7 +762,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                                         LEFT JOIN dbo.Aps_Bas_Unit abu ON abpu.UnitID=abu.UnitID
                                         INNER JOIN Aps_Bas_Process abp ON task.taskprocessid=abp.ProcessID
                                         INNER JOIN dbo.Aps_Sys_User createuser ON task.CreateLoginID = createuser.LoginID
-                                        INNER JOIN dbo.Aps_Sys_User updateuser ON task.CreateLoginID = updateuser.LoginID
+                                        LEFT JOIN dbo.Aps_Sys_User updateuser ON task.UpdateLoginID = updateuser.LoginID
                                         where task.BillStatus='2' AND task.Deleted='0' {filtersql}
                                     ) temp_row
                                     where rownumber>{minrow};";

@@ -52,14 +52,20 @@ namespace TelriDor.MiniAppService.Invoker.Selector
 
                 if (p.querymode == "FromPTypeComplete")
                 {
+                    string reportworkwhere = string.Empty;
                     if (!string.IsNullOrEmpty(p.reportworkbegintime))
                     {
-                        selectwhere += $@" and  ";
+                        reportworkwhere += " AND (@reportworkbegintime='' OR rwb.CreateTime>=@reportworkbegintime) ";
                     }
 
                     if (!string.IsNullOrEmpty(p.reportworkendtime))
                     {
-                        selectwhere += $@" and  ";
+                        reportworkwhere += " AND (@reportworkendtime='' OR rwb.CreateTime<=@reportworkendtime) ";
+                    }
+
+                    if (!string.IsNullOrEmpty(reportworkwhere))
+                    {
+                        selectwhere += $@" and EXISTS(SELECT 1 FROM Aps_Bill_ReportWorkBillData rwb WHERE rwb.WorkOrderBillID=bill.BillID AND rwb.Deleted='0' AND rwb.BillAudit='1' {reportworkwhere}) ";
                     }
                 }
 
@@ -942,7 +948,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                     #region 工单
 
                     //查询工单
-                    var datajson = conn.QueryDataTable(sql, new { planbegintime_begin = p.planbegintime_begin, planbegintime_end = p.planbegintime_end, planendtime_begin = p.planendtime_begin, planendtime_end = p.planendtime_end, realitybegintime_begin = p.realitybegintime_begin, realitybegintime_end = p.realitybegintime_end, realityendtime_begin = p.realityendtime_begin, realityendtime_end = p.realityendtime_end, createloginid = p.createloginid, updateloginid = p.updateloginid, createtime_begin = p.createtime_begin, createtime_end = p.createtime_end, updatetime_begin = p.updatetime_begin, updatetime_end = p.updatetime_end, processid = p.processid,  billcomment = "%" + p.billcomment + "%" ,state= billstate,priority= billpriority,searchvalue = "%" + p.searchvalue + "%", billcode= "%" + p.billcode + "%", productptypeid=p.productptypeid, reqstrictprocess=p.reqstrictprocess, pageBegin= pageBegin, pageEnd= pageEnd ,
+                    var datajson = conn.QueryDataTable(sql, new { planbegintime_begin = p.planbegintime_begin, planbegintime_end = p.planbegintime_end, planendtime_begin = p.planendtime_begin, planendtime_end = p.planendtime_end, realitybegintime_begin = p.realitybegintime_begin, realitybegintime_end = p.realitybegintime_end, realityendtime_begin = p.realityendtime_begin, realityendtime_end = p.realityendtime_end, createloginid = p.createloginid, updateloginid = p.updateloginid, createtime_begin = p.createtime_begin, createtime_end = p.createtime_end, updatetime_begin = p.updatetime_begin, updatetime_end = p.updatetime_end, processid = p.processid,  billcomment = "%" + p.billcomment + "%" ,state= billstate,priority= billpriority,searchvalue = "%" + p.searchvalue + "%", billcode= "%" + p.billcode + "%", productptypeid=p.productptypeid, reqstrictprocess=p.reqstrictprocess, reportworkbegintime = p.reportworkbegintime, reportworkendtime = p.reportworkendtime, pageBegin= pageBegin, pageEnd= pageEnd ,
                         planbaseqty_min= p.planbaseqtycondition.conditionvalue_min,planbaseqty_max=p.planbaseqtycondition.conditionvalue_max,
                         goodbaseqty_min=p.goodbaseqtycondition.conditionvalue_min,goodbaseqty_max=p.goodbaseqtycondition.conditionvalue_max,
                         defectsbaseqty_min=p.defectsbaseqtycondition.conditionvalue_min,defectsbaseqty_max=p.defectsbaseqtycondition.conditionvalue_max});
@@ -1112,7 +1118,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
 
                     // The parameter set matches the list query, minus the page bounds. Every @name
                     // left in the reused filter text must still be bound here.
-                    var datajsonbillstatesummarized = conn.QueryDataTable(billstatesummarizedsql, new { planbegintime_begin = p.planbegintime_begin, planbegintime_end = p.planbegintime_end, planendtime_begin = p.planendtime_begin, planendtime_end = p.planendtime_end, realitybegintime_begin = p.realitybegintime_begin, realitybegintime_end = p.realitybegintime_end, realityendtime_begin = p.realityendtime_begin, realityendtime_end = p.realityendtime_end, createloginid = p.createloginid, updateloginid = p.updateloginid, createtime_begin = p.createtime_begin, createtime_end = p.createtime_end, updatetime_begin = p.updatetime_begin, updatetime_end = p.updatetime_end, processid = p.processid, billcomment = "%" + p.billcomment + "%", state = billstate, priority = billpriority, searchvalue = "%" + p.searchvalue + "%", billcode = "%" + p.billcode + "%", productptypeid = p.productptypeid, reqstrictprocess = p.reqstrictprocess, planbaseqty_min = p.planbaseqtycondition.conditionvalue_min, planbaseqty_max = p.planbaseqtycondition.conditionvalue_max,
+                    var datajsonbillstatesummarized = conn.QueryDataTable(billstatesummarizedsql, new { planbegintime_begin = p.planbegintime_begin, planbegintime_end = p.planbegintime_end, planendtime_begin = p.planendtime_begin, planendtime_end = p.planendtime_end, realitybegintime_begin = p.realitybegintime_begin, realitybegintime_end = p.realitybegintime_end, realityendtime_begin = p.realityendtime_begin, realityendtime_end = p.realityendtime_end, createloginid = p.createloginid, updateloginid = p.updateloginid, createtime_begin = p.createtime_begin, createtime_end = p.createtime_end, updatetime_begin = p.updatetime_begin, updatetime_end = p.updatetime_end, processid = p.processid, billcomment = "%" + p.billcomment + "%", state = billstate, priority = billpriority, searchvalue = "%" + p.searchvalue + "%", billcode = "%" + p.billcode + "%", productptypeid = p.productptypeid, reqstrictprocess = p.reqstrictprocess, reportworkbegintime = p.reportworkbegintime, reportworkendtime = p.reportworkendtime, planbaseqty_min = p.planbaseqtycondition.conditionvalue_min, planbaseqty_max = p.planbaseqtycondition.conditionvalue_max,
                         goodbaseqty_min = p.goodbaseqtycondition.conditionvalue_min, goodbaseqty_max = p.goodbaseqtycondition.conditionvalue_max,
                         defectsbaseqty_min = p.defectsbaseqtycondition.conditionvalue_min, defectsbaseqty_max = p.defectsbaseqtycondition.conditionvalue_max });
 

@@ -347,7 +347,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                                         LEFT JOIN dbo.Aps_Bas_Unit abu ON abpu.UnitID=abu.UnitID
                                         LEFT JOIN Aps_Bas_Process abp ON task.taskprocessid=abp.ProcessID
                                         LEFT JOIN dbo.Aps_Sys_User createuser ON task.CreateLoginID = createuser.LoginID
-                                        LEFT JOIN dbo.Aps_Sys_User updateuser ON task.CreateLoginID = updateuser.LoginID
+                                        LEFT JOIN dbo.Aps_Sys_User updateuser ON task.UpdateLoginID = updateuser.LoginID
                                         LEFT JOIN Bas_PType_Item bpl ON bill.erpitemid=bpl.ItemID
                                         where task.BillStatus='2' AND task.Deleted='0'  and task.billid=@billid ";
 

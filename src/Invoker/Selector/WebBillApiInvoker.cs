@@ -414,7 +414,7 @@ DROP TABLE #WebBadList, #WebTsakTab, #WebScopeList, #WebProducerList; ";
                 DataTable dataTable = new DataTable();
                 using (var dbContext = Manger.Resolve<IDbContextFactory>().CreateDbContext(reqmodel.ZTDBName))
                 {
-                    dataTable = dbContext.QueryDataTable("SELECT LoginID,Platform,MemoryConfig,MemoryContent,@MemoryType FROM Aps_Sys_UserMemoryConfig WHERE LoginID = @LoginID AND MemoryType=@MemoryType AND Platform='Server' AND MemoryConfig=@MemoryConfig", new { LoginID = reqmodel.LoginID, MemoryType = reqmodel.MemoryType, MemoryConfig = reqmodel.MemoryConfig });
+                    dataTable = dbContext.QueryDataTable("SELECT LoginID,Platform,MemoryConfig,MemoryContent,MemoryType FROM Aps_Sys_UserMemoryConfig WHERE LoginID = @LoginID AND MemoryType=@MemoryType AND Platform='Server' AND MemoryConfig=@MemoryConfig", new { LoginID = reqmodel.LoginID, MemoryType = reqmodel.MemoryType, MemoryConfig = reqmodel.MemoryConfig });
                 }
                 return new ExecuteResult(ResCodeEnum.SUCCESS, "", "", dataTable);
             }
@@ -458,7 +458,7 @@ DROP TABLE #WebBadList, #WebTsakTab, #WebScopeList, #WebProducerList; ";
                                           FROM Ac_Currency WHERE Deleted = 0 {whereCid} ORDER BY Sysrow DESC;";
                     outputmodel = dbContext.Query<GetCurrencyListResModel>(sql, new { CID = reqmodel.CID }).ToList();
                 }
-                return new ExecuteResult(ResCodeEnum.ERROR);
+                return new ExecuteResult(ResCodeEnum.SUCCESS, "", "", outputmodel);
             }
             catch (Exception ex)
             {

@@ -135,6 +135,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
 
                 string sql = string.Empty;
                 string CidWhere = "";
+                List<GetCurrencyListResModel> currencyList = new List<GetCurrencyListResModel>();
 
                 using (var db = Manger.Resolve<IDbContextFactory>().CreateDbContext(paramModel.ZTDBName))
                 {
@@ -152,12 +153,12 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                                           END AS BasisTypeName,
                                           Deleted AS IsStop,'' Comment
                                           FROM Ac_Currency WHERE Deleted = 0 {0} ORDER BY Sysrow DESC;",CidWhere);
-                    var currencyList = db.Query<GetCurrencyListResModel>(sql, new { CID = paramModel.CID }).ToList();
+                    currencyList = db.Query<GetCurrencyListResModel>(sql, new { CID = paramModel.CID }).ToList();
 
                     int totalRows = currencyList.Count();
                 }
 
-                return new ExecuteResult(ResCodeEnum.ERROR);
+                return new ExecuteResult(ResCodeEnum.SUCCESS,"","",currencyList);
             }
             catch (Exception ex)
             {

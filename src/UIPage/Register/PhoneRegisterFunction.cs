@@ -70,9 +70,8 @@ namespace TelriDor.MiniAppService.UIPage.Register
             Context["proname"] = proname;
             Context["cityname"] = cityName;
 
-            // Citylist is called with the city name, not a province, so the list only fills if
-            // that name is also a province node, as with 北京.
-            List<City> ct = Citylist(cityName);
+            // Citylist is called with the saved province, so the list holds that province's cities.
+            List<City> ct = Citylist(proname);
             string cityValue = "";
 
             foreach (City value in ct)
