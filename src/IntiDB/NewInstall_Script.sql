@@ -3,7 +3,7 @@
 -- The statements run on SQL Server and on the SQLite stand-in. The stand-in opens an in-memory
 -- main database and attaches the account file as schema dbo, so the tables are created as dbo.X;
 -- the plain names used by the code resolve to them on both engines.
--- SysID columns are numbered by SQL Server (IDENTITY); on SQLite they stay empty.
+-- SysID columns are numbered (IDENTITY; the SQLite stand-in numbers them as INTEGER PRIMARY KEY AUTOINCREMENT).
 -- Quantities, rates, prices and wages use DECIMAL(22,8), the size the code's comments give.
 -- Batches are separated by a line that holds only the batch separator.
 CREATE TABLE dbo.Aps_Bas_BOMBody (
@@ -340,11 +340,6 @@ CREATE TABLE dbo.Aps_Bill_MaterialBillIndex (
     Comment         NVARCHAR(1000)
 )
 GO
-CREATE TABLE dbo.Aps_Bill_ReportWorkBill (
-    BillID  NVARCHAR(50),
-    Deleted BIT DEFAULT 0
-)
-GO
 CREATE TABLE dbo.Aps_Bill_ReportWorkBillData (
     SysID                  INT IDENTITY(1,1),
     BillID                 NVARCHAR(50),
@@ -630,7 +625,7 @@ CREATE TABLE dbo.Aps_Sys_RegData (
     RegUserNum   NVARCHAR(500),
     BeginDate    NVARCHAR(500),
     EndDate      NVARCHAR(500),
-    RegStatus    NVARCHAR(50),
+    RegStatus    NVARCHAR(50) DEFAULT '0',
     RegTime      NVARCHAR(500)
 )
 GO
@@ -787,3 +782,28 @@ CREATE TABLE dbo.Aps_Sys_UserMemoryConfig (
     CreateTime    DATETIME,
     UpdateTime    DATETIME
 )
+GO
+-- WorkUserDefinedAssociationView: the bill fields a custom field can be linked to, exactly as
+-- WebGetAssociationFieldList lists them for each object and location: the displayed user-defined columns
+-- of the ERP's column configuration (bill types 300, 701 and 11; DetailPart 0 for HeadUserDefined, 1 for
+-- BodyUserDefined) and the fixed HeadOther fields, whose labels are UTF-8 text.
+CREATE VIEW dbo.WorkUserDefinedAssociationView AS
+SELECT o.AssociationObject,
+       CASE ud.DetailPart WHEN 0 THEN 'HeadUserDefined' ELSE 'BodyUserDefined' END AS AssociationBillFieldLocation,
+       udn.UserDefineColumnName AS value,
+       ud.DisplayName AS label
+FROM (SELECT 'SaleOrder' AS AssociationObject, 300 AS BillType
+      UNION ALL SELECT 'ManufactureTaskBill', 701
+      UNION ALL SELECT 'SaleBill', 11) o
+INNER JOIN Sys_Column_UserDefine ud ON ud.ConfigModuleID IN (SELECT ConfigModuleID FROM Sys_Column_ConfigMoudle WHERE BillType = o.BillType)
+INNER JOIN Sys_Column_UserDefineDisplayName udn ON ud.ColumnID = udn.ColumnID
+WHERE ud.DetailPart IN (0, 1) AND ud.IsDisplay = 1
+UNION ALL SELECT 'SaleOrder', 'HeadOther', 'DealBID', '往来单位'
+UNION ALL SELECT 'ManufactureTaskBill', 'HeadOther', 'BillDate', '录单日期'
+UNION ALL SELECT 'ManufactureTaskBill', 'HeadOther', 'Billcode', '单据编号'
+UNION ALL SELECT 'ManufactureTaskBill', 'HeadOther', 'WID', '生产车间'
+UNION ALL SELECT 'ManufactureTaskBill', 'HeadOther', 'EID', '负责人'
+UNION ALL SELECT 'ManufactureTaskBill', 'HeadOther', 'DID', '部门'
+UNION ALL SELECT 'ManufactureTaskBill', 'HeadOther', 'Comment', '摘要'
+UNION ALL SELECT 'ManufactureTaskBill', 'HeadOther', 'Explain', '说明'
+UNION ALL SELECT 'SaleBill', 'HeadOther', 'DealBID', '往来单位'

@@ -1,13 +1,17 @@
 // Stand-in for the ERP host's TelriDor.DbConnection (SQL Server data access), which can't be had here.
 // The SQL runs as given on SQLite (Mono.Data.Sqlite) through Dapper: one SQLite file per database in
-// the folder of the "DataFolder" setting, attached to each connection as schema "dbo". No statement is
+// the folder of the "DataFolder" setting, attached to each connection as schema "dbo". Beside binding a list
+// to "IN (@name)" as the host does and numbering a CREATE TABLE's INT IDENTITY(1,1) column, no statement is
 // rewritten; SQL that SQLite can't run raises the engine's error.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
 using Dapper;
 using Mono.Data.Sqlite;
 
@@ -161,6 +165,35 @@ namespace TelriDor.DbConnection
             _connection.Execute("ATTACH DATABASE @file AS dbo", new { file });
         }
 
+        /// <summary>
+        /// The SQL as the host's data access runs it: a list bound to "IN (@name)" is the list of its items, as
+        /// for "IN @name" (Dapper would make one row value of it), and a CREATE TABLE's INT IDENTITY(1,1) column
+        /// is numbered as SQLite's INTEGER PRIMARY KEY AUTOINCREMENT.
+        /// </summary>
+        private static string Prepare(string sql, object param)
+        {
+            if (Regex.IsMatch(sql, @"\bCREATE\s+TABLE\b", RegexOptions.IgnoreCase))
+            {
+                sql = Regex.Replace(sql, @"\bINT\s+IDENTITY\s*\(\s*1\s*,\s*1\s*\)", "INTEGER PRIMARY KEY AUTOINCREMENT", RegexOptions.IgnoreCase);
+            }
+            return Regex.Replace(sql, @"\(\s*@(\w+)\s*\)", match => ParameterValue(param, match.Groups[1].Value) is IEnumerable list && !(list is string) && !(list is byte[]) ? "@" + match.Groups[1].Value : match.Value);
+        }
+
+        /// <summary>The value bound to a parameter name, from any parameter object that Dapper takes.</summary>
+        private static object ParameterValue(object param, string name)
+        {
+            switch (param)
+            {
+                case DynamicParameters parameters:
+                    string key = parameters.ParameterNames.FirstOrDefault(parameter => string.Equals(parameter, name, StringComparison.OrdinalIgnoreCase));
+                    return key == null ? null : parameters.Get<object>(key);
+                case IEnumerable<KeyValuePair<string, object>> pairs:
+                    return pairs.FirstOrDefault(pair => string.Equals(pair.Key.TrimStart('@'), name, StringComparison.OrdinalIgnoreCase)).Value;
+                default:
+                    return param?.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase)?.GetValue(param);
+            }
+        }
+
         private IDbTransaction Current(IDbTransaction transaction)
         {
             return transaction ?? _transaction;
@@ -174,7 +207,7 @@ namespace TelriDor.DbConnection
         public DataTable[] ExecuteProcedureEx(string sql, object param = null, IDbTransaction transaction = null, int? commandTimeout = null, CommandType? commandType = null, bool wirteRecord = false)
         {
             var tables = new List<DataTable>();
-            using (IDataReader reader = _connection.ExecuteReader(sql, param, Current(transaction), commandTimeout, commandType))
+            using (IDataReader reader = _connection.ExecuteReader(Prepare(sql, param), param, Current(transaction), commandTimeout, commandType))
             {
                 while (!reader.IsClosed)
                 {
@@ -210,37 +243,37 @@ namespace TelriDor.DbConnection
 
         public int Execute(string sql, object param = null, IDbTransaction transaction = null, int? commandTimeout = null, CommandType? commandType = null)
         {
-            return _connection.Execute(sql, param, Current(transaction), commandTimeout, commandType);
+            return _connection.Execute(Prepare(sql, param), param, Current(transaction), commandTimeout, commandType);
         }
 
         public int ExecuteNonQueryProcedure(string procedure, SqlDbParameters param = null, IDbTransaction transaction = null)
         {
-            return _connection.Execute(procedure, param, Current(transaction), null, CommandType.StoredProcedure);
+            return _connection.Execute(Prepare(procedure, param), param, Current(transaction), null, CommandType.StoredProcedure);
         }
 
         public T QuerySingle<T>(string sql, object param = null, IDbTransaction transaction = null)
         {
-            return _connection.QuerySingle<T>(sql, param, Current(transaction));
+            return _connection.QuerySingle<T>(Prepare(sql, param), param, Current(transaction));
         }
 
         public T QueryFirstOrDefault<T>(string sql, object param = null, IDbTransaction transaction = null, int? commandTimeout = null)
         {
-            return _connection.QueryFirstOrDefault<T>(sql, param, Current(transaction), commandTimeout);
+            return _connection.QueryFirstOrDefault<T>(Prepare(sql, param), param, Current(transaction), commandTimeout);
         }
 
         public dynamic QueryFirstOrDefault(string sql, object param = null, IDbTransaction transaction = null)
         {
-            return _connection.QueryFirstOrDefault(sql, param, Current(transaction));
+            return _connection.QueryFirstOrDefault(Prepare(sql, param), param, Current(transaction));
         }
 
         public T ExecuteScalar<T>(string sql, object param = null, IDbTransaction transaction = null)
         {
-            return _connection.ExecuteScalar<T>(sql, param, Current(transaction));
+            return _connection.ExecuteScalar<T>(Prepare(sql, param), param, Current(transaction));
         }
 
         public T ExecuteSingle<T>(T defaultValue, string sql, object param = null)
         {
-            return DbRow.As(_connection.ExecuteScalar(sql, param, _transaction), defaultValue);
+            return DbRow.As(_connection.ExecuteScalar(Prepare(sql, param), param, _transaction), defaultValue);
         }
 
         public T ExecuteSingle<T>(string sql, object param = null)
@@ -250,7 +283,7 @@ namespace TelriDor.DbConnection
 
         public IEnumerable<T> Query<T>(string sql, object param = null, IDbTransaction transaction = null, bool buffered = true)
         {
-            return _connection.Query<T>(sql, param, Current(transaction), buffered);
+            return _connection.Query<T>(Prepare(sql, param), param, Current(transaction), buffered);
         }
 
         public DbRow SelectFirstRow(string sql, object param = null)

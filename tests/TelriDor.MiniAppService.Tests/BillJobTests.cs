@@ -19,9 +19,10 @@ namespace TelriDor.MiniAppService.Tests
         public void J13_ProductUnitsAreGroupedByProductLargestRateFirst()
         {
             _server.Account(@"INSERT INTO Aps_Bas_Unit (UnitID, UnitName) VALUES ('UN-PCS', 'pcs'), ('UN-BOX', 'box');
-                              INSERT INTO Aps_Bas_PTypeUnit (PTypeID, UnitID, UnitNum, UnitRate, IsDefault, IsStop) VALUES ('PT-J13', 'UN-PCS', 1, 1, 1, 0), ('PT-J13', 'UN-BOX', 2, 12, 0, 0);");
-            JToken product = _server.Call("BaseInfo.GetPTypeUnitList", new { ptypeids = new[] { "PT-J13" } })["Content"]["basedatalist"].Single();
-            Assert.Equal(new[] { "box", "pcs" }, product["unitdatalist"].Select(unit => (string)unit["unitname"]));
+                              INSERT INTO Aps_Bas_PTypeUnit (PTypeID, UnitID, UnitNum, UnitRate, IsDefault, IsStop) VALUES ('PT-J13', 'UN-PCS', 1, 1, 1, 0), ('PT-J13', 'UN-BOX', 2, 12, 0, 0), ('PT-J13B', 'UN-PCS', 1, 1, 1, 0);");
+            JToken products = _server.Call("BaseInfo.GetPTypeUnitList", new { ptypeids = new[] { "PT-J13", "PT-J13B" } })["Content"]["basedatalist"];
+            Assert.Equal(new[] { "box", "pcs" }, products.Single(product => (string)product["ptypeid"] == "PT-J13")["unitdatalist"].Select(unit => (string)unit["unitname"]));
+            Assert.Equal("pcs", (string)products.Single(product => (string)product["ptypeid"] == "PT-J13B")["unitdatalist"].Single()["unitname"]);
         }
 
         [Fact]
@@ -30,6 +31,16 @@ namespace TelriDor.MiniAppService.Tests
             _server.Account("INSERT INTO Aps_Bas_Unit (UnitID, UnitName) VALUES ('UN-J14', 'kg')");
             JArray units = (JArray)_server.Call("WebSelector.GetUnitList", new { }, true)["Content"];
             Assert.Contains(units, unit => (string)unit["UId"] == "UN-J14" && (string)unit["FullName"] == "kg");
+        }
+
+        [Fact]
+        public void J14_CurrencySelectorListsTheCurrenciesHomeCurrencyFirst()
+        {
+            _server.Account(@"CREATE TABLE Ac_Currency (CID NVARCHAR(50), UserCode NVARCHAR(50), FullName NVARCHAR(100), Sysrow INT, Rate DECIMAL(22,8), BasisType INT, Deleted INT);
+                              INSERT INTO Ac_Currency VALUES ('C-USD', 'USD', 'Dollar', 0, 7.1, 0, 0), ('C-RMB', 'RMB', 'Yuan', 1, 1, 0, 0), ('C-OLD', 'OLD', 'Old', 0, 1, 0, 1);");
+            JObject reply = _server.Call("WebSelector.GetCurrencyList", new { }, true);
+            Assert.Equal("SUCCESS", (string)reply["Code"]);
+            Assert.Equal(new[] { "C-RMB", "C-USD" }, reply["Content"].Select(currency => (string)currency["CID"]));
         }
 
         [Fact]

@@ -1,5 +1,7 @@
+using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
+using TelriDor.MiniAppService.Common;
 using Xunit;
 
 namespace TelriDor.MiniAppService.Tests
@@ -74,6 +76,16 @@ namespace TelriDor.MiniAppService.Tests
         }
 
         [Fact]
+        public void J04_NewTrialRowReadsBackAsTrialWithItsDueDate()
+        {
+            // The row WebGetServerConfig makes when the trial starts: only FactoryAppID and the sealed FirstUseDate.
+            _server.Account("INSERT INTO Aps_Sys_RegData (FactoryAppID, FirstUseDate) VALUES ('F-J04T', @FirstUseDate)", new { FirstUseDate = AES.AesEncryptor_Base64("2026-11-01", "F-J04T") });
+            JToken due = _server.Call("WebSystem.GetDueTime", new { FactoryAppID = "F-J04T" }, true)["Content"];
+            Assert.Equal("0", (string)due["regStatus"]);
+            Assert.Equal(new DateTime(2026, 12, 1), (DateTime)due["dueTime"]);
+        }
+
+        [Fact]
         public void J05_ServerLinkRefusesAddressesThatAreNotPublic()
         {
             foreach (string url in new[] { "http://127.0.0.1:8080", "localhost", "ftp://files.example.com" })
@@ -124,6 +136,11 @@ namespace TelriDor.MiniAppService.Tests
             JObject reply = _server.Call("System.GetUserDefinedConfig", new { });
             Assert.Equal("ERROR", (string)reply["Code"]);
             Assert.StartsWith("SQLite error", (string)reply["Msg"]);
+            _server.Account(@"INSERT INTO Aps_Bill_ReportWorkBillData (BillID, Deleted) VALUES ('RW-J09', 0), ('RW-J09-D', 1);
+                              INSERT INTO Aps_Bill_ReportWorkBillUserDefinedData (BillID, UserDefinedID) VALUES ('RW-J09', 'UD-J09'), ('RW-J09-D', 'UD-J09-D');");
+            string Shown(string id) => (string)_server.Call("WebSystem.WebDefinedShow", new { Type = "ReportWork", UserDefinedID = id }, true)["Content"];
+            Assert.Equal("Yes", Shown("UD-J09"));
+            Assert.Equal("No", Shown("UD-J09-D"));
         }
 
         [Fact]
@@ -131,8 +148,10 @@ namespace TelriDor.MiniAppService.Tests
         {
             var memory = new { MemoryType = "Grid", MemoryConfig = "J10", MemoryContent = "{\"width\":120}" };
             Assert.Equal("新增成功", (string)_server.Call("WebBill.WebUpdateUserMemoryConfig", memory, true)["Msg"]);
+            Assert.Equal("更新成功", (string)_server.Call("WebBill.WebUpdateUserMemoryConfig", new { memory.MemoryType, memory.MemoryConfig, MemoryContent = "{\"width\":80}" }, true)["Msg"]);
             JToken saved = _server.Call("WebBill.WebGetUserMemoryConfig", new { memory.MemoryType, memory.MemoryConfig }, true)["Content"].Single();
-            Assert.Equal(memory.MemoryContent, (string)saved["MemoryContent"]);
+            Assert.Equal("{\"width\":80}", (string)saved["MemoryContent"]);
+            Assert.Equal("Grid", (string)saved["MemoryType"]);
         }
 
         [Fact]

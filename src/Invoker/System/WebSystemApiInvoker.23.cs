@@ -289,7 +289,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                     }
                     else if (Info.Type == "ReportWork")
                     {
-                        Sql = string.Format("SELECT COUNT(1) FROM Aps_Bill_ReportWorkBillUserDefinedData  defined WHERE EXISTS(SELECT 1 from Aps_Bill_ReportWorkBill where BillID=defined.BillID and Deleted='0' ) AND UserDefinedID = @UserDefinedID");
+                        Sql = string.Format("SELECT COUNT(1) FROM Aps_Bill_ReportWorkBillUserDefinedData  defined WHERE EXISTS(SELECT 1 from Aps_Bill_ReportWorkBillData where BillID=defined.BillID and Deleted='0' ) AND UserDefinedID = @UserDefinedID");
                     }
                     else if (Info.Type == "Process")
                     {
