@@ -2,10 +2,15 @@
 // sealed requests), the mini-app backstage (Backstage/<Method>), the registration form service
 // (Register/SubmitProductReg) and the registration SOAP service (Registration). Served with the application
 // under CloudStandIn/<service>[/<method>] (web.config); the settings MiniAppProxyUrl, WxAppBackstageUrl,
-// ProductRegUrl and ProductRegSoapUrl point at it (start.sh writes them to src/standin.config). It keeps every
-// request as read while it runs (a GET, e.g. CloudStandIn/Received, replies them as JSON) and accepts
-// everything except the registration and activation methods (GetServerRegActivate, RegDogNoUnBind,
-// SubmitProductReg), which it always refuses.
+// ProductRegUrl and ProductRegSoapUrl point at it (start.sh writes them to src/standin.config). While it runs
+// it keeps every request as read (a GET, e.g. CloudStandIn/Received, replies them as JSON) and the factories
+// sent to SubmitServerAccountInfo, by FactoryAppID: an id it has not kept is recorded with the fields sent and
+// a FactoryID and FactoryAppKey of its own making (FactoryCode is the AccountCode); an id kept with another
+// AccountCode is answered "Inconformity" and left as it is; otherwise the record is updated and answered
+// "ExistNormal", with the record as kept in FactoryData. DeleteServerAccountInfo forgets the id. Other proxy
+// methods are accepted and echoed. It refuses, always, the registration and activation methods
+// (GetServerRegActivate, RegDogNoUnBind, SubmitProductReg, the SOAP service), and on the backstage any method
+// but those the pages call (SubmitServerMigration, SubmitServerInfo, SubmitServerZT, SubmitServerZTUser).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,6 +28,14 @@ namespace Stubs.CloudServices
         /// Every request received: service, method and the request as read.
         /// </summary>
         public static readonly List<object> Received = new List<object>();
+
+        /// <summary>
+        /// The factories sent, by FactoryAppID. A record is replaced, never changed, so a reply can hold it
+        /// after the lock.
+        /// </summary>
+        static readonly Dictionary<string, JObject> Factories = new Dictionary<string, JObject>();
+
+        static readonly string[] BackstageMethods = { "SubmitServerMigration", "SubmitServerInfo", "SubmitServerZT", "SubmitServerZTUser" };
 
         static readonly string Refusal = JsonConvert.SerializeObject(new { ReCode = "0", ReMessage = "注册申请未受理!" });
 
@@ -49,16 +62,16 @@ namespace Stubs.CloudServices
                 string aesKey = Common("DES", "DecryptDES", (string)sealedRequest["EncryptKey"]);
                 JObject request = JObject.Parse(Common("AES", "AesDecryptor_Base64", (string)sealedRequest["ReqData"], aesKey, true));
                 Keep(service, method, request);
+                if (method == "DeleteServerAccountInfo")
+                {
+                    lock (Factories) Factories.Remove((string)request["FactoryAppID"] ?? "");
+                }
                 context.Response.Write(JsonConvert.SerializeObject(new
                 {
                     ResCode = method == "RegDogNoUnBind" ? 0 : 1,
                     ResData = method switch
                     {
-                        "SubmitServerAccountInfo" => new
-                        {
-                            FactoryState = "ExistNormal",
-                            FactoryData = new { FactoryID = request["FactoryAppID"], FactoryAppKey = request["FactoryAppID"], FactoryCode = request["AccountCode"], FactoryName = request["FactoryName"] }
-                        },
+                        "SubmitServerAccountInfo" => SubmitServerAccountInfo(request),
                         "GetServerRegActivate" => new { RegActivateState = "DogNoInexistence" },
                         _ => (object)request
                     }
@@ -67,7 +80,8 @@ namespace Stubs.CloudServices
             else if (service == "Backstage")
             {
                 Keep(service, method, JObject.Parse(body));
-                context.Response.Write(JsonConvert.SerializeObject(new { ResCode = 1, ResMessage = "" }));
+                bool known = BackstageMethods.Contains(method);
+                context.Response.Write(JsonConvert.SerializeObject(new { ResCode = known ? 1 : 0, ResMessage = known ? "" : "未知的方法: " + method }));
             }
             else if (service == "Register")
             {
@@ -84,6 +98,27 @@ namespace Stubs.CloudServices
                 context.Response.Write("<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>"
                     + "<" + operation + "Response xmlns=\"http://tempuri.org/\"><" + operation + "Result>" + Refusal + "</" + operation + "Result></" + operation + "Response>"
                     + "</soap:Body></soap:Envelope>");
+            }
+        }
+
+        /// <summary>
+        /// Records the factory sent, or updates it unless it is kept with another AccountCode.
+        /// </summary>
+        static object SubmitServerAccountInfo(JObject request)
+        {
+            string id = (string)request["FactoryAppID"] ?? "";
+            lock (Factories)
+            {
+                Factories.TryGetValue(id, out JObject kept);
+                if (kept != null && (string)kept["AccountCode"] != (string)request["AccountCode"])
+                {
+                    return new { FactoryState = "Inconformity", FactoryData = kept };
+                }
+                JObject factory = (JObject)request.DeepClone();
+                factory["FactoryID"] = kept?["FactoryID"] ?? Guid.NewGuid().ToString();
+                factory["FactoryAppKey"] = kept?["FactoryAppKey"] ?? Guid.NewGuid().ToString("N");
+                factory["FactoryCode"] = factory["AccountCode"];
+                return new { FactoryState = "ExistNormal", FactoryData = Factories[id] = factory };
             }
         }
 
