@@ -60,6 +60,15 @@ namespace TelriDor.MiniAppService.Common
 		}
 
 		#region 解密
+		private static byte[] PadLeft(byte[] value, int length)
+		{
+			if (value.Length >= length)
+				return value;
+			var padded = new byte[length];
+			Buffer.BlockCopy(value, 0, padded, length - value.Length, value.Length);
+			return padded;
+		}
+
 		private bool CompareBytearrays(byte[] a, byte[] b)
 		{
 			if (a.Length != b.Length)
@@ -114,12 +123,13 @@ namespace TelriDor.MiniAppService.Common
 				// them out.
 				RSAparms.Modulus = binr.ReadBytes(GetIntegerSize(binr));
 				RSAparms.Exponent = binr.ReadBytes(GetIntegerSize(binr));
-				RSAparms.D = binr.ReadBytes(GetIntegerSize(binr));
-				RSAparms.P = binr.ReadBytes(GetIntegerSize(binr));
-				RSAparms.Q = binr.ReadBytes(GetIntegerSize(binr));
-				RSAparms.DP = binr.ReadBytes(GetIntegerSize(binr));
-				RSAparms.DQ = binr.ReadBytes(GetIntegerSize(binr));
-				RSAparms.InverseQ = binr.ReadBytes(GetIntegerSize(binr));
+				int halfLength = (RSAparms.Modulus.Length + 1) / 2;
+				RSAparms.D = PadLeft(binr.ReadBytes(GetIntegerSize(binr)), RSAparms.Modulus.Length);
+				RSAparms.P = PadLeft(binr.ReadBytes(GetIntegerSize(binr)), halfLength);
+				RSAparms.Q = PadLeft(binr.ReadBytes(GetIntegerSize(binr)), halfLength);
+				RSAparms.DP = PadLeft(binr.ReadBytes(GetIntegerSize(binr)), halfLength);
+				RSAparms.DQ = PadLeft(binr.ReadBytes(GetIntegerSize(binr)), halfLength);
+				RSAparms.InverseQ = PadLeft(binr.ReadBytes(GetIntegerSize(binr)), halfLength);
 			}
 			RSA.ImportParameters(RSAparms);
 			return RSA;
