@@ -213,6 +213,7 @@ namespace TelriDor.MiniAppService.Common
             }
             catch (System.Exception ex)
             {
+                throw;
             }
         }
 
@@ -433,7 +434,7 @@ namespace TelriDor.MiniAppService.Common
             }
             catch (Exception ex)
             {
-
+                throw;
             }
             return result;
         }
