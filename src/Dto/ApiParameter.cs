@@ -53,12 +53,11 @@ namespace TelriDor.MiniAppService.Dto
                 // Blocks on the async read; under a synchronization context this can deadlock if
                 // the continuation needs the request thread.
                 string param = writer.ReadToEndAsync().Result;
-                // An empty or blank body deserialises to null, and then the method check below
-                // throws NullReferenceException.
+                // An empty or blank body deserialises to null.
                 s3PostParm = JsonConvert.DeserializeObject<S3PostParm>(param);
             }
             MethodType = request.HttpMethod;
-            if (s3PostParm.method != null)
+            if (s3PostParm != null && s3PostParm.method != null)
             {
                 // Lower-cased so that method names match whatever case the client sends; lookups
                 // must use lower-case keys.

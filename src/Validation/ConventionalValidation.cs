@@ -8,7 +8,7 @@ namespace TelriDor.MiniAppService.Validation
         {
             // Checks run in order and stop at the first missing field, so only one error is
             // reported per request.
-            if (string.IsNullOrEmpty(parameter.s3PostParm.method))
+            if (parameter.s3PostParm == null || string.IsNullOrEmpty(parameter.s3PostParm.method))
             {
                 return new ValidationResult(ApiCode.Error, "Api方法缺失！");
             }
