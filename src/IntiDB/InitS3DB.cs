@@ -36,7 +36,7 @@ namespace TelriDor.MiniAppService.IntiDB
                     // Row 0 is read as the version and row 1 as the date, in the order of the
                     // UNION ALL branches. Both are compared trimmed and in lower case.
                     VersionOld = dtVersion.Rows[0][0].ToString().Trim().ToLower();
-                    DateEditOld = dtVersion.Rows[1][0].ToString().Trim().ToLower();
+                    DateEditOld = dtVersion.Rows.Count > 1 ? dtVersion.Rows[1][0].ToString().Trim().ToLower() : string.Empty;
                     // Any difference in either the version or the date re-runs all the scripts. A
                     // downgrade is treated the same as an upgrade.
                     if ("V2.1.1.0".ToLower() != VersionOld || "2025-06-19".ToLower() != DateEditOld)
