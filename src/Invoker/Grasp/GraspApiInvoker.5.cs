@@ -123,7 +123,7 @@ namespace TelriDor.MiniAppService.Invoker.Grasp
                 }
                 else
                 {
-                    if (prod.sortparam == "Default")
+                    if (prod.sortparam == "Default" || !Regex.IsMatch(prod.sortparam, @"^[A-Za-z_][A-Za-z0-9_\.]*$"))
                     {
                         strDefaultOrderby = " oindex.BillDate,odetail.ID ";
                     }
@@ -135,7 +135,10 @@ namespace TelriDor.MiniAppService.Invoker.Grasp
                 // A sorttype of "0" gives descending order and any other value gives ascending.
                 // When it is null or empty it is set to "0" above, so the default is newest first,
                 // with odetail.ID breaking ties within a date.
-                strOrderby = " order by  " + strDefaultOrderby + (prod.sorttype == "0" ? " desc " : " asc");
+                string strDirection = prod.sorttype == "0" ? " desc " : " asc";
+                strOrderby = strDefaultOrderby.Length > 0
+                    ? " order by  oindex.BillDate" + strDirection + ",odetail.ID" + strDirection
+                    : " order by  " + prod.sortparam + strDirection;
                 //以下是SQL拼接分页条件的部分
                 int rows = int.Parse(prod.pagesize) * (int.Parse(prod.pagenum));
                 int pagerow = int.Parse(prod.pagesize) * (int.Parse(prod.pagenum) - 1);
@@ -249,9 +252,10 @@ namespace TelriDor.MiniAppService.Invoker.Grasp
                     }
                     catch (Exception)
                     {
-                        // Any failure while syncing, querying or loading images ends here. The
-                        // method then still returns SUCCESS with the data gathered so far.
+                        // Any failure while syncing, querying or loading images ends here. After
+                        // the rollback the exception is passed on, so the method returns ERROR.
                         content.Rollback();
+                        throw;
                     }
                 }
                 return new ExecuteResult(ResCodeEnum.SUCCESS, "成功", "", data);
@@ -487,9 +491,10 @@ namespace TelriDor.MiniAppService.Invoker.Grasp
                     }
                     catch (Exception)
                     {
-                        // A failure inside this block ends in a rollback, and the method still
-                        // returns SUCCESS with whatever data holds.
+                        // A failure inside this block ends in a rollback, and the exception is
+                        // passed on so the method returns ERROR.
                         content.Rollback();
+                        throw;
                     }
                 }
                 return new ExecuteResult(ResCodeEnum.SUCCESS, "成功", "", data);
