@@ -224,11 +224,11 @@ namespace TelriDor.MiniAppService.Invoker.Grasp
                     else
                     {
                         // Substring checks, not equality: any word containing "name" or "type" is
-                        // sent to the product table, so a bom column such as bomname or bomtypeid
-                        // is qualified as p.bomname or p.bomtypeid.
-                        if (model.sortparam.Contains("ptypecode") || model.sortparam.Contains("ptypename") ||
+                        // sent to the product table, except words starting with "bom", which stay
+                        // on the BOM table.
+                        if (!model.sortparam.StartsWith("bom") && (model.sortparam.Contains("ptypecode") || model.sortparam.Contains("ptypename") ||
                             model.sortparam.Contains("name") || model.sortparam.Contains("namepy")
-                            || model.sortparam.Contains("standard") || model.sortparam.Contains("type") || model.sortparam.Contains("area"))
+                            || model.sortparam.Contains("standard") || model.sortparam.Contains("type") || model.sortparam.Contains("area")))
                         {
                             model.sortparam = "p." + model.sortparam;
                         }
