@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace TelriDor.MiniAppService.Invoker.Grasp
 {
@@ -88,13 +89,17 @@ namespace TelriDor.MiniAppService.Invoker.Grasp
                 string sortColumn = string.Empty;
                 if (string.IsNullOrEmpty(reqmodel.sortparam))
                 {
-                    // Any sortparam other than empty or "Default" leaves sortColumn empty. That
-                    // yields "order by  desc", which fails in SQL and returns the ERROR result.
+                    // A sortparam that is a plain column name is sorted on; any other value
+                    // falls back to the bill date and detail ID.
                     sortColumn = " task.BillDate,detail.ID ";
                 }
-                else if (reqmodel.sortparam == "Default")
+                else if (reqmodel.sortparam == "Default" || !Regex.IsMatch(reqmodel.sortparam, @"^[A-Za-z_][A-Za-z0-9_\.]*$"))
                 {
                     sortColumn = " task.BillDate,detail.ID ";
+                }
+                else
+                {
+                    sortColumn = reqmodel.sortparam;
                 }
                 // Unless sorttype is "0", the sort is ascending. An empty sorttype falls back to
                 // "0", so the default is newest bill date first.
@@ -102,7 +107,8 @@ namespace TelriDor.MiniAppService.Invoker.Grasp
                 {
                     reqmodel.sorttype = "0";
                 }
-                sqlorder = " order by  " + sortColumn + (reqmodel.sorttype == "0" ? " desc " : " asc");
+                string sortDir = reqmodel.sorttype == "0" ? " desc " : " asc";
+                sqlorder = " order by  " + sortColumn.Replace(",", sortDir + ",") + sortDir;
 
                 // pagesize 20 and pagenum 2 give top 40 and keep rows 21 to 40. detail.ID in the
                 // ordering breaks ties on BillDate, so pages do not overlap.
@@ -122,6 +128,7 @@ namespace TelriDor.MiniAppService.Invoker.Grasp
                                         INNER JOIN Aps_Bas_Unit u ON pu.UnitID=u.UnitID
                                         Where 1=1  AND (task.IfAudit=1 ) AND task.IsStop=0 AND detail.IsStop=0 --已审核订单，未中止明细
                                         {sqlWhere}  
+                                        {sqlorder}
                                     ) temp_row
                                     where rownumber>{exceptnum};");
 
