@@ -165,6 +165,10 @@ namespace TelriDor.MiniAppService.Invoker.Grasp
                                 detailparams.Add("pid" + paramindex, PTypeItem.erppid);
                                 detailparams.Add("ptypeid" + paramindex, PTypeItem.ptypeid);
                             }
+                            else
+                            {
+                                continue;
+                            }
                             if (!string.IsNullOrEmpty(PTypeItem.erpitemid))
                             {
                                 pitem = pitem + " and ws.ItemID =@itemid" + paramindex;
