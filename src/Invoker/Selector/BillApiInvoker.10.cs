@@ -54,7 +54,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
 
                 string sql = $@" SELECT body.BillID,body.DetailID AS detailid,task.BillID AS taskbillid,SortNum,ProcessType,task.TaskProcessID,p.ProcessCode AS taskprocesscode,p.ProcessName AS taskprocessname,body.ReportWorkQtyRatio,
                                         body.ProductionCycle,body.PlanManHour,task.PlanBaseQty,task.CompleteBaseQty,task.GoodBaseQty,task.DefectsBaseQty,task.Complete,
-                                        CAST((task.CompleteBaseQty/body.PlanBaseQty)*100 AS NUMERIC(5,0)) AS completeratio,
+                                        CAST(ISNULL((task.CompleteBaseQty/NULLIF(body.PlanBaseQty,0))*100,0) AS NUMERIC(5,0)) AS completeratio,
                                         task.PlanBeginTime,task.PlanEndTime,
                                         task.RealityBeginTime,task.RealityEndTime,body.Comment 
                                         FROM dbo.Aps_Bill_WorkOrderProcessBody body
