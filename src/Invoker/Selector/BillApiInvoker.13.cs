@@ -78,7 +78,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                             string sql1 = @"UPDATE Aps_Bill_WorkOrderIndex SET Deleted='1',DeleteTime=GETDATE(),DeleteLoginID=@loginid WHERE BillID=@BillID
                                                  DELETE Aps_Bill_TaskProducer WHERE BillID IN (SELECT BillID FROM Aps_Bill_TaskIndex WHERE WorkOrderBillID = @BillID)
                                                               UPDATE Aps_Bill_TaskIndex SET Deleted = '1',DeleteTime=GETDATE(),DeleteLoginID=@loginid WHERE WorkOrderBillID = @BillID
-                                                              UPDATE Aps_Bill_ReportWorkBillData SET Deleted = '1',DeleteTime=GETDATE(),DeleteLoginID=@loginid WHERE WorkOrderBillID = @BillID
+                                                              UPDATE Aps_Bill_ReportWorkBillData SET Deleted = '1',DeleteTime=GETDATE(),DeleteLoginID=@loginid WHERE WorkOrderBillID = @BillID AND Deleted = '0'
                                                               DELETE Aps_Bill_WorkOrderProcessBody WHERE BillID = @BillID
                                                               DELETE Aps_Bill_WorkOrderUserDefinedData WHERE BillID = @BillID
                                                               ";
@@ -388,7 +388,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                                 strBom.Append(") ;");
                             }
                         }
-                        if (obj.billbommaterials.Count > 0)
+                        if (obj.billbommaterials.Count > 0 || !string.IsNullOrEmpty(strChangeBom))
                         {
                             if (!string.IsNullOrEmpty(strBom.ToString()))
                             {
@@ -431,7 +431,9 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                                                                             --原工单ID条件
                                                                             AND ABRWBD.WorkOrderBillID=@editbillid
                                                                             --新工单任务的编辑原工单任务ID条件
-                                                                            AND ABTI.EditTaskBillID=ABRWBD.TaskBillID;
+                                                                            AND ABTI.EditTaskBillID=ABRWBD.TaskBillID
+                                                                            --只迁移本次编辑时作废的报工
+                                                                            AND ABRWBD.DeleteTime>=(SELECT DeleteTime FROM Aps_Bill_WorkOrderIndex WHERE BillID=@editbillid);
                                                                             
                                                                             INSERT INTO dbo.Aps_Bill_ReportWorkBillDefects
                                                                             (BillID,ProductionUserID,TaskProcessID,PTypeUnitID,DefectsID,DefectsUnitQty,DefectsBaseQty,CreateTime,UpdateTime,IsStop,Comment)
