@@ -89,12 +89,11 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                     string baseqty = "0";
                     string IsIncludeDefectsQtyBit = "0";
                     //配置：是否包含不良品入账
-                    if (sql_IsIncludeDefectsQty.ToLower() == "true")
+                    if (sql_IsIncludeDefectsQty != null && sql_IsIncludeDefectsQty.ToLower() == "true")
                     {
                         IsIncludeDefectsQtyBit = "1";
-                        // Both quantities are parsed here without an empty check, so a blank
-                        // defect quantity throws. The catch below turns that into an error result.
-                        decimal totalqty = decimal.Parse(reqModel.goodbaseqty) + decimal.Parse(reqModel.defectsbaseqty);
+                        // A blank quantity counts as 0 here, as in the insert below.
+                        decimal totalqty = decimal.Parse(string.IsNullOrEmpty(reqModel.goodbaseqty) ? "0" : reqModel.goodbaseqty) + decimal.Parse(string.IsNullOrEmpty(reqModel.defectsbaseqty) ? "0" : reqModel.defectsbaseqty);
                         baseqty = totalqty.ToString();
                     }
                     else
@@ -136,16 +135,16 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                         {
                             loginid = reqModel.loginid,
                             billid = reqModel.billid,
-                            BaseQty = baseqty,
-                            goodbaseqty = reqModel.goodbaseqty,
-                            defectsbaseqty = reqModel.defectsbaseqty,
+                            BaseQty = string.IsNullOrEmpty(baseqty) ? "0" : baseqty,
+                            goodbaseqty = string.IsNullOrEmpty(reqModel.goodbaseqty) ? "0" : reqModel.goodbaseqty,
+                            defectsbaseqty = string.IsNullOrEmpty(reqModel.defectsbaseqty) ? "0" : reqModel.defectsbaseqty,
                             IsIncludeDefectsQtyBit = IsIncludeDefectsQtyBit,
                             wagestotal = reqModel.wagestotal
                         });
                     SqlDbParameters param = new SqlDbParameters();
                     param.Add("@billid", reqModel.billid);
-                    // Blank quantities are sent to the procedure as 0. The insert above takes the
-                    // raw strings instead.
+                    // Blank quantities are sent to the procedure as 0. The insert above does the
+                    // same.
                     param.Add("@goodbaseqty", string.IsNullOrEmpty(reqModel.goodbaseqty) ? 0 : decimal.Parse(reqModel.goodbaseqty));
                     param.Add("@defectsbaseqty", string.IsNullOrEmpty(reqModel.defectsbaseqty) ? 0 : decimal.Parse(reqModel.defectsbaseqty));
                     param.Add("@wagestotal", string.IsNullOrEmpty(reqModel.wagestotal) ? 0 : decimal.Parse(reqModel.wagestotal));
