@@ -149,11 +149,11 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                             // scratch. It is the sum of all non-deleted body rows of this bill
                             // type for the work order, not an increment. BOM rows are matched by
                             // SysID = MaterialDetailID, and bodies with MaterialDetailID 0 or less
-                            // are ignored. A BOM row with no matching bodies keeps its previous
-                            // value.
+                            // are ignored. A BOM row with no matching bodies is set to 0.
                             if (objData.billheaddata.billtype== "MaterialBill")
                             {
-                                dbContext.Execute(@"update Aps_Bill_WorkOrderBomMaterials SET MaterialBaseQty=temp.MaterialBaseQty from 
+                                dbContext.Execute(@"update Aps_Bill_WorkOrderBomMaterials SET MaterialBaseQty=0 where BillID=@workorderbillid;
+                                            update Aps_Bill_WorkOrderBomMaterials SET MaterialBaseQty=temp.MaterialBaseQty from 
                                             (
                                                 select head.WorkOrderBillID,body.MaterialDetailID,SUM(body.BaseQty) as MaterialBaseQty 
                                                 from Aps_Bill_MaterialBillBody body
@@ -165,7 +165,8 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                             }
                             else if (objData.billheaddata.billtype == "MaterialBackBill")
                             {
-                                dbContext.Execute(@"update Aps_Bill_WorkOrderBomMaterials SET MaterialBackBaseQty=temp.MaterialBackBaseQty from 
+                                dbContext.Execute(@"update Aps_Bill_WorkOrderBomMaterials SET MaterialBackBaseQty=0 where BillID=@workorderbillid;
+                                            update Aps_Bill_WorkOrderBomMaterials SET MaterialBackBaseQty=temp.MaterialBackBaseQty from 
                                             (
                                                 select head.WorkOrderBillID,body.MaterialDetailID,SUM(body.BaseQty) as MaterialBackBaseQty 
                                                 from Aps_Bill_MaterialBillBody body
