@@ -41,7 +41,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
 
                 //1. 初始化动态生成查询字符串 
                 string querytempstr = string.Empty;
-                string sqlOrderBy = string.Empty;
+                string sqlOrderBy = " ORDER BY mi.ApplyDateTime DESC ";
                 string sqlbilltypes = string.Empty;
                 string sqlapplyuserids = string.Empty;
                 string sqlktypeids = string.Empty;
