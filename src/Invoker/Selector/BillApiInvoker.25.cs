@@ -278,6 +278,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                                                     itemresult.resultcode = "MoreThanPlanBaseQty";
                                                     itemresult.resultmsg = "【失败】报工数量超过计划数";
                                                     reqModel.billresultlist.Add(itemresult);
+                                                    ctx.Rollback();
                                                     continue;
                                                 };
                                             }
@@ -294,6 +295,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                                                     itemresult.resultcode = "MoreThanPlanBaseQty";
                                                     itemresult.resultmsg = "【失败】报工数量超过计划数";
                                                     reqModel.billresultlist.Add(itemresult);
+                                                    ctx.Rollback();
                                                     continue;
                                                 }
                                                 else
@@ -319,6 +321,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                                                     itemresult.resultcode = "MoreThanPlanBaseQty";
                                                     itemresult.resultmsg = "【失败】报工数量超过计划数";
                                                     reqModel.billresultlist.Add(itemresult);
+                                                    ctx.Rollback();
                                                     continue;
                                                 };
                                             }
@@ -336,6 +339,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                                                     itemresult.resultcode = "MoreThanPlanBaseQty";
                                                     itemresult.resultmsg = "【失败】报工数量超过计划数";
                                                     reqModel.billresultlist.Add(itemresult);
+                                                    ctx.Rollback();
                                                     continue;
                                                 }
                                                 else
@@ -438,7 +442,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                                             _insertINcolname.Append("DefectsUnitQty,");
                                             _insertINcolvalue.Append(SqlNumber(!string.IsNullOrEmpty(reqParam.billdefectslist[i].defectsunitqty) ? reqParam.billdefectslist[i].defectsunitqty : "0") + ",");
 
-                                            string insertdefectsbaseqtystr = (decimal.Parse(reqParam.billdefectslist[i].defectsunitqty) * decimal.Parse(_ptyperate)).ToString("0.########");
+                                            string insertdefectsbaseqtystr = (decimal.Parse(!string.IsNullOrEmpty(reqParam.billdefectslist[i].defectsunitqty) ? reqParam.billdefectslist[i].defectsunitqty : "0") * decimal.Parse(_ptyperate)).ToString("0.########");
 
                                             _insertINcolname.Append("DefectsBaseQty,");
                                             _insertINcolvalue.Append("'" + insertdefectsbaseqtystr + "',");
@@ -872,7 +876,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                                         _insertINcolname.Append("DefectsUnitQty,");
                                         _insertINcolvalue.Append(SqlNumber(!string.IsNullOrEmpty(reqParam.billdefectslist[i].defectsunitqty) ? reqParam.billdefectslist[i].defectsunitqty : "0") + ",");
 
-                                        string insertdefectsbaseqtystr = (decimal.Parse(reqParam.billdefectslist[i].defectsunitqty) * decimal.Parse(_ptyperate)).ToString("0.########");
+                                        string insertdefectsbaseqtystr = (decimal.Parse(!string.IsNullOrEmpty(reqParam.billdefectslist[i].defectsunitqty) ? reqParam.billdefectslist[i].defectsunitqty : "0") * decimal.Parse(_ptyperate)).ToString("0.########");
 
                                         _insertINcolname.Append("DefectsBaseQty,");
                                         _insertINcolvalue.Append("'" + insertdefectsbaseqtystr + "',");
@@ -1262,7 +1266,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                                 _insertINcolname.Append("DefectsUnitQty,");
                                 _insertINcolvalue.Append(SqlNumber(!string.IsNullOrEmpty(reqParam.billdefectslist[i].defectsunitqty) ? reqParam.billdefectslist[i].defectsunitqty : "0") + ",");
 
-                                string insertdefectsbaseqtystr = (decimal.Parse(reqParam.billdefectslist[i].defectsunitqty) * decimal.Parse(_ptyperate)).ToString("0.########");
+                                string insertdefectsbaseqtystr = (decimal.Parse(!string.IsNullOrEmpty(reqParam.billdefectslist[i].defectsunitqty) ? reqParam.billdefectslist[i].defectsunitqty : "0") * decimal.Parse(_ptyperate)).ToString("0.########");
 
                                 _insertINcolname.Append("DefectsBaseQty,");
                                 _insertINcolvalue.Append("'" + insertdefectsbaseqtystr + "',");
