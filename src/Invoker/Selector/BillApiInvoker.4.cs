@@ -190,6 +190,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                         dbcontext.Query<SubmitTaskBillBatchOperate_taskbillid>("select BillID as taskbillid,billcode as taskbillcode from Aps_Bill_TaskIndex where BillID in @billIds",
                             new { billIds = pararesObj.taskbillids }).ToList()
                              .ForEach(item => { item.resultcode = StateConstraint.ResultCode.ERROR; });
+                        throw;
 
 
                     }
