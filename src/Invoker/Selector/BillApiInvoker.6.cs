@@ -195,7 +195,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                                         dbo.FN_Aps_NumberClearZero(CAST(task.completebaseqty AS VARCHAR(100))) AS completebaseqty,
                                         dbo.FN_Aps_NumberClearZero(CAST(task.goodbaseqty AS VARCHAR(100))) AS goodbaseqty,
                                         dbo.FN_Aps_NumberClearZero(CAST(task.defectsbaseqty AS VARCHAR(100))) AS defectsbaseqty,cast(task.complete as varchar(10)) AS complete,
-                                        CAST((task.CompleteBaseQty/task.PlanBaseQty)*100 AS NUMERIC(5,0)) AS completeratio,
+                                        CAST((task.CompleteBaseQty/NULLIF(task.PlanBaseQty,0))*100 AS NUMERIC(5,0)) AS completeratio,
                                         task.planbegintime ,task.planendtime,task.realitybegintime,task.realityendtime,
                                         CASE WHEN task.billdistributedstate ='0' THEN 'Undistributed' WHEN task.billdistributedstate ='1' THEN 'Allocated' ELSE '' END AS  billdistributedstate,
                                         CASE WHEN task.BillState!='9' AND task.planendtime<GETDATE() THEN 'Overdue' 

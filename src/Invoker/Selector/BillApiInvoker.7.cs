@@ -735,7 +735,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                                         bill.goodsnumber,bill.producedate,bill.validdate,task.taskprocessid,abp.ProcessCode as taskprocesscode,abp.ProcessName as taskprocessname,
                                         dbo.FN_Aps_NumberClearZero(CAST(body.ReportWorkQtyRatio  AS VARCHAR(100)))  as reportworkqtyratio,task.reportworkscope,abu.UnitName AS baseunitname,
                                         dbo.FN_Aps_NumberClearZero(CAST(task.planbaseqty  AS VARCHAR(100))) as planbaseqty,dbo.FN_Aps_NumberClearZero(CAST(task.completebaseqty  AS VARCHAR(100))) as completebaseqty,dbo.FN_Aps_NumberClearZero(CAST(task.goodbaseqty  AS VARCHAR(100))) as goodbaseqty,dbo.FN_Aps_NumberClearZero(CAST(task.defectsbaseqty  AS VARCHAR(100))) as defectsbaseqty,task.complete,
-										CAST((task.CompleteBaseQty/task.PlanBaseQty)*100 AS NUMERIC(5,0)) AS completeratio,
+										CAST((task.CompleteBaseQty/NULLIF(task.PlanBaseQty,0))*100 AS NUMERIC(5,0)) AS completeratio,
 										ISNULL(CASE WHEN CONVERT(varchar(10), task.planbegintime,120)='1900-01-01' THEN '' ELSE CONVERT(varchar(16), task.planbegintime , 120) END,'')  as planbegintime ,
 										ISNULL(CASE WHEN CONVERT(varchar(10), task.planendtime,120)='1900-01-01' THEN '' ELSE CONVERT(varchar(16), task.planendtime , 120) END,'')  as planendtime  ,
 										ISNULL(CASE WHEN CONVERT(varchar(10), task.realitybegintime,120)='1900-01-01' THEN '' ELSE CONVERT(varchar(16), task.realitybegintime ,120) END,'')  as realitybegintime  ,

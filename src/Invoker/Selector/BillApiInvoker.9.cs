@@ -356,7 +356,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                 if (!string.IsNullOrEmpty(p.realityendtime_comparisonoperators))
                 {
                     //精确度
-                    string accuracy = string.IsNullOrEmpty(p.realitybegintime_compareaccuracy) ? "19" : Utils.GetLengthByCompareaccuracy(p.realitybegintime_compareaccuracy);
+                    string accuracy = string.IsNullOrEmpty(p.realityendtime_compareaccuracy) ? "19" : Utils.GetLengthByCompareaccuracy(p.realityendtime_compareaccuracy);
                     // Same operator rules as for plan begin time, applied to the actual end time.
                     switch (p.realityendtime_comparisonoperators)
                     {
@@ -693,10 +693,13 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                     // row with one column per requested id. max() picks the value when an id
                     // repeats for a bill. The outer filter then ties the pivoted row to the
                     // current bill.
+                    if (!string.IsNullOrEmpty(UserDefinedIDCondition))
+                    {
                     selectwhere += " AND EXISTS(SELECT 1 FROM (SELECT * FROM (\r\n" +
                                     @"                    SELECT BillID, UserDefinedID, UserDefinedValue FROM Aps_Bill_WorkOrderUserDefinedData) p PIVOT
                         (max(UserDefinedValue) FOR UserDefinedID IN (" + UserDefinedIDCondition + @") ) AS pvt 
                     ) abw where abw.BillID=bill.BillID " + UserDefinedIDSelect + " ) ";
+                    }
 
                 }
 
@@ -939,7 +942,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                                     LEFT JOIN dbo.Aps_Bas_Unit abu ON abp.UnitID=abu.UnitID
                                     LEFT JOIN dbo.Aps_Sys_User createuser ON bill.CreateLoginID = createuser.LoginID
                                     LEFT JOIN dbo.Aps_Sys_User updateuser ON bill.UpdateLoginID = updateuser.LoginID
-                                    where 1=1 and bill.Deleted='0' " + selectwhere + @" 
+                                    where 1=1 and bill.Deleted='0' and (1=1 " + selectwhere + @" )
                                     ) a WHERE a.id BETWEEN @pageBegin AND @pageEnd ";
 
                 //初始化数据库链接
@@ -1057,7 +1060,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                                                             dbo.FN_Aps_NumberClearZero(CAST(task.CompleteBaseQty AS VARCHAR(100))) AS CompleteBaseQty,
                                                             dbo.FN_Aps_NumberClearZero(CAST(task.GoodBaseQty AS VARCHAR(100))) AS GoodBaseQty,
                                                             dbo.FN_Aps_NumberClearZero(CAST(task.DefectsBaseQty AS VARCHAR(100))) AS DefectsBaseQty,
-                                                            CAST((task.CompleteBaseQty/task.PlanBaseQty)*100 AS NUMERIC(5,0))  AS completeratio,
+                                                            CAST((task.CompleteBaseQty/NULLIF(task.PlanBaseQty,0))*100 AS NUMERIC(5,0))  AS completeratio,
                                                             CONVERT(VARCHAR(20),task.PlanBeginTime,120) AS PlanBeginTime,
                                                             CONVERT(VARCHAR(20),task.PlanEndTime,120) AS PlanEndTime,
                                                             CONVERT(VARCHAR(20),task.RealityBeginTime,120) AS RealityBeginTime,
@@ -1113,7 +1116,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                                     LEFT JOIN dbo.Aps_Bas_Unit abu ON abp.UnitID=abu.UnitID
                                     LEFT JOIN dbo.Aps_Sys_User createuser ON bill.CreateLoginID = createuser.LoginID
                                     LEFT JOIN dbo.Aps_Sys_User updateuser ON bill.CreateLoginID = updateuser.LoginID
-                                    where 1=1 and bill.Deleted='0' " + billstatesummarizedwhere + $@"
+                                    where 1=1 and bill.Deleted='0' and (1=1 " + billstatesummarizedwhere + $@" )
                                     ) a GROUP BY a.billstate";
 
                     // The parameter set matches the list query, minus the page bounds. Every @name
