@@ -165,7 +165,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
 
                 }
                 else
-                    orderBy += " SysID asc";
+                    orderBy += " BOM.SysID asc";
 
                 // This is the TOP count, which is the last row number of the requested page, not
                 // the page size itself. With pagesize 20 and pagenum 3, TOP is 60 and rows 41 to
@@ -288,7 +288,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
 
                 }
                 else
-                    orderBy += " SysID asc";
+                    orderBy += " p.SysID asc";
                 var pagesize = int.Parse(param.pagesize) * int.Parse(param.pagenum);
 
                 var pageIdx = int.Parse(param.pagesize) * (int.Parse(param.pagenum) - 1);
