@@ -127,10 +127,10 @@ namespace TelriDor.MiniAppService.Invoker.System
                         sCompleteBaseQty = "WI.CompleteBaseQty = TI.GoodBaseQty +  TI.DefectsBaseQty";
                         sWhere = "TI.GoodBaseQty + TI.DefectsBaseQty";
                     }
-                    else
+                    else if (model.ConfigKey == "WorkOrderProcessScheduleIncludeDefects")
                     {
-                        // This branch also runs for every other config key, so saving any setting
-                        // recomputes task CompleteBaseQty and completion from good counts alone.
+                        // This branch runs only for this config key when defects are not included,
+                        // recomputing task CompleteBaseQty and completion from good counts alone.
                         sql += string.Format(@"	--不包含不良品数(工序进度计算公式)
 	                                            --修改任务单据数量  根据配置【工序进度计算包含不良品数】是否包含不良品
 	                                            UPDATE  Aps_Bill_TaskIndex SET CompleteBaseQty = GoodBaseQty WHERE  
@@ -153,7 +153,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                     }
                     #region 工单完成数据的计算
                     // The work order recalculation is appended only for this key; for other keys
-                    // the batch holds just the setting update and the task updates above.
+                    // the batch holds just the setting update.
                     if (model.ConfigKey == "WorkOrderProcessScheduleIncludeDefects")
                     {
                         sql += string.Format(@"
