@@ -199,7 +199,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                 }
                 using (var db = Manger.Resolve<IDbContextFactory>().CreateDbContext(entity.ZTDBName))
                 {
-                    if (entity.Type == "1")
+                    if (entity.Type != "0")
                     {
                         var sqlstr = string.Format(@"select CAST(LimitValue as int) from Aps_Sys_UserLimit where LimitID='PC_Defects_Del' AND LoginID=@LoginID");
                         var limitdel = db.QueryFirstOrDefault<int>(sqlstr, new
