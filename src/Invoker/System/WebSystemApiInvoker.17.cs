@@ -160,7 +160,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                     if (dt.DeletedState== "Stop")
                     {
                         falseNum = db.QueryFirstOrDefault<int>("SELECT COUNT(1) FROM Aps_Bas_Process WHERE IsStop ='1' AND Deleted='0'");
-                        sql = string.Format(@"UPDATE Aps_Bas_Process SET UpdateLoginID=@LoginID,UpdateTime=CONVERT(NVARCHAR(50), GETDATE(),121) " + stateStr+ " WHERE IsStop ='1' AND Deleted='0';");
+                        sql = string.Format(@"UPDATE Aps_Bas_Process SET UpdateLoginID=@LoginID,UpdateTime=CONVERT(NVARCHAR(50), GETDATE(),121) " + stateStr+ " WHERE IsStop ='1' AND Deleted='0'" + (dt.Type == "0" ? " AND NOT EXISTS (SELECT 1 FROM dbo.Aps_Bill_TaskIndex T WHERE T.TaskProcessID=Aps_Bas_Process.ProcessID AND T.Deleted='0')" : "") + ";");
                     }
                     else
                     {
