@@ -86,7 +86,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                         {
                             return new ExecuteResult(ResCodeEnum.ERROR, "当前用户没有工艺路线编辑权限", "","当前用户没有工艺路线编辑权限");
                         };
-                        Command = String.Format(@"UPDATE Aps_Bas_ProcessRoutingIndex SET RoutingCode=@RoutingCode,RoutingName= @RoutingName,Comment=@Comment,UpdateTime=GETDATE(),UpdateLoginID=@LoginID WHERE RoutingID=@RoutingID;");
+                        Command = String.Format(@"SET XACT_ABORT ON;BEGIN TRAN;UPDATE Aps_Bas_ProcessRoutingIndex SET RoutingCode=@RoutingCode,RoutingName= @RoutingName,Comment=@Comment,UpdateTime=GETDATE(),UpdateLoginID=@LoginID WHERE RoutingID=@RoutingID;");
                         _Param.Add("LoginID", getResult.LoginID);
                         _Param.Add("RoutingID", getResult.RoutingID);
                         if (getResult.ProcessList.Count > 0)
@@ -119,6 +119,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                                 customizeIndex++;
                             }
                         };
+                        Command += "COMMIT TRAN;";
                     };
                     _Param.Add("RoutingCode", getResult.RoutingCode);
                     _Param.Add("RoutingName", getResult.RoutingName);
@@ -150,7 +151,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                 if (getModel.Type == "1")
                 {
                      strSql = string.Format(@"SELECT '' as SysID,1 AS RowIndex,'1' ProcessType,'' ProcessID,'所有人' AS workLimit,1 AS ReportWorkQtyRatio,'' as RoutingID;");
-                     _querySql = string.Format(@"   SELECT '' RoutingID,'' UserDefinedID,'' UserDefinedName,'' UserDefinedType,'' UserDefinedValue;");
+                     _querySql = string.Format(@"   SELECT '' RoutingID,'' SortNum,'' UserDefinedID,'' UserDefinedName,'' UserDefinedType,'' UserDefinedValue;");
                 }
                 else
                 {
@@ -164,7 +165,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                                             WHERE RoutingID =@RoutingID
                                             ORDER BY Abp.SortNum ASC;
                                             DROP TABLE #WebScopeList;");
-                    _querySql = string.Format(@"  SELECT ABPUD.RoutingID,ASUDC.UserDefinedID,ASUDC.UserDefinedName,ASUDC.UserDefinedType,ABPUD.UserDefinedValue FROM Aps_Bas_ProcessRoutingBodyUserDefinedData ABPUD INNER JOIN Aps_Sys_UserDefinedConfig_Process ASUDC ON ASUDC.UserDefinedID = ABPUD.UserDefinedID;");
+                    _querySql = string.Format(@"  SELECT ABPUD.RoutingID,ABPUD.SortNum,ASUDC.UserDefinedID,ASUDC.UserDefinedName,ASUDC.UserDefinedType,ABPUD.UserDefinedValue FROM Aps_Bas_ProcessRoutingBodyUserDefinedData ABPUD INNER JOIN Aps_Sys_UserDefinedConfig_Process ASUDC ON ASUDC.UserDefinedID = ABPUD.UserDefinedID;");
                 };
 
                 strSql +=string.Format(@"SELECT UserDefinedID,UserDefinedName,UserDefinedType FROM dbo.Aps_Sys_UserDefinedConfig_Process;" + _querySql + "");
@@ -203,7 +204,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                         {
                             string col = dt3.Rows[k]["UserDefinedName"].ToString();
                             string RoutingID = dt3.Rows[k]["RoutingID"].ToString();
-                            if (dt1.Columns.Contains(col) && RoutingID == dt1.Rows[i]["RoutingID"].ToString())
+                            if (dt1.Columns.Contains(col) && RoutingID == dt1.Rows[i]["RoutingID"].ToString() && dt3.Rows[k]["SortNum"].ToString() == dt1.Rows[i]["RowIndex"].ToString())
                             {
                                 string dr = dt3.Rows[k]["UserDefinedValue"].ToString();
                                 dt1.Rows[i][col] = dr;
