@@ -82,14 +82,16 @@ namespace TelriDor.MiniAppService.Invoker.System
 
                     if (tb.Length > 0)
                     {
-                        // Row 0 is read without a row check. When the scope is 1 but no reporters
-                        // are set, the grouped query returns no rows and this throws, so the catch
-                        // branch replies with an error.
-                        GroupNames = tb[0].Rows[0]["UserStr"].ToString();
-                        // For scope 1 the ratio is passed through FN_Aps_NumberClearZero.
-                        // Otherwise the SQL always returns 1 together with the all-users label,
-                        // and the stored ratio is not used.
-                        ReportWorkQtyRatio = tb[0].Rows[0]["ReportWorkQtyRatio"].ToString();
+                        // Row 0 is read only when present. When the scope is 1 but no reporters
+                        // are set, the grouped query returns no rows and the defaults are kept.
+                        if (tb[0].Rows.Count > 0)
+                        {
+                            GroupNames = tb[0].Rows[0]["UserStr"].ToString();
+                            // For scope 1 the ratio is passed through FN_Aps_NumberClearZero.
+                            // Otherwise the SQL always returns 1 together with the all-users label,
+                            // and the stored ratio is not used.
+                            ReportWorkQtyRatio = tb[0].Rows[0]["ReportWorkQtyRatio"].ToString();
+                        }
                         dt = tb[1];
                     }
                     else
