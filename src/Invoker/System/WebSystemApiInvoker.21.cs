@@ -192,7 +192,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                         sql = string.Format("SELECT COUNT(1) FROM Aps_Bas_WagesConfig WHERE PTypeID =@PTypeID AND UnitID =@UnitID AND ProcessID=@ProcessID AND WagePricingWay =@WagePricingWay AND IsStop ='0'  " + allParameterSql);
                         if (dbContext.QueryFirstOrDefault<int>(sql, checkParam) > 0)
                         {
-                            return new ExecuteResult(ResCodeEnum.SUCCESS, "", "", "已存在工资类型为【产品、计量单位、工序、计价方式】的数据");
+                            return new ExecuteResult(ResCodeEnum.ERROR, "", "", "已存在工资类型为【产品、计量单位、工序、计价方式】的数据");
                         }
                     }
                     else if (!String.IsNullOrEmpty(requestModel.PtypeID) && !String.IsNullOrEmpty(requestModel.UnitID) && !String.IsNullOrEmpty(requestModel.WagePricingWay))
@@ -201,7 +201,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                         sql = string.Format("SELECT COUNT(1) FROM Aps_Bas_WagesConfig WHERE PTypeID =@PTypeID AND  UnitID=@UnitID AND ProcessID=@ProcessID AND WagePricingWay =@WagePricingWay AND IsStop ='0' " + allParameterSql);
                         if (dbContext.QueryFirstOrDefault<int>(sql, checkParam) > 0)
                         {
-                            return new ExecuteResult(ResCodeEnum.SUCCESS, "", "", "已存在工资类型为【产品、计量单位、计价方式】的数据");
+                            return new ExecuteResult(ResCodeEnum.ERROR, "", "", "已存在工资类型为【产品、计量单位、计价方式】的数据");
                         }
                     }
                     else if (!String.IsNullOrEmpty(requestModel.ProcessID) && !String.IsNullOrEmpty(requestModel.WagePricingWay))
@@ -210,7 +210,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                         sql = string.Format("SELECT COUNT(1) FROM Aps_Bas_WagesConfig WHERE  PTypeID =@PTypeID AND  UnitID=@UnitID AND ProcessID=@ProcessID AND WagePricingWay =@WagePricingWay AND IsStop ='0' " + allParameterSql);
                         if (dbContext.QueryFirstOrDefault<int>(sql, checkParam) > 0)
                         {
-                            return new ExecuteResult(ResCodeEnum.SUCCESS, "", "", "已存在工资类型为【工序、计价方式】的数据");
+                            return new ExecuteResult(ResCodeEnum.ERROR, "", "", "已存在工资类型为【工序、计价方式】的数据");
                         }
                     }
                     else if (!String.IsNullOrEmpty(requestModel.WagePricingWay))
@@ -219,7 +219,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                         sql = string.Format("SELECT COUNT(1) FROM Aps_Bas_WagesConfig WHERE PTypeID =@PTypeID AND  UnitID=@UnitID AND ProcessID=@ProcessID AND  WagePricingWay =@WagePricingWay AND IsStop ='0' " + allParameterSql);
                         if (dbContext.QueryFirstOrDefault<int>(sql, checkParam) > 0)
                         {
-                            return new ExecuteResult(ResCodeEnum.SUCCESS, "", "", "已存在工资类型为【计价方式】的数据");
+                            return new ExecuteResult(ResCodeEnum.ERROR, "", "", "已存在工资类型为【计价方式】的数据");
                         }
                     }
                     #endregion
