@@ -287,7 +287,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                             }
                         }
 
-                        if (req.billbommaterials.Count > 0)
+                        if (req.billbommaterials.Count > 0 || !string.IsNullOrEmpty(modelSql))
                         {
                             if (!string.IsNullOrEmpty(sqlItemMaterialsAllSql.ToString()))
                             {
