@@ -108,8 +108,10 @@ namespace TelriDor.MiniAppService.Invoker.System
 
                                 // Both parameters are always passed, but only the BodyUserDefined
                                 // queries use @detailid. When no row matches, the default value
-                                // (null) is stored as the field value.
-                                value = dbContext.QueryFirstOrDefault<string>(sqlstr, new { id = model.BillID, detailid = model.DetailID });
+                                // (null) is stored as the field value; a location with no query
+                                // also stores null.
+                                value = string.IsNullOrEmpty(sqlstr) ? null : dbContext.QueryFirstOrDefault<string>(sqlstr, new { id = model.BillID, detailid = model.DetailID });
+                                sqlstr = "";
                                 resData.Add(new WebGetWorkBillRelatedFieldResModel()
                                 {
                                     userdefinedid = dt.Rows[i]["UserDefinedID"].ToString(),
@@ -156,7 +158,8 @@ namespace TelriDor.MiniAppService.Invoker.System
                                     sqlstr = $"SELECT {QuoteColumnName(dt.Rows[i]["AssociationBillFieldID"])} FROM Bill_SaleBill_UserDefine WHERE BillNumberID = @id AND ID = @detailid";
                                 }
 
-                                value = dbContext.QueryFirstOrDefault<string>(sqlstr, new { id = model.BillID, detailid = model.DetailID });
+                                value = string.IsNullOrEmpty(sqlstr) ? null : dbContext.QueryFirstOrDefault<string>(sqlstr, new { id = model.BillID, detailid = model.DetailID });
+                                sqlstr = "";
                                 resData.Add(new WebGetWorkBillRelatedFieldResModel()
                                 {
                                     userdefinedid = dt.Rows[i]["UserDefinedID"].ToString(),
@@ -201,7 +204,8 @@ namespace TelriDor.MiniAppService.Invoker.System
                                     sqlstr = $"SELECT {QuoteColumnName(dt.Rows[i]["AssociationBillFieldID"])} FROM Bill_SelfMadeTaskBill_UserDefine WHERE BillNumberID = @id AND ID = @detailid";
                                 }
 
-                                value = dbContext.QueryFirstOrDefault<string>(sqlstr, new { id = model.BillID, detailid = model.DetailID });
+                                value = string.IsNullOrEmpty(sqlstr) ? null : dbContext.QueryFirstOrDefault<string>(sqlstr, new { id = model.BillID, detailid = model.DetailID });
+                                sqlstr = "";
                                 resData.Add(new WebGetWorkBillRelatedFieldResModel()
                                 {
                                     userdefinedid = dt.Rows[i]["UserDefinedID"].ToString(),
