@@ -116,8 +116,8 @@ namespace TelriDor.MiniAppService.Invoker.System
                         //得到本月的最后一天
                         DateTime MonthLastDay = MonthFirstDay.AddMonths(1).AddDays(-1);
                         // The month bounds are written as date literals. In March, for example,
-                        // they are 1 March and 31 March.
-                        keyWhere2 += " AND WorkingTime.ReportWorkEndTime  BETWEEN '" + MonthFirstDay + "' AND '" + MonthLastDay + "'  ";
+                        // they are from 1 March up to, but not including, 1 April.
+                        keyWhere2 += " AND WorkingTime.ReportWorkEndTime >= '" + MonthFirstDay + "' AND WorkingTime.ReportWorkEndTime < '" + MonthLastDay.AddDays(1) + "'  ";
                     }
                 }
                 // Every LIKE parameter wraps SearchValue in %, so matches are substrings. LoginID
