@@ -48,7 +48,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                                             SELECT @GoodsWorkNum = COUNT(1)  FROM Aps_Bill_WorkOrderIndex WHERE Deleted='0'  AND BillState ='9' AND( ( CONVERT(NVARCHAR(10), RealityBeginTime, 120) <= @BeginDate OR  CONVERT(NVARCHAR(10), RealityBeginTime, 120) <= @EndDate )  AND CONVERT(NVARCHAR(10), RealityEndTime, 120) >= @BeginDate)
  
                                             SELECT  @WorkNum AS WorkNum,@CqNum AS CqNum,dbo.FN_Aps_NumberClearZero(@PlanNum) AS PlanNum,dbo.FN_Aps_NumberClearZero(@GoodNum) AS GoodNum,
-                                            dbo.FN_Aps_NumberClearZero(@DefectsNum) AS DefectsNum, dbo.FN_Aps_NumberClearZero( CAST((@DefectsNum / ISNULL(@PlanNum,1)) * 100 AS NUMERIC(28,2)) )  AS  DefectsRate,CAST((@hourNum/24)/ NULLIF(@GoodsWorkNum,0) AS NUMERIC(28,2))  AS WorkCycle
+                                            dbo.FN_Aps_NumberClearZero(@DefectsNum) AS DefectsNum, dbo.FN_Aps_NumberClearZero( CAST((@DefectsNum / NULLIF(@PlanNum,0)) * 100 AS NUMERIC(28,2)) )  AS  DefectsRate,CAST((@hourNum/24)/ NULLIF(@GoodsWorkNum,0) AS NUMERIC(28,2))  AS WorkCycle
                                             ");
 
                 // The property names must stay BeginDate and EndDate so they bind to the
@@ -141,7 +141,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                 // A product counts only when at least one of its work orders has an approved
                 // report created in the range. The good quantity summed is the work order's own
                 // total, not the reported amounts.
-                var str = string.Format($@"SELECT TOP 5 P.PTypeName,P.PTypeCode,dbo.FN_Aps_NumberClearZero(SUM(ABWI.GoodBaseQty)) GoodBaseQty,CAST((SUM(ABWI.GoodBaseQty) / SUM(ABWI.PlanBaseQty))* 100 AS NUMERIC(28,2)) pace FROM dbo.Aps_Bill_WorkOrderIndex ABWI 
+                var str = string.Format($@"SELECT TOP 5 P.PTypeName,P.PTypeCode,dbo.FN_Aps_NumberClearZero(SUM(ABWI.GoodBaseQty)) GoodBaseQty,CAST((SUM(ABWI.GoodBaseQty) / NULLIF(SUM(ABWI.PlanBaseQty),0))* 100 AS NUMERIC(28,2)) pace FROM dbo.Aps_Bill_WorkOrderIndex ABWI 
                                              INNER JOIN dbo.Aps_Bas_PType P ON ABWI.ProductPTypeID = P.PTypeID
                                              INNER JOIN (SELECT WorkOrderBillID FROM Aps_Bill_ReportWorkBillData WHERE 1=1 AND Deleted='0'  AND BillAudit='1' {SearchDate} GROUP BY WorkOrderBillID  ) RI ON RI.WorkOrderBillID = ABWI.BillID
                                              WHERE 1=1 AND ABWI.GoodBaseQty > 0
