@@ -39,7 +39,7 @@ namespace TelriDor.MiniAppService.Invoker.System
 
                     db.Execute(@"DECLARE @BeforeBillState INT;
                                  SELECT @BeforeBillState = BillState FROM Aps_Bill_WorkOrderIndex WHERE BillID = @WorkOrderBillID;
-                                 UPDATE Aps_Bill_WorkOrderIndex SET BillStateBeforeCancel = @BeforeBillState WHERE BillID  = @WorkOrderBillID", sqlParam);
+                                 UPDATE Aps_Bill_WorkOrderIndex SET BillStateBeforeCancel = @BeforeBillState WHERE BillID  = @WorkOrderBillID AND BillState <> '10'", sqlParam);
                     
                     if (modelWebProductionWorkBillState.Type == "start")
                     {
