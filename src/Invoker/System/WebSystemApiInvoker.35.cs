@@ -165,9 +165,9 @@ namespace TelriDor.MiniAppService.Invoker.System
                 // either side turns that filter off.
                 if (request.ReportQtyMin != 0 && request.ReportQtyMax != 0)
                 {
-                    // This condition goes into the page query, not the temp table query, so it
-                    // narrows the returned page but not the total count.
-                    dataGirdSql = dataGirdSql + " AND ReportQty BETWEEN'" + request.ReportQtyMin + "' AND '" + request.ReportQtyMax + "' ";//报工数量
+                    // This condition goes into the temp table query, so it narrows both the pages
+                    // and the total count.
+                    whereSql = whereSql + " AND (ABR.GoodUnitQty + ABR.DefectsUnitQty) BETWEEN'" + request.ReportQtyMin + "' AND '" + request.ReportQtyMax + "' ";//报工数量
                 }
 
                 if (request.GoodsQtyMin != 0 && request.GoodsQtyMax != 0)
