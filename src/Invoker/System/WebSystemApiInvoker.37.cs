@@ -32,7 +32,9 @@ namespace TelriDor.MiniAppService.Invoker.System
                     if (context.QuerySingle<string>("select ConfigValue from Aps_Sys_ConfigData where ConfigKey='WorkOrderReportWorkCanNotMoreThanPlanBaseQty'").ToLower() == "true")
                     {
                         var Taskplandata = context.QuerySingle<decimal>("select (PlanBaseQty-GoodBaseQty-DefectsBaseQty) as yuQty from Aps_Bill_TaskIndex where BillID=@billid", new { billid = Model.TaskBillID });
-                        if (Taskplandata < (decimal.Parse(Model.GoodBaseQty) + decimal.Parse(Model.DefectsBaseQty)))
+                        string PlanUnitRate = context.QuerySingle<string>("select UnitRate from Aps_Bas_PTypeUnit where IsStop=0 and PTypeID=@ptypeid and UnitID=@unitid", new { ptypeid = Model.ProductPTypeID, unitid = Model.PTypeUnitID }) ?? "1";
+                        decimal ReportBaseQty = (decimal.Parse(string.IsNullOrEmpty(Model.GoodUnitQty) ? "0" : Model.GoodUnitQty) + decimal.Parse(string.IsNullOrEmpty(Model.DefectsUnitQty) ? "0" : Model.DefectsUnitQty)) * decimal.Parse(PlanUnitRate);
+                        if (Taskplandata < ReportBaseQty)
                         {
                             return new ExecuteResult(ResCodeEnum.ERROR, "系统开启【工序的报工总数不能超过计划数】配置，当前报工数量累计大于任务计划数", "", "");
                         }
