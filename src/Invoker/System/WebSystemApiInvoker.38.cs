@@ -59,7 +59,14 @@ namespace TelriDor.MiniAppService.Invoker.System
                         // before comparing. For example, with plan 100, good 60 and defects 10 on
                         // the task, 30 remain; if this report held 20, the new good plus defects
                         // may total at most 50.
-                        if (noreportbaseqty + aftercountbaseqty < decimal.Parse(getReportBill.GoodBaseQty) + decimal.Parse(getReportBill.DefectsBaseQty))
+                        string checkrate = dblink.QuerySingle<string>("select UnitRate from Aps_Bas_PTypeUnit where IsStop=0 and PTypeID=@ptypeid and UnitID=@unitid", new
+                        {
+                            ptypeid = getReportBill.ProductPTypeID,
+                            unitid = getReportBill.PTypeUnitID
+                        }) ?? "1";
+                        string checkgood = (decimal.Parse(string.IsNullOrEmpty(getReportBill.GoodUnitQty) ? "0" : getReportBill.GoodUnitQty) * decimal.Parse(checkrate)).ToString("0.########");
+                        string checkdefects = (decimal.Parse(string.IsNullOrEmpty(getReportBill.DefectsUnitQty) ? "0" : getReportBill.DefectsUnitQty) * decimal.Parse(checkrate)).ToString("0.########");
+                        if (noreportbaseqty + aftercountbaseqty < decimal.Parse(checkgood) + decimal.Parse(checkdefects))
                         {
                             return new ExecuteResult(ResCodeEnum.ERROR, "系统开启【工序的报工总数不能超过计划数】配置，当前报工数量累计大于任务计划数", "", "");
                         }
@@ -138,7 +145,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                         DefectsUnitQty = getReportBill.DefectsUnitQty,
                         DefectsBaseQty = defectsqty,
                         ReportWorkBeginTime = getReportBill.ReportWorkBeginTime,
-                        ReportWorkEndTime = getReportBill.ReportWorkBeginTime,
+                        ReportWorkEndTime = getReportBill.ReportWorkEndTime,
                         WorkHour = getReportBill.WorkHour,
                         WorkMinute = getReportBill.WorkMinute,
                         WagePricingWay = getReportBill.WagePricingWay,
