@@ -56,7 +56,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                                         INNER JOIN Aps_Bill_WorkOrderIndex WI ON WI.BillID = ErpC.BillID
                                         INNER JOIN dbo.Aps_Bas_PType P ON P.PTypeID = ErpC.ProductPTypeID
                                         LEFT JOIN Bas_PType_Item PItem ON PItem.ItemID = ErpC.ErpItemID
-                                        LEFT JOIN (SELECT WorkOrderBillID,SUM(DefectsBaseQty) TaskGoodBaseQty FROM dbo.Aps_Bill_TaskIndex  WHERE 1=1 AND Deleted = '0' GROUP BY WorkOrderBillID) Task ON Task.WorkOrderBillID = WI.BillID
+                                        LEFT JOIN (SELECT WorkOrderBillID,SUM(GoodBaseQty) TaskGoodBaseQty FROM dbo.Aps_Bill_TaskIndex  WHERE 1=1 AND Deleted = '0' GROUP BY WorkOrderBillID) Task ON Task.WorkOrderBillID = WI.BillID
                                         --INNER JOIN Bill_SelfMadeIndex BI ON BI.BillNumberId = ErpC.ErpBillID AND BI.BillCode= ErpC.ErpBillCode
                                         INNER JOIN dbo.Aps_Sys_User U ON U.LoginID = ErpC.CreateLoginID
                                         WHERE ErpC.Deleted = '0' {where}
