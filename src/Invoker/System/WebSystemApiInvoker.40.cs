@@ -44,7 +44,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                         if (erpBillTab.Rows[0]["BillStatus"].ToString() == "0")
                         {
 
-                            if (_conn.Execute("UPDATE Aps_Bill_ErpGenerateCompletionBill SET Deleted = '1' WHERE BillID =@WorkBillID AND SysID =@SysID",
+                            if (_conn.Execute("UPDATE Aps_Bill_ErpGenerateCompletionBill SET Deleted = '1' WHERE BillID =@WorkBillID AND SysID =@SysID AND Deleted = '0'",
                                 new { WorkBillID = input.WorkBillID, SysID = input.SysID }) > 0)
                             {
                                 //更新工单指标
@@ -118,7 +118,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                                     "false")
                                 {
 
-                                    if (_conn.Execute("UPDATE Aps_Bill_ErpGenerateCompletionBill SET Deleted = '1' WHERE BillID =@WorkBillID AND SysID =@SysID",
+                                    if (_conn.Execute("UPDATE Aps_Bill_ErpGenerateCompletionBill SET Deleted = '1' WHERE BillID =@WorkBillID AND SysID =@SysID AND Deleted = '0'",
                                         new { WorkBillID = input.WorkBillID, SysID = input.SysID }) > 0)
                                     {
                                         //部分更新工单指标
