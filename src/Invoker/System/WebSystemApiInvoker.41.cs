@@ -101,7 +101,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                     // NUMERIC(28,sumNb). For example, 90 good and 10 defective give
                     // GoodBaseQtyRate 90 and DefectsBaseQtyRate 10.
                     ShowColumn = $@" P.PTypeID,P.PTypeName,P.PTypeCode,P.Standard,P.Type,Unit.UnitName,dbo.FN_Aps_NumberClearZero(SUM(RWB.GoodBaseQty)+SUM(RWB.DefectsBaseQty))  ReportNum,dbo.FN_Aps_NumberClearZero(SUM(RWB.GoodBaseQty))  GoodBaseQty,dbo.FN_Aps_NumberClearZero(SUM(RWB.DefectsBaseQty)) DefectsBaseQty,
-                                                    dbo.FN_Aps_NumberClearZero(cast((SUM(RWB.GoodBaseQty) / (SUM(RWB.GoodBaseQty)+SUM(RWB.DefectsBaseQty)))*100 as NUMERIC(28,{sumNb}))) as  GoodBaseQtyRate, dbo.FN_Aps_NumberClearZero(cast((SUM(RWB.DefectsBaseQty)/ (SUM(RWB.GoodBaseQty)+SUM(RWB.DefectsBaseQty)))*100 as NUMERIC(28,{sumNb}))) as  DefectsBaseQtyRate";
+                                                    dbo.FN_Aps_NumberClearZero(cast((SUM(RWB.GoodBaseQty) / NULLIF(SUM(RWB.GoodBaseQty)+SUM(RWB.DefectsBaseQty),0))*100 as NUMERIC(28,{sumNb}))) as  GoodBaseQtyRate, dbo.FN_Aps_NumberClearZero(cast((SUM(RWB.DefectsBaseQty)/ NULLIF(SUM(RWB.GoodBaseQty)+SUM(RWB.DefectsBaseQty),0))*100 as NUMERIC(28,{sumNb}))) as  DefectsBaseQtyRate";
                     GroupByWhere = $@"   GROUP BY  P.PTypeID,P.PTypeName,P.PTypeCode,P.Standard,P.Type,Unit.UnitName  ";
                 }
                 else if (param.DimSumVal == "2")
