@@ -76,17 +76,17 @@ namespace TelriDor.MiniAppService.Invoker.System
                 //报工开工时间
                 if (!string.IsNullOrEmpty(param.ReportWorkBeginTimeBegin) || (!string.IsNullOrEmpty(param.ReportWorkBeginTimeEnd)))
                 {
-                    whereStr += " AND CONVERT(NVARCHAR(50),RWB.ReportWorkBeginTime,120)  BETWEEN @ReportWorkBeginTimeBegin AND @ReportWorkBeginTimeEnd ";
+                    whereStr += " AND (@ReportWorkBeginTimeBegin = '' OR CONVERT(NVARCHAR(50),RWB.ReportWorkBeginTime,120) >= @ReportWorkBeginTimeBegin) AND (@ReportWorkBeginTimeEnd = '' OR CONVERT(NVARCHAR(50),RWB.ReportWorkBeginTime,120) <= @ReportWorkBeginTimeEnd) ";
                 }
                 //报工完工时间
                 if (!string.IsNullOrEmpty(param.ReportWorkEndTimeBegin) || (!string.IsNullOrEmpty(param.ReportWorkEndTimeEnd)))
                 {
-                    whereStr += " AND CONVERT(NVARCHAR(50),RWB.ReportWorkEndTime,120)  BETWEEN @ReportWorkEndTimeBegin AND @ReportWorkEndTimeEnd ";
+                    whereStr += " AND (@ReportWorkEndTimeBegin = '' OR CONVERT(NVARCHAR(50),RWB.ReportWorkEndTime,120) >= @ReportWorkEndTimeBegin) AND (@ReportWorkEndTimeEnd = '' OR CONVERT(NVARCHAR(50),RWB.ReportWorkEndTime,120) <= @ReportWorkEndTimeEnd) ";
                 }
                 //报工时间
                 if (!string.IsNullOrEmpty(param.ReportWorkCreateTimeBegin) || (!string.IsNullOrEmpty(param.ReportWorkCreateTimeEnd)))
                 {
-                    whereStr += " AND CONVERT(NVARCHAR(50),RWB.CreateTime,120)  BETWEEN @ReportWorkCreateTimeBegin AND @ReportWorkCreateTimeEnd ";
+                    whereStr += " AND (@ReportWorkCreateTimeBegin = '' OR CONVERT(NVARCHAR(50),RWB.CreateTime,120) >= @ReportWorkCreateTimeBegin) AND (@ReportWorkCreateTimeEnd = '' OR CONVERT(NVARCHAR(50),RWB.CreateTime,120) <= @ReportWorkCreateTimeEnd) ";
                 }
                 #region 表头维度
                 string field = string.Empty;
