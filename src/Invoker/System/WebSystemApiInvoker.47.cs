@@ -162,7 +162,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                                 WHILE (@Ds>=0)
                                 BEGIN
                                     INSERT INTO #ScreenWorkQty_Date(Date)
-                                    SELECT CONVERT(VARCHAR(10),DATEADD(d,-@Ds,GETDATE()),120);
+                                    SELECT CONVERT(VARCHAR(10),DATEADD(d,-@Ds,@End),120);
                                     SET @Ds = @Ds-1
                                 END
 
@@ -170,8 +170,8 @@ namespace TelriDor.MiniAppService.Invoker.System
 							            INNER JOIN (
 							            SELECT CONVERT(NVARCHAR(10),RealityEndTime,120) RealityEndTime,COUNT(1) WorkNum,dbo.FN_Aps_NumberClearZero(SUM(GoodBaseQty) + SUM(DefectsBaseQty))  WorkReportNum FROM dbo.Aps_Bill_WorkOrderIndex  WHERE 1=1 AND Deleted='0' AND BillState='9' GROUP BY CONVERT(NVARCHAR(10),RealityEndTime,120)
 							            ) WI ON D.Date = WI.RealityEndTime
-							            WHERE 1=1 ORDER BY D.Date; SELECT * FROM #WebScreenWorkQtyList WHERE RowIndex BETWEEN @Page AND @PageSize  DROP TABLE #ScreenWorkQty_Date,#WebScreenWorkQtyList";
-                    // The page bounds go straight into BETWEEN on RowIndex, and RowIndex is
+							            WHERE 1=1 ORDER BY D.Date; SELECT * FROM #WebScreenWorkQtyList WHERE RowIndex BETWEEN (@Page-1)*@PageSize+1 AND @Page*@PageSize  DROP TABLE #ScreenWorkQty_Date,#WebScreenWorkQtyList";
+                    // The page bounds are computed from Page and PageSize for BETWEEN on RowIndex, and RowIndex is
                     // numbered by WorkNum descending, so rows are picked by work order count
                     // rather than by date.
                     var dt = xcon.QueryDataTable(sql, new { Begin = pubModel.Begin, End = pubModel.End, Page = pubModel.Page, PageSize = pubModel.PageSize });
