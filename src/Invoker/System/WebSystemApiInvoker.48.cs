@@ -66,13 +66,13 @@ namespace TelriDor.MiniAppService.Invoker.System
                                 WHILE (@Ds>=0)
                                 BEGIN
                                     INSERT INTO #DefectsFx_Date(Date)
-                                    SELECT CONVERT(VARCHAR(10),DATEADD(d,-@Ds,GETDATE()),120);
+                                    SELECT CONVERT(VARCHAR(10),DATEADD(d,-@Ds,@End),120);
                                     SET @Ds = @Ds-1
                                 END
 							SELECT ROW_NUMBER() OVER(ORDER BY RI.DefectsBaseQty DESC) RowIndex,SUBSTRING(D.Date,6,10) AS Date,RI.GoodBaseQty,RI.DefectsBaseQty INTO  #WebScreenDefectsFxList FROM #DefectsFx_Date D 
 							INNER JOIN (SELECT CONVERT(NVARCHAR(10),CreateTime,120) CreateTime,dbo.FN_Aps_NumberClearZero(SUM(GoodBaseQty))   GoodBaseQty,dbo.FN_Aps_NumberClearZero(SUM(DefectsBaseQty))  DefectsBaseQty FROM Aps_Bill_ReportWorkBillData WHERE 1=1 AND Deleted='0' AND BillAudit=1 GROUP BY CONVERT(NVARCHAR(10),CreateTime,120)
 							) RI ON D.Date = RI.CreateTime
-							WHERE 1=1  ORDER BY D.Date ; SELECT * FROM #WebScreenDefectsFxList WHERE RowIndex BETWEEN {0} AND {1} ; DROP TABLE #DefectsFx_Date,#WebScreenDefectsFxList", _Model.Page.ToString(), _Model.PageSize.ToString());
+							WHERE 1=1  ORDER BY D.Date ; SELECT * FROM #WebScreenDefectsFxList WHERE RowIndex BETWEEN ({0}-1)*{1}+1 AND {0}*{1} ; DROP TABLE #DefectsFx_Date,#WebScreenDefectsFxList", _Model.Page.ToString(), _Model.PageSize.ToString());
                     DataTable _DT = _DB.QueryDataTable(_Sql, new { Begin = _Model.Begin ?? string.Empty, End = _Model.End ?? string.Empty });
                     return new ExecuteResult(ResCodeEnum.SUCCESS, "", "", _DT);
                 }
@@ -108,7 +108,7 @@ namespace TelriDor.MiniAppService.Invoker.System
 							WHERE 1=1 AND RI.Deleted = '0' AND RI.BillAudit=1  {0}
 							GROUP BY D.DefectsName
 							ORDER BY SUM(RWD.DefectsBaseQty) DESC;
-;                           SELECT * FROM #WebDefectsFBList WHERE RowIndex BETWEEN {1} AND {2} ; DROP TABLE #WebDefectsFBList", _Where, _Model.Page.ToString(), _Model.PageSize.ToString());
+;                           SELECT * FROM #WebDefectsFBList WHERE RowIndex BETWEEN ({1}-1)*{2}+1 AND {1}*{2} ; DROP TABLE #WebDefectsFBList", _Where, _Model.Page.ToString(), _Model.PageSize.ToString());
                     DataTable _DT = _DB.QueryDataTable(_Sql, new { Begin = _Model.Begin, End = _Model.End });
                     return new ExecuteResult(ResCodeEnum.SUCCESS, "", "", _DT);
                 }
