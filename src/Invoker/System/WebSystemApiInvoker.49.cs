@@ -39,7 +39,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                 using (var context = Manger.Resolve<IDbContextFactory>().CreateDbContext(item.ZTDBName))
                 {
                     DataTable Data = context.QueryDataTable(sql);
-                    return new ExecuteResult(ResCodeEnum.ERROR, "", "", Data);
+                    return new ExecuteResult(ResCodeEnum.SUCCESS, "", "", Data);
                 }
             }
             catch (Exception ex)
