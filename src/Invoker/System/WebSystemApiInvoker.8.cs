@@ -166,7 +166,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                                         }
                                         if (result.ResCode.ToString() == "1")
                                         {
-                                            return new ExecuteResult(ResCodeEnum.SUCCESS, "", "", "修改成功");
+                                            continue;
                                         }
                                         else
                                         {
