@@ -246,9 +246,10 @@ namespace TelriDor.MiniAppService.UIPage.Register
         {
             // Null filters become empty and are trimmed, so blank input disables that filter in
             // Query.
-            pageParams.SelectUser = this.queryParams.SelectUser.AsEmptyIfNull().Trim();
-            pageParams.DeviceID = this.queryParams.DeviceID.AsEmptyIfNull().Trim();
-            pageParams.Mobile = this.queryParams.Mobile.AsEmptyIfNull().Trim();
+            pageParams.SelectUser = pageParams.SelectUser.AsEmptyIfNull().Trim();
+            pageParams.DeviceID = pageParams.DeviceID.AsEmptyIfNull().Trim();
+            pageParams.Mobile = pageParams.Mobile.AsEmptyIfNull().Trim();
+            this.queryParams = pageParams;
         }
 
         //获取物流形式帐套
