@@ -64,8 +64,8 @@ namespace TelriDor.MiniAppService.UIPage.WxAppManage
         public override void SetQueryParams(WxAppUserPageParam pageParams)
         {
             // Normalises null to "" and trims, so whitespace-only input counts as no filter.
-            pageParams.Mobile = queryParams.Mobile.AsEmptyIfNull().Trim();
-            pageParams.Person = queryParams.Person.AsEmptyIfNull().Trim();
+            queryParams.Mobile = pageParams.Mobile.AsEmptyIfNull().Trim();
+            queryParams.Person = pageParams.Person.AsEmptyIfNull().Trim();
         }
     }
 }
