@@ -44,7 +44,8 @@ namespace TelriDor.MiniAppService.Validation
                     return new ValidationResult(ApiCode.NoToken, "token丟失,请登录");
                 }
                 string ztCode = parameter.s3PostParm.content.AGUID;
-                if (!ztCodeToDBName.Keys.Contains(ztCode))
+                string dbName;
+                if (!TryGetDBName(ztCode, out dbName))
                 {
                     //账套编码-账套连接
                     using (var context = IocManager.Instance.Resolve<IDbContextFactory>().CreateFxMaster())
@@ -71,10 +72,15 @@ namespace TelriDor.MiniAppService.Validation
                         }
                     }
                 }
-                parameter.s3PostParm.content.ZTDBName = GetConnectionStringDBName(ztCodeToDBName[ztCode]);
+                TryGetDBName(ztCode, out dbName);
+                parameter.s3PostParm.content.ZTDBName = GetConnectionStringDBName(dbName);
 
                 //根据账套 查询用户对应的jwt
-                var jwtFromZTDBName = multDicUserJWT.Get(ztCodeToDBName[ztCode], parameter.s3PostParm.content.LoginID.ToString(), string.Empty);
+                string jwtFromZTDBName;
+                lock (obj)
+                {
+                    jwtFromZTDBName = multDicUserJWT.Get(dbName, parameter.s3PostParm.content.LoginID.ToString(), string.Empty);
+                }
                 if (string.IsNullOrEmpty(jwtFromZTDBName))
                 {
                     // The database lookup runs inside the shared lock, so token lookups for every
@@ -149,6 +155,14 @@ namespace TelriDor.MiniAppService.Validation
         public static string GetConnectionStringDBName(string ZTDBName) {
             string connectionString = ConnectionUtils.GetConnectionString(ZTDBName);
             return connectionString;
+        }
+
+        private static bool TryGetDBName(string ztCode, out string dbName)
+        {
+            lock (obj)
+            {
+                return ztCodeToDBName.TryGetValue(ztCode, out dbName);
+            }
         }
         /// <summary>
         /// Writes go through the same lock used by Validate when it fills the token cache.
