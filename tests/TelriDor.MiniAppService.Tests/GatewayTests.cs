@@ -31,6 +31,12 @@ namespace TelriDor.MiniAppService.Tests
         }
 
         [Fact]
+        public void EmptyBodyIsRefusedBeforeParsing()
+        {
+            Assert.Equal("Api方法缺失！", (string)_server.Post("")["Msg"]);
+        }
+
+        [Fact]
         public void BadSignIsRefused()
         {
             JObject reply = _server.Post("{\"method\":\"FxMiniAppService.System.TestServer\",\"version\":\"1.0\",\"timestamp\":\"1\",\"sign\":\"bm90IHNlYWxlZA==\",\"content\":\"x\"}");

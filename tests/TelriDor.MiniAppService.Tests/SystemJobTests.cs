@@ -105,6 +105,15 @@ namespace TelriDor.MiniAppService.Tests
         }
 
         [Fact]
+        public void J06_SavingAnotherSettingLeavesTaskProgressAlone()
+        {
+            _server.Account(@"INSERT INTO Aps_Bill_WorkOrderIndex (BillID, Deleted) VALUES ('WO-J06', 0);
+                              INSERT INTO Aps_Bill_TaskIndex (BillID, WorkOrderBillID, PlanBaseQty, GoodBaseQty, DefectsBaseQty, CompleteBaseQty, BillState, Complete, Deleted) VALUES ('T-J06', 'WO-J06', 10, 5, 3, 8, 1, 0, 0);");
+            _server.Call("WebSystem.WebUpdateConfigDataChange", new { ConfigKey = "QtyPoint", ConfigName = "QtyPoint", ConfigValue = "2" }, true);
+            Assert.Equal(8m, _server.AccountScalar<decimal>("SELECT CompleteBaseQty FROM Aps_Bill_TaskIndex WHERE BillID='T-J06'"));
+        }
+
+        [Fact]
         public void J07_LogEntriesAreWritten()
         {
             Assert.Equal("SUCCESS", (string)_server.Call("System.SubmitLog", new { OperateTime = "", Platform = "", LogType = "Operate", DataCode = "J07-mobile" })["Code"]);
@@ -173,6 +182,11 @@ namespace TelriDor.MiniAppService.Tests
             Assert.Equal("当前用户没有工资配置新增权限", (string)add["Msg"]);
             JObject edit = _server.Call("WebSystem.WebAddOrEditWagesConfig", new { Type = "2" }, true);
             Assert.Equal("当前用户没有工资配置编辑权限", (string)edit["Msg"]);
+            _server.Account(@"INSERT INTO Aps_Sys_UserLimit (LoginID, LimitID, LimitValue) VALUES ('U0001', 'PC_WagesConfig_Add', 1);
+                              INSERT INTO Aps_Bas_WagesConfig (WagesID, PTypeID, UnitID, ProcessID, WagePricingWay, IsStop) VALUES ('W-J12', '', '', '', 'ByTime', 0);");
+            JObject repeated = _server.Call("WebSystem.WebAddOrEditWagesConfig", new { Type = "1", WagePricingWay = "ByTime" }, true);
+            Assert.Equal("ERROR", (string)repeated["Code"]);
+            Assert.Equal("已存在工资类型为【计价方式】的数据", (string)repeated["Content"]);
         }
     }
 }
