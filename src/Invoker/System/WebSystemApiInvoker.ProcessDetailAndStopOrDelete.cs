@@ -115,8 +115,8 @@ namespace TelriDor.MiniAppService.Invoker.System
                     string sql = string.Empty;
                     string sqlStr = "";
                     string stateStr = "";
-                    int falseNum = 0;
-                    int sucessNum = 0;
+                    int totalNum = 0;
+                    int failedNum = 0;
                     if (dt.ProcessIDList.Count > 0)
                     {
                         foreach (var item in dt.ProcessIDList)
@@ -124,13 +124,13 @@ namespace TelriDor.MiniAppService.Invoker.System
                             sqlStr = sqlStr + (item.ProcessID ?? "").Replace("'", "''") + ",";
                             if (dt.Type == "0")
                             {
-                                int dd = db.QueryFirstOrDefault<int>("SELECT COUNT(1) FROM dbo.Aps_Bill_TaskIndex WHERE TaskProcessID IN (@ProcessID) AND Deleted='0'", new { ProcessID = item.ProcessID });
-                                if (dd > 0)
+                                int usedCount = db.QueryFirstOrDefault<int>("SELECT COUNT(1) FROM dbo.Aps_Bill_TaskIndex WHERE TaskProcessID IN (@ProcessID) AND Deleted='0'", new { ProcessID = item.ProcessID });
+                                if (usedCount > 0)
                                 {
                                     return new ExecuteResult(ResCodeEnum.ERROR, "", "", "当前工序已使用,不允许删除");
                                 }
                             }
-                            falseNum++;
+                            totalNum++;
                         }
 
                         sqlStr = sqlStr.TrimEnd(',');
@@ -139,9 +139,9 @@ namespace TelriDor.MiniAppService.Invoker.System
                     
                     if (dt.Type=="0")
                     {
-                        string siID = string.Format("select CAST(LimitValue as int) from Aps_Sys_UserLimit where LimitID='PC_Process_Del' AND LoginID=@LoginID");
-                        int cIU = db.QueryFirstOrDefault<int>(siID, new { LoginID = dt.LoginID });
-                        if (cIU == 0)
+                        string limitSql = string.Format("select CAST(LimitValue as int) from Aps_Sys_UserLimit where LimitID='PC_Process_Del' AND LoginID=@LoginID");
+                        int limitValue = db.QueryFirstOrDefault<int>(limitSql, new { LoginID = dt.LoginID });
+                        if (limitValue == 0)
                         {
                             return new ExecuteResult(ResCodeEnum.ERROR, "当前用户没有工序删除权限", "", "当前用户没有工序删除权限");
                         }
@@ -149,9 +149,9 @@ namespace TelriDor.MiniAppService.Invoker.System
                     }
                     else
                     {
-                        string siID = string.Format("select CAST(LimitValue as int) from Aps_Sys_UserLimit where LimitID='PC_Process_Stop' AND LoginID=@LoginID");
-                        int cIU = db.QueryFirstOrDefault<int>(siID, new { LoginID = dt.LoginID });
-                        if (cIU == 0)
+                        string limitSql = string.Format("select CAST(LimitValue as int) from Aps_Sys_UserLimit where LimitID='PC_Process_Stop' AND LoginID=@LoginID");
+                        int limitValue = db.QueryFirstOrDefault<int>(limitSql, new { LoginID = dt.LoginID });
+                        if (limitValue == 0)
                         {
                             return new ExecuteResult(ResCodeEnum.ERROR, "当前用户没有工序停用权限", "", "");
                         }
@@ -159,29 +159,29 @@ namespace TelriDor.MiniAppService.Invoker.System
                     }
                     if (dt.DeletedState== "Stop")
                     {
-                        falseNum = db.QueryFirstOrDefault<int>("SELECT COUNT(1) FROM Aps_Bas_Process WHERE IsStop ='1' AND Deleted='0'");
+                        totalNum = db.QueryFirstOrDefault<int>("SELECT COUNT(1) FROM Aps_Bas_Process WHERE IsStop ='1' AND Deleted='0'");
                         sql = string.Format(@"UPDATE Aps_Bas_Process SET UpdateLoginID=@LoginID,UpdateTime=CONVERT(NVARCHAR(50), GETDATE(),121) " + stateStr+ " WHERE IsStop ='1' AND Deleted='0'" + (dt.Type == "0" ? " AND NOT EXISTS (SELECT 1 FROM dbo.Aps_Bill_TaskIndex T WHERE T.TaskProcessID=Aps_Bas_Process.ProcessID AND T.Deleted='0')" : "") + ";");
                     }
                     else
                     {
                         sql = string.Format(@"UPDATE Aps_Bas_Process SET UpdateLoginID=@LoginID,UpdateTime=CONVERT(NVARCHAR(50), GETDATE(),121) " + stateStr + " WHERE ProcessID IN('" + sqlStr + "');");
                     }
-                    int dd2 = db.Execute(sql, new { LoginID = dt.LoginID, State = dt.State });
-                    sucessNum = falseNum - dd2;
+                    int updatedCount = db.Execute(sql, new { LoginID = dt.LoginID, State = dt.State });
+                    failedNum = totalNum - updatedCount;
                     if (dt.Type == "0")
                     {
-                        if (dd2 > 0)
+                        if (updatedCount > 0)
                         {
-                            return new ExecuteResult(ResCodeEnum.SUCCESS, "", "", "删除成功" + dd2.ToString() + "行,失败" + sucessNum.ToString() + "行");
+                            return new ExecuteResult(ResCodeEnum.SUCCESS, "", "", "删除成功" + updatedCount.ToString() + "行,失败" + failedNum.ToString() + "行");
                         }
                         else
                         {
-                            return new ExecuteResult(ResCodeEnum.ERROR, "", "", "删除成功" + dd2.ToString() + "行,失败" + sucessNum.ToString() + "行");
+                            return new ExecuteResult(ResCodeEnum.ERROR, "", "", "删除成功" + updatedCount.ToString() + "行,失败" + failedNum.ToString() + "行");
                         }
                     }
                     else
                     {
-                        if (dd2 > 0)
+                        if (updatedCount > 0)
                         {
                             return new ExecuteResult(ResCodeEnum.SUCCESS, "", "", "success");
                         }

@@ -84,14 +84,14 @@ namespace TelriDor.MiniAppService.Invoker.System
                     // Conversion rate from the chosen unit to the base unit. When no active unit
                     // row matches, it falls back to "1", so unit and base quantities come out
                     // equal.
-                    string strvaluselength = dblink.QuerySingle<string>("select UnitRate from Aps_Bas_PTypeUnit where IsStop=0 and PTypeID=@ptypeid and UnitID=@unitid", new
+                    string unitRate = dblink.QuerySingle<string>("select UnitRate from Aps_Bas_PTypeUnit where IsStop=0 and PTypeID=@ptypeid and UnitID=@unitid", new
                     {
                         ptypeid = getReportBill.ProductPTypeID,
                         unitid = getReportBill.PTypeUnitID
                     }) ?? "1";
                     //报工单主表
-                    string baseqty = (decimal.Parse(string.IsNullOrEmpty(getReportBill.GoodUnitQty) ? "0" : getReportBill.GoodUnitQty) * decimal.Parse(strvaluselength)).ToString("0.########");
-                    string defectsqty = (decimal.Parse(string.IsNullOrEmpty(getReportBill.DefectsUnitQty) ? "0" : getReportBill.DefectsUnitQty) * decimal.Parse(strvaluselength)).ToString("0.########");
+                    string baseqty = (decimal.Parse(string.IsNullOrEmpty(getReportBill.GoodUnitQty) ? "0" : getReportBill.GoodUnitQty) * decimal.Parse(unitRate)).ToString("0.########");
+                    string defectsqty = (decimal.Parse(string.IsNullOrEmpty(getReportBill.DefectsUnitQty) ? "0" : getReportBill.DefectsUnitQty) * decimal.Parse(unitRate)).ToString("0.########");
 
                     // The header update also deletes every defect line and custom-field line of
                     // the report, so the lines inserted below fully replace the old ones. When the
@@ -189,7 +189,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                         defectParams["DefectsUnitQty" + i] = defectsUnitQty;
                         // Each defect line uses the same unit rate as the header, so the line's
                         // base quantity matches how the header's defect quantity was converted.
-                        string sbq = (decimal.Parse(defectsUnitQty) * decimal.Parse(strvaluselength)).ToString("0.########");
+                        string sbq = (decimal.Parse(defectsUnitQty) * decimal.Parse(unitRate)).ToString("0.########");
                         SB1.Append("DefectsBaseQty,");
                         SB2.Append("@DefectsBaseQty" + i + ",");
                         defectParams["DefectsBaseQty" + i] = sbq;
