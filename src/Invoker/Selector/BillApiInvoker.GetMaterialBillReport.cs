@@ -403,7 +403,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                 // The connection string is chosen by the dbname in the request, so each call runs
                 // against the database that the client names. The using block disposes the context
                 // before the results are read.
-                using (var db = ((IIocResolver)Manger).Resolve<IDbContextFactory>().CreateDbContext(ConnectionUtils.GetConnectionString(datamodel.dbname)))
+                using (var db = Manger.Resolve<IDbContextFactory>().CreateDbContext(ConnectionUtils.GetConnectionString(datamodel.dbname)))
                 {
                     // Both statements run in one call and come back as separate tables in the
                     // array, in the order they appear in the batch.

@@ -36,7 +36,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
             try
             {
 
-                using (var ctx = ((IIocResolver)Manger).Resolve<IDbContextFactory>().CreateDbContext(ConnectionUtils.GetConnectionString(reqParam.dbname)))
+                using (var ctx = Manger.Resolve<IDbContextFactory>().CreateDbContext(ConnectionUtils.GetConnectionString(reqParam.dbname)))
                 {
                     #region  判断并初始化数据--数据校验
                     var htmorethanplanbaseqty = ctx.QuerySingle<string>("select ConfigValue from Aps_Sys_ConfigData where ConfigKey='WorkOrderReportWorkCanNotMoreThanPlanBaseQty'");

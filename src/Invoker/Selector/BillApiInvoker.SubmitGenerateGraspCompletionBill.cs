@@ -37,7 +37,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
             SubmitGenerateGraspCompletionBillResModel resModel = new SubmitGenerateGraspCompletionBillResModel();
             try
             {
-                using (var db = ((IIocResolver)Manger).Resolve<IDbContextFactory>().CreateDbContext(ConnectionUtils.GetConnectionString(reqModel.dbname)))
+                using (var db = Manger.Resolve<IDbContextFactory>().CreateDbContext(ConnectionUtils.GetConnectionString(reqModel.dbname)))
                 {
                     // Only the value "1" blocks the request. Any other value, or a missing row,
                     // goes on to the later checks.

@@ -19,7 +19,7 @@ namespace TelriDor.MiniAppService.Invoker.System
             {
                 PubReqDataModel model = JsonConvert.DeserializeObject<PubReqDataModel>(Param.ToString());
                 dynamic verInfo = new global::System.Dynamic.ExpandoObject();
-                using (IDbContext conn = ((IIocResolver)Manger).Resolve<IDbContextFactory>().CreateDbContext(ConnectionUtils.GetConnectionString(model.DBName)))
+                using (IDbContext conn = Manger.Resolve<IDbContextFactory>().CreateDbContext(ConnectionUtils.GetConnectionString(model.DBName)))
                 {
                     string sql = "SELECT DogNo,RegisterCode,PayType,RegUserNum,RegStatus,EndDate FROM dbo.Aps_Sys_RegData WHERE FactoryAppID=@FactoryAppID";
                     dynamic reginfo = conn.QueryFirstOrDefault<dynamic>(sql, new { model.FactoryAppID });

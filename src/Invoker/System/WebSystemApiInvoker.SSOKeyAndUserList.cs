@@ -116,7 +116,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                 {
                     filter += " AND ASU.IsStop = '0'";
                 }
-                using (var conn = ((IIocResolver)Manger).Resolve<IDbContextFactory>().CreateDbContext(reqObj.ZTDBName))
+                using (var conn = Manger.Resolve<IDbContextFactory>().CreateDbContext(reqObj.ZTDBName))
                 {
                     #region 获取用户列表
                     var sqlStr = string.Format(@"SELECT ROW_NUMBER() OVER(ORDER BY ASU.SysID) AS RowIndex,ASU.LoginID AS UserID,ASU.UserName,ISNULL(Sl.EID ,0) AS OperatorID,ISNULL(e.FullName,'') AS OperatorName,ASU.VirtualUser AS Virtually,ASU.Comment,ASU.Mobile,ASU.PassWord,ASU.RealName,ASU.SysType,ASU.UserRole,ASU.Erp_UserID,ASU.Erp_EID,ASU.Erp_DID,ASU.Erp_WID,ASU.Erp_KID,ASU.IsStop,ASU.Deleted INTO #UserlistWeb " +

@@ -65,7 +65,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                     ConfigType = model.ConfigType
                 };
 
-                using (var dc = ((IIocResolver)Manger).Resolve<IDbContextFactory>().CreateDbContext(ConnectionUtils.GetConnectionString(model.DBName)))
+                using (var dc = Manger.Resolve<IDbContextFactory>().CreateDbContext(ConnectionUtils.GetConnectionString(model.DBName)))
                 {
                     dt = dc.Query<WebGetSysConfigDataBack>(sql, param).ToList();
                     return new ExecuteResult(ResCodeEnum.SUCCESS, "", "", dt);
@@ -96,7 +96,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                     ConfigName = model.ConfigName
                 };
 
-                using (var dc = ((IIocResolver)Manger).Resolve<IDbContextFactory>().CreateDbContext(ConnectionUtils.GetConnectionString(model.DBName)))
+                using (var dc = Manger.Resolve<IDbContextFactory>().CreateDbContext(ConnectionUtils.GetConnectionString(model.DBName)))
                 {
                     string sCompleteBaseQty = "";
                     string sWhere = "";
@@ -289,7 +289,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                 };
 
                 #endregion
-                using (var dc = ((IIocResolver)Manger).Resolve<IDbContextFactory>().CreateDbContext(ConnectionUtils.GetConnectionString(model.DBName)))
+                using (var dc = Manger.Resolve<IDbContextFactory>().CreateDbContext(ConnectionUtils.GetConnectionString(model.DBName)))
                 {
                     // Rows are numbered newest first into a temp table so one batch returns both
                     // the total and a single page. For Page 3 and PageSize 20 the range is rows 41

@@ -38,7 +38,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                     model.UserRole = "0";
                 }
 
-                using (IDbContext service = ((IIocResolver)Manger).Resolve<IDbContextFactory>().CreateDbContext(model.ZTDBName))
+                using (IDbContext service = Manger.Resolve<IDbContextFactory>().CreateDbContext(model.ZTDBName))
                 {
                     //增加服务器地址的验证
                     var serverSql= @"SELECT TOP 1 ServerUrl FROM dbo.Aps_Sys_ServerConfig";

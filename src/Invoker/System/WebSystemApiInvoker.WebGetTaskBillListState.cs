@@ -27,7 +27,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                 GetTaskBillListModel JSON = JsonConvert.DeserializeObject<GetTaskBillListModel>(Param.ToString());
                 // ZTDBName picks which database this request runs against. Every query below runs
                 // on that one connection, so the temp tables stay visible across the batch.
-                using (var db = (Manger as IIocResolver).Resolve<IDbContextFactory>().CreateDbContext(JSON.ZTDBName))
+                using (var db = Manger.Resolve<IDbContextFactory>().CreateDbContext(JSON.ZTDBName))
                 {
                     // 查询当前BS登录人的用户类型(SysType)
                     var execuSql = "SELECT SysType FROM dbo.Aps_Sys_User WHERE LoginID=@LoginID"; 

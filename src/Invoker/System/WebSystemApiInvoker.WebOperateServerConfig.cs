@@ -39,7 +39,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                 }
                 dynamic obj = new ExpandoObject();
                 #region 获得AccountCode
-                using (var fxMasterDbContext = ((IIocResolver)Manger).Resolve<IDbContextFactory>().CreateFxMaster())
+                using (var fxMasterDbContext = Manger.Resolve<IDbContextFactory>().CreateFxMaster())
                 {
                     string accountCodeSql = string.Format(@"SELECT ACode FROM [FMD_AccountList] WHERE AGUID=@AGUID");
                     // Null when no account row matches AGUID; the null AccountCode is then sent on
@@ -48,7 +48,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                 }
                 #endregion
 
-                using (var dbContext = ((IIocResolver)Manger).Resolve<IDbContextFactory>().CreateDbContext(ConnectionUtils.GetConnectionString(req.DBName)))
+                using (var dbContext = Manger.Resolve<IDbContextFactory>().CreateDbContext(ConnectionUtils.GetConnectionString(req.DBName)))
                 {
 
                     MiniAppApiReqModel reqData = new MiniAppApiReqModel();

@@ -383,7 +383,7 @@ namespace TelriDor.MiniAppService.Invoker.System
         {
             try
             {
-                using (IDbContext ComDb = ((IIocResolver)Manger).Resolve<IDbContextFactory>().CreateDbContext(ZTDBName))
+                using (IDbContext ComDb = Manger.Resolve<IDbContextFactory>().CreateDbContext(ZTDBName))
                 {
                     return ComDb.QueryDataTable("SELECT ConfigValue,ConfigKey FROM dbo.Aps_Sys_ConfigData WHERE ConfigKey IN('PricePoint','QtyPoint','TotalPoint','UnitRatePoint')");
                 }
@@ -404,7 +404,7 @@ namespace TelriDor.MiniAppService.Invoker.System
             SubmitAllUserData.FactoryAppID = FactoryAppID;
             SubmitAllUserData.DBName = DBName;
             SubmitAllUserData.UserDataList = new List<SubmitAllUserDataUserDataList>();
-            using (var cnn = ((IIocResolver)Manger).Resolve<IDbContextFactory>().CreateDbContext(ConnectionUtils.GetConnectionString(DBName)))
+            using (var cnn = Manger.Resolve<IDbContextFactory>().CreateDbContext(ConnectionUtils.GetConnectionString(DBName)))
             {
                 SubmitAllUserData.UserDataList = cnn.Query<SubmitAllUserDataUserDataList>("SELECT LoginID,Mobile,UserName,PassWord,RealName,CAST(VirtualUser AS VARCHAR(1))as VirtualUser,IsStop,Comment FROM dbo.Aps_Sys_User WHERE Deleted=0").AsList();
             };
