@@ -43,6 +43,17 @@ namespace TelriDor.MiniAppService.Invoker.System
                     {
                         return new ExecuteResult(ResCodeEnum.ERROR, "任务已不存在；", "", "");
                     }
+                    // Conversion rate from the chosen unit to the base unit. When no active unit
+                    // row matches, it falls back to "1", so unit and base quantities come out
+                    // equal.
+                    string unitRate = dblink.QuerySingle<string>("select UnitRate from Aps_Bas_PTypeUnit where IsStop=0 and PTypeID=@ptypeid and UnitID=@unitid", new
+                    {
+                        ptypeid = getReportBill.ProductPTypeID,
+                        unitid = getReportBill.PTypeUnitID
+                    }) ?? "1";
+                    //报工单主表
+                    string baseqty = (decimal.Parse(string.IsNullOrEmpty(getReportBill.GoodUnitQty) ? "0" : getReportBill.GoodUnitQty) * decimal.Parse(unitRate)).ToString("0.########");
+                    string defectsqty = (decimal.Parse(string.IsNullOrEmpty(getReportBill.DefectsUnitQty) ? "0" : getReportBill.DefectsUnitQty) * decimal.Parse(unitRate)).ToString("0.########");
                     //【工序的报工总数不能超过计划数】
                     if (dblink.QuerySingle<string>("select ConfigValue from Aps_Sys_ConfigData where ConfigKey='WorkOrderReportWorkCanNotMoreThanPlanBaseQty'").ToLower() == "true")
                     {
@@ -59,14 +70,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                         // before comparing. For example, with plan 100, good 60 and defects 10 on
                         // the task, 30 remain; if this report held 20, the new good plus defects
                         // may total at most 50.
-                        string checkrate = dblink.QuerySingle<string>("select UnitRate from Aps_Bas_PTypeUnit where IsStop=0 and PTypeID=@ptypeid and UnitID=@unitid", new
-                        {
-                            ptypeid = getReportBill.ProductPTypeID,
-                            unitid = getReportBill.PTypeUnitID
-                        }) ?? "1";
-                        string checkgood = (decimal.Parse(string.IsNullOrEmpty(getReportBill.GoodUnitQty) ? "0" : getReportBill.GoodUnitQty) * decimal.Parse(checkrate)).ToString("0.########");
-                        string checkdefects = (decimal.Parse(string.IsNullOrEmpty(getReportBill.DefectsUnitQty) ? "0" : getReportBill.DefectsUnitQty) * decimal.Parse(checkrate)).ToString("0.########");
-                        if (noreportbaseqty + aftercountbaseqty < decimal.Parse(checkgood) + decimal.Parse(checkdefects))
+                        if (noreportbaseqty + aftercountbaseqty < decimal.Parse(baseqty) + decimal.Parse(defectsqty))
                         {
                             return new ExecuteResult(ResCodeEnum.ERROR, "系统开启【工序的报工总数不能超过计划数】配置，当前报工数量累计大于任务计划数", "", "");
                         }
@@ -81,17 +85,6 @@ namespace TelriDor.MiniAppService.Invoker.System
                     #region 报工单数据修改
                     StringBuilder sb4 = new StringBuilder();
                     var definedParams = new Dictionary<string, object>();
-                    // Conversion rate from the chosen unit to the base unit. When no active unit
-                    // row matches, it falls back to "1", so unit and base quantities come out
-                    // equal.
-                    string unitRate = dblink.QuerySingle<string>("select UnitRate from Aps_Bas_PTypeUnit where IsStop=0 and PTypeID=@ptypeid and UnitID=@unitid", new
-                    {
-                        ptypeid = getReportBill.ProductPTypeID,
-                        unitid = getReportBill.PTypeUnitID
-                    }) ?? "1";
-                    //报工单主表
-                    string baseqty = (decimal.Parse(string.IsNullOrEmpty(getReportBill.GoodUnitQty) ? "0" : getReportBill.GoodUnitQty) * decimal.Parse(unitRate)).ToString("0.########");
-                    string defectsqty = (decimal.Parse(string.IsNullOrEmpty(getReportBill.DefectsUnitQty) ? "0" : getReportBill.DefectsUnitQty) * decimal.Parse(unitRate)).ToString("0.########");
 
                     // The header update also deletes every defect line and custom-field line of
                     // the report, so the lines inserted below fully replace the old ones. When the

@@ -28,12 +28,12 @@ namespace TelriDor.MiniAppService.Invoker.System
                     {
                         return new ExecuteResult(ResCodeEnum.ERROR, "任务已不存在；", "", "");
                     }
+                    string UnitRate = context.QuerySingle<string>("select UnitRate from Aps_Bas_PTypeUnit where IsStop=0 and PTypeID=@ptypeid and UnitID=@unitid", new { ptypeid = Model.ProductPTypeID, unitid = Model.PTypeUnitID }) ?? "1";
                     //判断计划上下限
                     if (context.QuerySingle<string>("select ConfigValue from Aps_Sys_ConfigData where ConfigKey='WorkOrderReportWorkCanNotMoreThanPlanBaseQty'").ToLower() == "true")
                     {
                         var Taskplandata = context.QuerySingle<decimal>("select (PlanBaseQty-GoodBaseQty-DefectsBaseQty) as yuQty from Aps_Bill_TaskIndex where BillID=@billid", new { billid = Model.TaskBillID });
-                        string PlanUnitRate = context.QuerySingle<string>("select UnitRate from Aps_Bas_PTypeUnit where IsStop=0 and PTypeID=@ptypeid and UnitID=@unitid", new { ptypeid = Model.ProductPTypeID, unitid = Model.PTypeUnitID }) ?? "1";
-                        decimal ReportBaseQty = (decimal.Parse(string.IsNullOrEmpty(Model.GoodUnitQty) ? "0" : Model.GoodUnitQty) + decimal.Parse(string.IsNullOrEmpty(Model.DefectsUnitQty) ? "0" : Model.DefectsUnitQty)) * decimal.Parse(PlanUnitRate);
+                        decimal ReportBaseQty = (decimal.Parse(string.IsNullOrEmpty(Model.GoodUnitQty) ? "0" : Model.GoodUnitQty) + decimal.Parse(string.IsNullOrEmpty(Model.DefectsUnitQty) ? "0" : Model.DefectsUnitQty)) * decimal.Parse(UnitRate);
                         if (Taskplandata < ReportBaseQty)
                         {
                             return new ExecuteResult(ResCodeEnum.ERROR, "系统开启【工序的报工总数不能超过计划数】配置，当前报工数量累计大于任务计划数", "", "");
@@ -46,7 +46,6 @@ namespace TelriDor.MiniAppService.Invoker.System
                     StringBuilder strSql1 = new StringBuilder();
                     StringBuilder strSql2 = new StringBuilder();
                     string BillID = context.ExecuteScalar<string>("SELECT  LEFT(CAST(NEWID() AS VARCHAR(50)),18)");//新增主表ID
-                    string UnitRate = context.QuerySingle<string>("select UnitRate from Aps_Bas_PTypeUnit where IsStop=0 and PTypeID=@ptypeid and UnitID=@unitid", new { ptypeid = Model.ProductPTypeID, unitid = Model.PTypeUnitID }) ?? "1";
                     strSql.Append("BillID,");
                     strSql1.Append("'" + BillID + "',");
                     strSql.Append("SourceReportWorkBillID,");
