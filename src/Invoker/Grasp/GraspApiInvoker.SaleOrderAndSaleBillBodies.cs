@@ -136,9 +136,7 @@ namespace TelriDor.MiniAppService.Invoker.Grasp
                 // When it is null or empty it is set to "0" above, so the default is newest first,
                 // with odetail.ID breaking ties within a date.
                 string strDirection = prod.sorttype == "0" ? " desc " : " asc";
-                strOrderby = strDefaultOrderby.Length > 0
-                    ? " order by  oindex.BillDate" + strDirection + ",odetail.ID" + strDirection
-                    : " order by  " + prod.sortparam + strDirection;
+                strOrderby = " order by  " + (strDefaultOrderby.Length > 0 ? strDefaultOrderby : prod.sortparam).Replace(",", strDirection + ",") + strDirection;
                 //以下是SQL拼接分页条件的部分
                 int rows = int.Parse(prod.pagesize) * (int.Parse(prod.pagenum));
                 int pagerow = int.Parse(prod.pagesize) * (int.Parse(prod.pagenum) - 1);
