@@ -246,11 +246,11 @@ namespace TelriDor.MiniAppService.Invoker.Grasp
                                 }
 
 
-                                // Header filters are copied into the detail filter only when
-                                // bomleveltype is given. "BomLevel" keeps level-1 rows only.
+                                // Header filters are copied into the detail filter whatever
+                                // bomleveltype is. "BomLevel" keeps level-1 rows only.
                                 // "LastLevel" keeps every row whose level is not 0, so it covers
-                                // all non-root levels, not just leaves. An unrecognised non-empty
-                                // value adds the header filters with no level filter.
+                                // all non-root levels, not just leaves. Any other value adds no
+                                // level filter.
                                 if (!string.IsNullOrEmpty(reqModel.bomleveltype))
                                 {
                                     if (reqModel.bomleveltype == "BomLevel")
@@ -261,8 +261,8 @@ namespace TelriDor.MiniAppService.Invoker.Grasp
                                     {
                                         wherestr2 = wherestr2 + " and bomd.Level <> 0";
                                     }
-                                    wherestr2 = wherestr2 + wherestr;
                                 }
+                                wherestr2 = wherestr2 + wherestr;
 
 
                                 // The header quantity and comment come from the order line, not

@@ -268,13 +268,11 @@ namespace TelriDor.MiniAppService.Invoker.Grasp
                                         //按末级BOM,显示商品的所有级别的末级BOM
                                         showByLevelWhere += " and bomd.Level <> 0";
                                     }
-                                    // The order filters built above reach the detail query only
-                                    // through this line. They therefore apply to the detail rows
-                                    // only when bomleveltype is non-empty. A bomleveltype other
-                                    // than "BomLevel" or "LastLevel" adds no level filter but
-                                    // still carries the order filters.
-                                    showByLevelWhere += orderbomWhere;
                                 }
+                                // The order filters built above reach the detail query through
+                                // this line, whatever bomleveltype is. A bomleveltype other than
+                                // "BomLevel" or "LastLevel" adds no level filter.
+                                showByLevelWhere += orderbomWhere;
                                 //获取订单BOM的父级数据
                                 string sqlOrderBom = @"SELECT  bom.bomid,bom.BomCode,bom.BomName,ob.PID as producterppid,P.PTypeID as productptypeid,P.PTypeName as productptypename,bom.bomversion,ob.qty,bom.CreateDate as createtime,ob.Remarks as comment  
                                                             FROM Bas_OrderBomIndex bom
@@ -316,10 +314,8 @@ namespace TelriDor.MiniAppService.Invoker.Grasp
                                                             INNER JOIN Aps_Bas_PType P ON bomd.PID=P.ErpPID
                                                             INNER JOIN Aps_Bas_PTypeUnit pu ON P.PTypeID =pu.PTypeID AND pu.IsDefault=1
                                                             WHERE 1=1 " + showByLevelWhere;
-                                // This runs even when the bomleveltype filter is empty. It joins
-                                // through the same order bill as the header query, so its rows
-                                // belong to the order line the header was read from only when the
-                                // filters were applied.
+                                // It joins through the same order bill as the header query, with
+                                // the same filters, so its rows belong to that order line.
                                 var queryOrderBomDetail = ctx.QueryDataTable(sqlOrderBomDetail, new { erppid = requestParam.erppid, sourcebilltype = requestParam.sourcebilltype, sourcebillid = requestParam.sourcebillid, sourcedetailid = requestParam.sourcedetailid });
                                 if (queryOrderBomDetail.Rows.Count > 0)
                                 {
