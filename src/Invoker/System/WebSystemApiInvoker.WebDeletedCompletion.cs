@@ -27,8 +27,9 @@ namespace TelriDor.MiniAppService.Invoker.System
 
 
                 var input = JsonConvert.DeserializeObject<WebDeletedCompletionModel>(Param.ToString());
-                // All queries use this one connection, chosen by the ZTDBName in the request; no
-                // transaction wraps the steps, so each statement commits on its own.
+                // All queries use this one connection, chosen by the ZTDBName in the request. The
+                // removal of ERP bills runs in a transaction that commits only once the report is
+                // marked deleted; otherwise disposing the connection rolls it back.
                 using (var _conn = Manger.Resolve<IDbContextFactory>().CreateDbContext(input.ZTDBName))
                 {
 
@@ -62,7 +63,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                             // Status "1" means ERP receipt bills exist under this ID and must be
                             // removed first.
                             var erpBillID = erpBillTab.Rows[0]["ErpBillID"].ToString();
-
+                            _conn.BeginTransaction();
 
                             // Execute returns the rows affected by all three DELETEs together, so
                             // any receipt, product or index row removed counts as success; zero
@@ -102,7 +103,7 @@ namespace TelriDor.MiniAppService.Invoker.System
 
                                     }
 
-
+                                    _conn.Commit();
                                     return new ExecuteResult(ResCodeEnum.SUCCESS, "删除成功", "", "success");
 
 
@@ -128,14 +129,14 @@ namespace TelriDor.MiniAppService.Invoker.System
                                             new { WorkBillID = input.WorkBillID, SysID = input.SysID });
                                         // This message tells the caller the ERP bills remain while
                                         // the local report was deleted.
+                                        _conn.Commit();
                                         return new ExecuteResult(ResCodeEnum.SUCCESS, "删除成功", "", "erp单据删除失败，指尖工厂单据删除成功");
                                     }
                                 }
                                 else
                                 {
-                                    // The result code is SUCCESS even though nothing was deleted;
-                                    // callers must read the message to tell the outcomes apart.
-                                    return new ExecuteResult(ResCodeEnum.SUCCESS, "删除失败", "", "erp单据和指尖工厂单据均删除失败");
+                                    // Nothing was deleted, so the result code is ERROR.
+                                    return new ExecuteResult(ResCodeEnum.ERROR, "删除失败", "", "erp单据和指尖工厂单据均删除失败");
                                 }
 
                             }
