@@ -153,6 +153,16 @@ namespace TelriDor.MiniAppService.Tests
         }
 
         [Fact]
+        public void J09_DeletingAFieldTakesItsValuesAndColumnSettings()
+        {
+            _server.Account(@"INSERT INTO Aps_Sys_UserDefinedConfig_WorkOrder (UserDefinedID, UserDefinedName) VALUES ('UserDefined91', 'Colour');
+                              INSERT INTO Aps_Bill_WorkOrderUserDefinedData (BillID, UserDefinedID) VALUES ('WO-J09', 'UserDefined91');
+                              INSERT INTO Aps_Sys_UserFunctionUIColumnConfig (LoginID, FunctionUI, ColumnID, Display) VALUES ('U0001', 'WorkOrder', 'UserDefined91', 0);");
+            Assert.Equal("success", (string)_server.Call("WebSystem.WebDeletedDefined", new { Type = "WorkBill", UserDefinedID = "UserDefined91" }, true)["Content"]);
+            Assert.Equal(0L, _server.AccountScalar<long>("SELECT (SELECT COUNT(*) FROM Aps_Bill_WorkOrderUserDefinedData WHERE UserDefinedID='UserDefined91') + (SELECT COUNT(*) FROM Aps_Sys_UserFunctionUIColumnConfig WHERE ColumnID='UserDefined91')"));
+        }
+
+        [Fact]
         public void J10_PersonalPreferenceIsSavedAndReadBack()
         {
             var memory = new { MemoryType = "Grid", MemoryConfig = "J10", MemoryContent = "{\"width\":120}" };

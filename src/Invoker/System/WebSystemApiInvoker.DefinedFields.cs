@@ -185,13 +185,11 @@ namespace TelriDor.MiniAppService.Invoker.System
                         if (result > 0)
                         {
                             // Display is set only when MustInput is exactly "true", so a required
-                            // field is shown to every user; turning MustInput off leaves the
-                            // existing Display values unchanged.
-                            if (Info.MustInput == "true")
+                            // work order field is shown to every user; turning MustInput off
+                            // leaves the existing Display values unchanged. Only work order
+                            // fields have per-user column settings.
+                            if (Info.MustInput == "true" && Info.Type == "WorkBill")
                             {
-                                // Targets FunctionUI 'WorkOrder' whatever the Type, so for report
-                                // or process fields it only matches rows that share the same
-                                // ColumnID.
                                 var sql2 = string.Format(@"UPDATE Aps_Sys_UserFunctionUIColumnConfig SET Display = @MustInput WHERE FunctionUI = 'WorkOrder' AND ColumnID = @UserDefinedID");
 
                                 dbContext.Execute(sql2, new
@@ -232,22 +230,26 @@ namespace TelriDor.MiniAppService.Invoker.System
 
                 string Sql = string.Empty;
                 string TableName= string.Empty;
+                string DataTableName = string.Empty;
                 if (Info.Type == "WorkBill")
                 {
                     TableName = "Aps_Sys_UserDefinedConfig_WorkOrder";
+                    DataTableName = "Aps_Bill_WorkOrderUserDefinedData";
                 }
                 else if (Info.Type == "ReportWork")
                 {
                     TableName = "Aps_Sys_UserDefinedConfig_ReportWork";
+                    DataTableName = "Aps_Bill_ReportWorkBillUserDefinedData";
                 }
                 else if (Info.Type == "Process")
                 {
                     TableName = "Aps_Sys_UserDefinedConfig_Process";
+                    DataTableName = "Aps_Bas_ProcessUserDefinedData";
                 }
                 using (var dbContext = Manger.Resolve<IDbContextFactory>().CreateDbContext(Info.ZTDBName))
                 {
-                    // Deletes only the field definition; stored values and per-user column
-                    // settings that use this UserDefinedID are not removed here.
+                    // The field's stored values and per-user column settings go with its
+                    // definition, so a new field given the same UserDefinedID starts empty.
                     Sql = string.Format("DELETE FROM "+ TableName + " WHERE UserDefinedID =@UserDefinedID ");
                     var result = dbContext.Execute(Sql, new
                     {
@@ -257,6 +259,7 @@ namespace TelriDor.MiniAppService.Invoker.System
                     // below.
                     if (result > 0)
                     {
+                        dbContext.Execute("DELETE FROM " + DataTableName + " WHERE UserDefinedID =@UserDefinedID; DELETE FROM Aps_Sys_UserFunctionUIColumnConfig WHERE FunctionUI = 'WorkOrder' AND ColumnID =@UserDefinedID AND @Type = 'WorkBill'", new { UserDefinedID = Info.UserDefinedID, Type = Info.Type });
                         return new ExecuteResult(Dto.Enum.WeChat.ResCodeEnum.SUCCESS, "", "", "success");
                     }
                 }
