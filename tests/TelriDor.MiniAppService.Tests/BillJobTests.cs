@@ -66,6 +66,14 @@ namespace TelriDor.MiniAppService.Tests
         }
 
         [Fact]
+        public void J16_BatchOperationRepliesWithEachTask()
+        {
+            _server.Account("INSERT INTO Aps_Bill_TaskIndex (BillID, BillCode, WorkOrderBillID, BillState, Deleted) VALUES ('TK-J16B', 'RW-J16B', 'WO-J16B', 1, 0);");
+            JToken tasks = _server.Call("Bill.SubmitTaskBillBatchOperate", new { batchoperate = "Finished", taskbillids = new[] { "TK-J16B" } })["Content"]["taskbillidlist"];
+            Assert.Equal("RW-J16B", (string)tasks.Single()["taskbillcode"]);
+        }
+
+        [Fact]
         public void J17_ReportDefectsAreListedWithTheirNames()
         {
             _server.Account(@"INSERT INTO Aps_Bas_Defects (DefectsID, DefectsName) VALUES ('DF-J17', 'Scratch');
@@ -81,6 +89,23 @@ namespace TelriDor.MiniAppService.Tests
             JObject reply = _server.Call("WebSystem.WebCompletionBillItem", new { SysID = "404" }, true);
             Assert.Equal("生单失败", (string)reply["Msg"]);
             Assert.Equal("未找到对应完工入库数据", (string)reply["Content"]);
+        }
+
+        [Fact]
+        public void J18_CompletionDeletionKeepsErpBillsUnlessItDeletesTheRecord()
+        {
+            _server.Account(@"CREATE TABLE Bill_SelfMadeReceiveBill (BillNumberId INT); CREATE TABLE Bill_SelfMadeReceiveBill_Product (BillNumberId INT); CREATE TABLE Bill_SelfMadeIndex (BillNumberId INT);
+                              INSERT INTO Bill_SelfMadeIndex VALUES (81);
+                              INSERT INTO Aps_Bill_ErpGenerateCompletionBill (BillID, ErpBillID, BillStatus, Deleted) VALUES ('WO-J18', 81, 1, 0), ('WO-J18', 82, 1, 0);");
+            long SysID(int erpBillID) => _server.AccountScalar<long>("SELECT SysID FROM Aps_Bill_ErpGenerateCompletionBill WHERE ErpBillID=@erpBillID", new { erpBillID });
+            JObject otherWorkOrder = _server.Call("WebSystem.WebDeletedCompletion", new { WorkBillID = "WO-J18-other", SysID = SysID(81).ToString() }, true);
+            Assert.Equal("ERROR", (string)otherWorkOrder["Code"]);
+            Assert.Equal(1L, _server.AccountScalar<long>("SELECT COUNT(*) FROM Bill_SelfMadeIndex WHERE BillNumberId=81"));
+            _server.Account("UPDATE Aps_Sys_ConfigData SET ConfigValue='true' WHERE ConfigKey='DeleteBillLinkageDeleteGenerateErpBill'");
+            JObject erpBillGone = _server.Call("WebSystem.WebDeletedCompletion", new { WorkBillID = "WO-J18", SysID = SysID(82).ToString() }, true);
+            _server.Account("UPDATE Aps_Sys_ConfigData SET ConfigValue='false' WHERE ConfigKey='DeleteBillLinkageDeleteGenerateErpBill'");
+            Assert.Equal("ERROR", (string)erpBillGone["Code"]);
+            Assert.Equal("删除失败", (string)erpBillGone["Msg"]);
         }
 
         [Fact]

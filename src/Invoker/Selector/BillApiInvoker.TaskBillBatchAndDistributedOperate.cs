@@ -177,8 +177,8 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                         dbcontext.Execute(sql, new { billIds = pararesObj.taskbillids });
 
                         //返回信息赋值
-                        dbcontext.Query<SubmitTaskBillBatchOperate_taskbillid>("select BillID as taskbillid,billcode as taskbillcode from Aps_Bill_TaskIndex where BillID in @billIds",
-                           new { billIds = pararesObj.taskbillids }).ToList()
+                        (outputObj.taskbillidlist = dbcontext.Query<SubmitTaskBillBatchOperate_taskbillid>("select BillID as taskbillid,billcode as taskbillcode from Aps_Bill_TaskIndex where BillID in @billIds",
+                           new { billIds = pararesObj.taskbillids }).ToList())
                             .ForEach(item => { item.resultcode = StateConstraint.ResultCode.SUCCESS; });
 
                     }
@@ -187,8 +187,8 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                         //回滚事物
                         dbcontext.Rollback();
                         //返回信息赋值
-                        dbcontext.Query<SubmitTaskBillBatchOperate_taskbillid>("select BillID as taskbillid,billcode as taskbillcode from Aps_Bill_TaskIndex where BillID in @billIds",
-                            new { billIds = pararesObj.taskbillids }).ToList()
+                        (outputObj.taskbillidlist = dbcontext.Query<SubmitTaskBillBatchOperate_taskbillid>("select BillID as taskbillid,billcode as taskbillcode from Aps_Bill_TaskIndex where BillID in @billIds",
+                            new { billIds = pararesObj.taskbillids }).ToList())
                              .ForEach(item => { item.resultcode = StateConstraint.ResultCode.ERROR; });
                         throw;
 
