@@ -72,7 +72,7 @@ namespace TelriDor.MiniAppService.Common
                     sFormat = "yyyy-MM";
                     break;
                 case "Day":
-                    sFormat = "yyyy-MM-DD";
+                    sFormat = "yyyy-MM-dd";
                     break;
             }
             var BillCode = string.Empty;
@@ -94,7 +94,8 @@ namespace TelriDor.MiniAppService.Common
 
             //先取
             strSql = "SELECT Seed  FROM Aps_Sys_BillCode_Seed WHERE BillType = @billtype and FlowDate = @flowdate";
-            int iSeed = db.ExecuteScalar<int>(strSql, new { billtype = billtype, flowdate = sFormat });
+            string sFlowDate = string.IsNullOrEmpty(sFormat) ? "" : DateTime.Now.ToString(sFormat);
+            int iSeed = db.ExecuteScalar<int>(strSql, new { billtype = billtype, flowdate = sFlowDate });
             string Seed = string.Format("{0:D" + iNumberLength.ToString() + "}", iSeed + 1);
             if (workmode == "1")
             {
@@ -104,7 +105,8 @@ namespace TelriDor.MiniAppService.Common
             {
                 //正式保存+1后的
                 string sedsql = "UPDATE Aps_Sys_BillCode_Seed SET Seed = @Seed WHERE BillType = @billtype and FlowDate = @flowdate";
-                db.Execute(sedsql, new { Seed = iSeed + 1, billtype = billtype, flowdate = sFormat });
+                if (db.Execute(sedsql, new { Seed = iSeed + 1, billtype = billtype, flowdate = sFlowDate }) == 0)
+                    db.Execute("INSERT INTO Aps_Sys_BillCode_Seed (BillType, FlowDate, Seed) VALUES (@billtype, @flowdate, @Seed)", new { Seed = iSeed + 1, billtype = billtype, flowdate = sFlowDate });
             }
             return sPrefix + sSeparator + BillCode + sSeparator + Seed;
         }
