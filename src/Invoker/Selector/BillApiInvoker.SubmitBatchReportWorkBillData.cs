@@ -709,14 +709,6 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                                         {
                                             _goodunitqtystr = reqParam.billheaddata.goodunitqty;
                                             _goodbaseqtystr = reqParam.billheaddata.goodbaseqty;
-                                            var _planbaseqtystr = ctx.QuerySingle<string>("select PlanBaseQty-GoodBaseQty-DefectsBaseQty from Aps_Bill_TaskIndex where Deleted=0 and BillID=@taskbillid", new { taskbillid = dr.taskbillid }) ?? "0";
-                                            if ((decimal.Parse(_goodbaseqtystr) + decimal.Parse(_defectsbaseqtystr)) > decimal.Parse(_planbaseqtystr))
-                                            {
-                                                itemresult.resultcode = "MoreThanPlanBaseQty";
-                                                itemresult.resultmsg = "【失败】报工数量超过计划数";
-                                                reqModel.billresultlist.Add(itemresult);
-                                                continue;
-                                            };
                                         }
                                         else if (reqParam.billheaddata.goodqtytype == "1")
                                         {
@@ -750,14 +742,6 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                                         {
                                             _goodunitqtystr = reqParam.billheaddata.goodunitqty;
                                             _goodbaseqtystr = (decimal.Parse(_goodunitqtystr) * decimal.Parse(_ptyperate)).ToString("0.########");
-                                            var _planbaseqtystr = ctx.QuerySingle<string>("select PlanBaseQty-GoodBaseQty-DefectsBaseQty from Aps_Bill_TaskIndex where Deleted=0 and BillID=@taskbillid", new { taskbillid = dr.taskbillid }) ?? "0";
-                                            if ((decimal.Parse(_goodbaseqtystr) + decimal.Parse(_defectsbaseqtystr)) > decimal.Parse(_planbaseqtystr))
-                                            {
-                                                itemresult.resultcode = "MoreThanPlanBaseQty";
-                                                itemresult.resultmsg = "【失败】报工数量超过计划数";
-                                                reqModel.billresultlist.Add(itemresult);
-                                                continue;
-                                            };
                                         }
                                         else if (reqParam.billheaddata.goodqtytype == "1")
                                         {
