@@ -281,8 +281,8 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                 //计划任务量：逻辑运算符 and/or 过滤条件sql变量
                 if (reqModel.planbaseqtycondition.condition == "1")
                 {
-                    // The joined operator is used as it stands. An "or" here widens the whole
-                    // accumulated filter chain, because no parentheses are added around it.
+                    // The joined operator is used as it stands. An "or" here widens only the
+                    // conditions before it, which are bracketed below.
                     reqModel.planbaseqtycondition.logicaloperator = GetSafeLogicalOperator(reqModel.planbaseqtycondition.logicaloperator);
                     switch (reqModel.planbaseqtycondition.comparisonoperators)
                     {
@@ -442,6 +442,9 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                             break;
                     }
                 }
+                // The conditions so far are bracketed, so an "or" among them leaves the fixed
+                // filters and those added below in force.
+                filtersql = " and (1=1 " + filtersql + ")";
 
                 //自定义查询
                 if (reqModel.processuserdefinedsearchlist != null && reqModel.processuserdefinedsearchlist.Count > 0)
@@ -503,7 +506,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                 }
                 if (reqModel.reportworkloginidlist != null && reqModel.reportworkloginidlist.Count > 0)
                 {
-                    filtersql += @"and task.billid in (select BillID from Aps_Bill_TaskReportWorkScope where LoginID IN (@reportworkloginidlist))";
+                    filtersql += @" and task.billid in (select BillID from Aps_Bill_TaskReportWorkScope where LoginID IN (@reportworkloginidlist))";
                 }
                 if (reqModel.allocatedloginidlist != null && reqModel.allocatedloginidlist.Count > 0)
                 {

@@ -59,7 +59,7 @@ namespace TelriDor.MiniAppService.Invoker.Selector
 
                                         SELECT @auditedbillcount=COUNT(1) FROM Aps_Bill_ReportWorkBillData WHERE  BillAudit='1' and Deleted='0' " + sqlwhere + @"
                                         SELECT @unauditedbillcount=COUNT(1) FROM Aps_Bill_ReportWorkBillData WHERE  BillAudit='0' and Deleted='0' " + sqlwhere + @"
-                                        SELECT @goodbaseqty=SUM(GoodUnitQty),@defectsbaseqty=SUM(DefectsBaseQty),@wagestotal=SUM(WagesTotal) FROM Aps_Bill_ReportWorkBillData WHERE 1=1  and BillAudit='1' and Deleted='0' " + sqlwhere + @"
+                                        SELECT @goodbaseqty=SUM(GoodBaseQty),@defectsbaseqty=SUM(DefectsBaseQty),@wagestotal=SUM(WagesTotal) FROM Aps_Bill_ReportWorkBillData WHERE 1=1  and BillAudit='1' and Deleted='0' " + sqlwhere + @"
 
                                         SELECT @allbaseqty=ISNULL(@goodbaseqty,0)+ISNULL(@defectsbaseqty,0) 
 
@@ -170,6 +170,10 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                     {
                         sortparamlist = "bill.GoodBaseQty";
                     }
+                }
+                else if (string.IsNullOrEmpty(param.sortparam))
+                {
+                    sortparamlist = "bill.BillDate";
                 }
                 else
                 {

@@ -344,7 +344,7 @@ GROUP BY
     Workbody.Comment;
 
 -- 查询最终结果
-SELECT * FROM #WebTsakTab;
+SELECT * FROM #WebTsakTab WHERE RowIndex BETWEEN @pageBegin AND @pageEnd;
 
 -- 删除临时表
 DROP TABLE #WebBadList, #WebTsakTab, #WebScopeList, #WebProducerList; ";

@@ -260,18 +260,18 @@ VALUES(@ProcessID,@ProcessCode,@ProcessName,'{0}','{1}',@ReportWorkQtyRatio,@Wag
                             (@"UPDATE Aps_Bas_Process SET ProcessCode= @ProcessCode,ProcessName= @ProcessName,ReportWorkScope='{2}',HasDefects='{3}',ReportWorkQtyRatio= @ReportWorkQtyRatio,WagePricingWay=@WagePricingWay,WageByHourly= @WageByHourly,WageByBaseUnit= @WageByBaseUnit,
 UpdateTime=CONVERT(NVARCHAR(50), GETDATE(),120),UpdateLoginID='{1}',Comment = @Comment WHERE ProcessID=@ProcessID1;", dto.ProcessID, SqlEscape(dto.LoginID), ReportWorkScope, HasDefects);
                         //修改工序报工作用域表(报工权限)
+                        SQL += string.Format("DELETE FROM Aps_Bas_ProcessReportWorkScope WHERE ProcessID = @ProcessID1;");
                         if (dto.ReportWorkScope.Count > 0)
                         {
-                            SQL += string.Format("DELETE FROM Aps_Bas_ProcessReportWorkScope WHERE ProcessID = @ProcessID1;");
                             foreach (var reportWorkScope in dto.ReportWorkScope)
                             {
                                 SQL += string.Format($"INSERT INTO Aps_Bas_ProcessReportWorkScope(ProcessID,LoginID,CreateTime,UpdateTime) VALUES(@ProcessID1,'{ SqlEscape(reportWorkScope.LoginID)}',CONVERT(NVARCHAR(50), GETDATE(),120),CONVERT(NVARCHAR(50), GETDATE(),120));");
                             }
                         }
                         //修改工序有不良品表
+                        SQL += string.Format("DELETE FROM Aps_Bas_ProcessHaveDefects WHERE ProcessID ='" + SqlEscape(dto.ProcessID) + "';");
                         if (dto.BadProductsList.Count > 0)
                         {
-                            SQL += string.Format("DELETE FROM Aps_Bas_ProcessHaveDefects WHERE ProcessID ='" + SqlEscape(dto.ProcessID) + "';");
                             foreach (var badProducts in dto.BadProductsList)
                             {
                                 SQL += string.Format("INSERT INTO Aps_Bas_ProcessHaveDefects(ProcessID,DefectsID,CreateTime,UpdateTime) VALUES(@ProcessID1,'" + SqlEscape(badProducts.DefectsID) + "',CONVERT(NVARCHAR(50), GETDATE(),120),CONVERT(NVARCHAR(50), GETDATE(),120));");

@@ -123,7 +123,7 @@ namespace TelriDor.MiniAppService.Invoker.System
 
                     if (data.UpdateUserID.Count > 0)
                     {
-                        strWhere += "AND  ABTI.UpdateLoginID IN @UpdateUserID ";
+                        strWhere += " AND  ABTI.UpdateLoginID IN @UpdateUserID ";
                     }
 
                     if (data.Priority.Count > 0)   //优先级Priority
