@@ -471,8 +471,9 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                         }
                     }
                     // This drops the trailing comma left by the loop, so the PIVOT IN list reads
-                    // "[a],[b]".
+                    // "[a],[b]". With no usable entry the list is empty and no filter is added.
                     udlist = udlist.TrimEnd(',');
+                    if (!string.IsNullOrEmpty(udlist))
                     filtersql += " AND EXISTS(SELECT 1 FROM (" + @"SELECT * FROM (
                         SELECT ProcessID, UserDefinedID, UserDefinedValue FROM Aps_Bas_ProcessUserDefinedData) p PIVOT
                           (max(UserDefinedValue) FOR UserDefinedID IN (" + udlist + @") ) AS pvt
@@ -923,7 +924,9 @@ namespace TelriDor.MiniAppService.Invoker.Selector
 
                     // Counts start at "0" so that a state with no rows still reports zero.
                     // Canceled tasks and any unknown state are grouped but never copied into the
-                    // summary.
+                    // summary; they are counted in the total, as the list shows them.
+                    string canceledbillcount = "0";
+                    int allbillcount = 0;
                     getTaskBillSum = new GetTaskBillSum();
                     getTaskBillSum.notstartedbillcount = "0";
                     getTaskBillSum.runningbillcount = "0";
@@ -933,6 +936,11 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                     {
                         foreach (DataRow dr in sumdt.Rows)
                         {
+                            allbillcount += int.Parse(dr["billstatecount"].ToString());
+                            if (dr["billstate"].ToString() == "Canceled")
+                            {
+                                canceledbillcount = dr["billstatecount"].ToString();
+                            }
                             if (dr["billstate"].ToString() == "NotStarted")
                             {
                                 getTaskBillSum.notstartedbillcount = dr["billstatecount"].ToString();
@@ -949,9 +957,8 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                     }
 
                     res.billstatesummarized = getTaskBillSum;
-                    // A Canceled or unknown state filter falls to the default branch. That branch
-                    // reports the sum of not-started, running and finished tasks, so the total
-                    // never includes canceled tasks.
+                    // An unknown state filter adds no filter, so like no filter it reports the
+                    // count of every state.
                     if (!string.IsNullOrEmpty(reqModel.billstate))
                     {
                         switch (reqModel.billstate)
@@ -965,14 +972,17 @@ namespace TelriDor.MiniAppService.Invoker.Selector
                             case "Finished":
                                 res.sumbillcount = getTaskBillSum.finishedbillcount;
                                 break;
+                            case "Canceled":
+                                res.sumbillcount = canceledbillcount;
+                                break;
                             default:
-                                res.sumbillcount = (int.Parse(getTaskBillSum.notstartedbillcount) + int.Parse(getTaskBillSum.runningbillcount) + int.Parse(getTaskBillSum.finishedbillcount)).ToString();
+                                res.sumbillcount = allbillcount.ToString();
                                 break;
                         }
                     }
                     else
                     {
-                        res.sumbillcount = (int.Parse(getTaskBillSum.notstartedbillcount) + int.Parse(getTaskBillSum.runningbillcount) + int.Parse(getTaskBillSum.finishedbillcount)).ToString();
+                        res.sumbillcount = allbillcount.ToString();
                     }
                 }
                 return new ExecuteResult(ResCodeEnum.SUCCESS, "成功", "", res);
